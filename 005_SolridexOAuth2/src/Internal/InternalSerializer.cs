@@ -1,0 +1,128 @@
+using System.Threading.Tasks;
+using Solridex.Core;
+using Solridex.Core.Json;
+using Solridex.Core.Json.Serializers;
+
+namespace Solridex.OAuth2.Internal
+{
+    /// <summary>
+    /// Reads and writes the token endpoint's JSON reply, including error replies, which share one
+    /// shape.
+    /// </summary>
+    public class InternalSerializer : IJsonSerializer<MutableAccessToken>
+    {
+        private readonly IJsonSerializer<System.Collections.Generic.List<string>> _externalSerializer0;
+
+        public InternalSerializer()
+        {
+            // The scope is a single space-delimited string on the wire and a list in memory.
+            _externalSerializer0 = new SpaceDelimitedStringSerializer();
+        }
+
+        async Task IJsonSerializer<MutableAccessToken>.SerializeAsync(MutableAccessToken element, IJsonWriter jsonWriter)
+        {
+            if (element is null)
+            {
+                jsonWriter.WriteNull();
+            }
+            else
+            {
+                jsonWriter.WriteStartObject();
+                // Null members are left out of the output entirely rather than written as JSON
+                // null.
+                if (element.TokenType is var varTokenType_ && !(varTokenType_ is null))
+                {
+                    jsonWriter.WritePropertyName("token_type");
+                    await StringSerializer.Instance.SerializeAsync(varTokenType_, jsonWriter).ConfigureAwait(false);
+                }
+                if (element.AccessToken is var varAccessToken_ && !(varAccessToken_ is null))
+                {
+                    jsonWriter.WritePropertyName("access_token");
+                    await StringSerializer.Instance.SerializeAsync(varAccessToken_, jsonWriter).ConfigureAwait(false);
+                }
+                // expires_in is written only when it has a value, so a missing lifetime
+                // round-trips as absent.
+                if (element.ExpiresIn.HasValue is var varExpiresIn_ && varExpiresIn_ && element.ExpiresIn.Value is var valExpiresIn_)
+                {
+                    jsonWriter.WritePropertyName("expires_in");
+                    await NullableInt32Serializer.Instance.SerializeAsync(valExpiresIn_, jsonWriter).ConfigureAwait(false);
+                }
+                if (element.RefreshToken is var varRefreshToken_ && !(varRefreshToken_ is null))
+                {
+                    jsonWriter.WritePropertyName("refresh_token");
+                    await StringSerializer.Instance.SerializeAsync(varRefreshToken_, jsonWriter).ConfigureAwait(false);
+                }
+                if (element.Scopes is var varScopes_ && !(varScopes_ is null))
+                {
+                    jsonWriter.WritePropertyName("scope");
+                    await _externalSerializer0.SerializeAsync(varScopes_, jsonWriter);
+                }
+                if (element.Error is var varError_ && !(varError_ is null))
+                {
+                    jsonWriter.WritePropertyName("error");
+                    await StringSerializer.Instance.SerializeAsync(varError_, jsonWriter).ConfigureAwait(false);
+                }
+                if (element.ErrorDescription is var varErrorDescription_ && !(varErrorDescription_ is null))
+                {
+                    jsonWriter.WritePropertyName("error_description");
+                    await StringSerializer.Instance.SerializeAsync(varErrorDescription_, jsonWriter).ConfigureAwait(false);
+                }
+                // Extension parameters are written last as string properties. A key that repeats a
+                // standard name would produce a duplicate property.
+                if (element.ExtensionParameters is var varExtensionParameters_ && !(varExtensionParameters_ is null))
+                {
+                    foreach (var item in varExtensionParameters_)
+                    {
+                        await jsonWriter.WritePropertyAsync(item.Key, item.Value, StringSerializer.Instance).ConfigureAwait(false);
+                    }
+                }
+                jsonWriter.WriteEndObject();
+            }
+        }
+
+        async Task<MutableAccessToken> IJsonSerializer<MutableAccessToken>.DeserializeAsync(IJsonReader jsonReader)
+        {
+            // A JSON null reply yields a null token rather than an empty object.
+            if (jsonReader.TokenType == JsonToken.Null)
+            {
+                return default;
+            }
+            var varData_ = new MutableAccessToken();
+            await jsonReader.DeserializePropertiesAsync(async (propertyName, _) =>
+            {
+                switch (propertyName)
+                {
+                    case "token_type":
+                        varData_.TokenType = await StringSerializer.Instance.DeserializeAsync(jsonReader).ConfigureAwait(false);
+                        break;
+                    case "access_token":
+                        varData_.AccessToken = await StringSerializer.Instance.DeserializeAsync(jsonReader).ConfigureAwait(false);
+                        break;
+                    case "expires_in":
+                        varData_.ExpiresIn = await NullableInt32Serializer.Instance.DeserializeAsync(jsonReader).ConfigureAwait(false);
+                        break;
+                    case "refresh_token":
+                        varData_.RefreshToken = await StringSerializer.Instance.DeserializeAsync(jsonReader).ConfigureAwait(false);
+                        break;
+                    case "scope":
+                        varData_.Scopes = await _externalSerializer0.DeserializeAsync(jsonReader).ConfigureAwait(false);
+                        break;
+                    case "error":
+                        varData_.Error = await StringSerializer.Instance.DeserializeAsync(jsonReader).ConfigureAwait(false);
+                        break;
+                    case "error_description":
+                        varData_.ErrorDescription = await StringSerializer.Instance.DeserializeAsync(jsonReader).ConfigureAwait(false);
+                        break;
+                    // Unknown properties are kept as strings. A non-string value must be readable
+                    // by StringSerializer or deserialization fails. A repeated name throws,
+                    // assuming a Dictionary-like Add.
+                    default:
+                        var value = await StringSerializer.Instance.DeserializeAsync(jsonReader).ConfigureAwait(false);
+                        varData_.ExtensionParameters.Add(propertyName, value);
+                        break;
+                }
+            }).ConfigureAwait(false);
+            return varData_;
+        }
+    }
+}

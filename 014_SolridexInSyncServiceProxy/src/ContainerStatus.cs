@@ -1,0 +1,14 @@
+namespace Solridex.InSync.ServiceProxy
+{
+    /// <summary>
+    /// Outcome of fetching a stored item; ConnectionFailure separates unreachable service from
+    /// refusal.
+    /// </summary>
+    public enum ContainerStatus
+    {
+        Success,
+        Failure,
+        NotFound,
+        ConnectionFailure
+    }
+}

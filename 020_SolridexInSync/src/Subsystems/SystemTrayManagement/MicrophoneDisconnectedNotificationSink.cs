@@ -1,0 +1,26 @@
+using System.Threading.Tasks;
+
+namespace Solridex.InSync.Subsystems.SystemTrayManagement
+{
+    /// <summary>
+    /// Tray notice for a disconnected microphone; it has no click action.
+    /// </summary>
+    class MicrophoneDisconnectedNotificationSink : ITrayNotificationSink
+    {
+        #region ITrayNotificationSink
+
+        public void OnNotificationShown()
+        { }
+
+        public void OnNotificationClosed()
+        { }
+
+        public Task OnNotificationClickedAsync()
+        {
+            // A completed task lets callers await the click uniformly with the sinks that do work.
+            return Task.FromResult(0);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using Solridex.InSync.Recording.Dictation;
+
+namespace Solridex.InSync.ViewModels
+{
+    /// <summary>
+    /// Receives the exception when reading a device dictation fails.
+    /// </summary>
+    public interface IDeviceViewModelSink
+    {
+        void OnDictationReadFailed(Exception ex);
+    }
+}

@@ -1,0 +1,44 @@
+using System.Windows;
+using System.Windows.Controls;
+using Solridex.InSync.Common;
+using Solridex.InSync.Service;
+using Solridex.InSync.Services;
+using Solridex.InSync.Windows.Recording.ViewModels;
+using Solridex.InSync.Windows.Messages.ViewModels;
+
+namespace Solridex.InSync.Windows.Messages
+{
+	/// <summary>
+	/// Interaction logic for ApplicationMessageWindow.xaml
+	/// </summary>
+	public partial class ApplicationMessageWindow : Window
+	{
+		public ApplicationMessageWindow()
+		{
+			InitializeComponent();
+		}
+
+		#region Dependency Properties
+
+		/// <summary>
+		/// Defaults to null. The window's bindings show nothing until a view model is assigned.
+		/// </summary>
+		public static readonly DependencyProperty ApplicationMessageViewModelProperty = DependencyProperty.Register("ApplicationMessageViewModel", typeof(ApplicationMessageViewModel), typeof(ApplicationMessageWindow), new PropertyMetadata(null));
+		public ApplicationMessageViewModel ApplicationMessageViewModel
+		{
+			get { return (ApplicationMessageViewModel)GetValue(ApplicationMessageViewModelProperty); }
+			set { SetValue(ApplicationMessageViewModelProperty, value); }
+		}
+
+		#endregion
+
+		/// <summary>
+		/// Closes without setting DialogResult, so ShowDialog returns false no matter which button
+		/// text was shown.
+		/// </summary>
+		private void Button_Click(object sender, RoutedEventArgs e)
+		{
+			this.Close();
+		}
+	}
+}
