@@ -46,7 +46,7 @@ namespace Solridex.Atom.Serializer
             // A missing Updated value is written as the time of serialization, so output for an
             // unchanged document differs between runs.
             var updated = document.Updated.GetValueOrDefault(DateTimeOffset.Now);
-            xmlWriter.WriteElementString("updated", "http://www.w3.org/2005/Atom", ToAtomDateString(updated));
+            xmlWriter.WriteElementString("updated", "http://www.w3.org/2005/Atom", updated.ToAtomDateString());
 
             if (document.Author != null && document.Author.Name != null)
             {
@@ -98,30 +98,6 @@ namespace Solridex.Atom.Serializer
             }
 
             await xmlWriter.WriteEndElementAsync();
-        }
-
-        /// <summary>
-        /// A UTC midnight value loses its time, e.g. 2020-01-02T00:00:00+00:00 becomes
-        /// "2020-01-02"; other UTC values end in "Z"; non-UTC values keep their offset, e.g.
-        /// "2020-01-02T10:30:00+02:00".
-        /// </summary>
-        public static string ToAtomDateString(DateTimeOffset dateTime)
-        {
-            if (dateTime.Offset == TimeSpan.Zero)
-            {
-                if (dateTime.TimeOfDay == TimeSpan.Zero)
-                {
-                    return dateTime.ToUniversalTime().ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
-                }
-                else
-                {
-                    return dateTime.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ", System.Globalization.CultureInfo.InvariantCulture);
-                }
-            }
-            else
-            {
-                return dateTime.ToString("yyyy-MM-ddTHH:mm:sszzz", System.Globalization.CultureInfo.InvariantCulture);
-            }
         }
 
         private XmlWriter xmlWriter;
