@@ -13,7 +13,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Solridex.Atom;
 using Solridex.Atom.SyndicationExtensions;
-using Solridex.OAuth2.Core;
 using Solridex.ShadowSync.Model;
 using Solridex.InSync.Common.RestErrorHandling;
 using Solridex.InSync.ServiceProxy.Containers;

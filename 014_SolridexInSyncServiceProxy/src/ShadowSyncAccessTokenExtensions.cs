@@ -1,5 +1,4 @@
 using Solridex.InSync.ServiceProxy.Data;
-using Solridex.OAuth2.Core.Flows.ClientCredentialsGrant;
 using Solridex.ShadowSync.OAuth2;
 using System;
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Solridex.Core;
 using Solridex.Core.Json;
 
 namespace Solridex.OAuth2.Flows

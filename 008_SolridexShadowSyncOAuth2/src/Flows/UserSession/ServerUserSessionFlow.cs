@@ -4,6 +4,7 @@ namespace Solridex.ShadowSync.OAuth2.Flows.UserSession
     using System.Collections.Generic;
     using System.Linq;
     using System.Threading.Tasks;
+    using Solridex.Core;
     using Solridex.Core.Json;
     using Solridex.OAuth2;
     using Solridex.ShadowSync.OAuth2.Serializers;

@@ -48,7 +48,7 @@ namespace Solridex.ShadowSync.OAuth2.Validation.CodeFlow
                     return Error(errorResult.ErrorCode, errorResult.InternalMessage);
                 default:
                     return Error(
-                        OAuthTokenError.invalid_request.GetErrorCode(),
+                        OAuthTokenError.InvalidRequest.GetErrorCode(),
                         "Unknown Validation Result");
             }
 
@@ -59,7 +59,7 @@ namespace Solridex.ShadowSync.OAuth2.Validation.CodeFlow
             {
                 return
                     Error(
-                        OAuthTokenError.invalid_request.GetErrorCode(),
+                        OAuthTokenError.InvalidRequest.GetErrorCode(),
                         errorMessage);
             }
 
@@ -69,7 +69,7 @@ namespace Solridex.ShadowSync.OAuth2.Validation.CodeFlow
             {
                 return
                     Error(
-                        OAuthTokenError.invalid_request.GetErrorCode(),
+                        OAuthTokenError.InvalidRequest.GetErrorCode(),
                         "Invalid Subject");
             }
 

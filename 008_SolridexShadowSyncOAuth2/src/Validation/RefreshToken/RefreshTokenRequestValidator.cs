@@ -49,7 +49,7 @@ namespace Solridex.ShadowSync.OAuth2.Validation.RefreshToken
 				// Any result type other than Success or Error is reported as invalid_request.
 				default:
 					return Error(
-						Solridex.OAuth2.Errors.OAuthTokenError.invalid_request.GetErrorCode(),
+						Solridex.OAuth2.Errors.OAuthTokenError.InvalidRequest.GetErrorCode(),
 						"Unknown Validation Result");
 			}
 
@@ -59,8 +59,8 @@ namespace Solridex.ShadowSync.OAuth2.Validation.RefreshToken
 			{
 				return
 					Error(
-						Solridex.OAuth2.Errors.OAuthTokenError.invalid_scope.GetErrorCode(),
-						Solridex.OAuth2.Errors.OAuthTokenError.invalid_scope.GetDescription());
+						Solridex.OAuth2.Errors.OAuthTokenError.InvalidScope.GetErrorCode(),
+						Solridex.OAuth2.Errors.OAuthTokenError.InvalidScope.GetDescription());
 			}
 
 			string errorMessage;
@@ -68,7 +68,7 @@ namespace Solridex.ShadowSync.OAuth2.Validation.RefreshToken
 			{
 				return
 					Error(
-						Solridex.OAuth2.Errors.OAuthTokenError.invalid_request.GetErrorCode(),
+						Solridex.OAuth2.Errors.OAuthTokenError.InvalidRequest.GetErrorCode(),
 						errorMessage);
 			}
 
@@ -77,7 +77,7 @@ namespace Solridex.ShadowSync.OAuth2.Validation.RefreshToken
 			{
 				return
 					Error(
-						Solridex.OAuth2.Errors.OAuthTokenError.invalid_request.GetErrorCode(),
+						Solridex.OAuth2.Errors.OAuthTokenError.InvalidRequest.GetErrorCode(),
 						"Invalid Subject");
 			}
 

@@ -46,7 +46,7 @@ namespace Solridex.ShadowSync.OAuth2.Validation.UserSession
             {
                 return
                     new UserSessionTokenRequestValidationResult<TClientData, TSessionData, UserSessionTokenRequestValidatedData>.Error(
-                        OAuthTokenError.invalid_request.GetErrorCode(), "Callback failed to provide client data");
+                        OAuthTokenError.InvalidRequest.GetErrorCode(), "Callback failed to provide client data");
             }
 
             var clientId = clientData.ClientId;
@@ -54,7 +54,7 @@ namespace Solridex.ShadowSync.OAuth2.Validation.UserSession
             {
                 return
                     new UserSessionTokenRequestValidationResult<TClientData, TSessionData, UserSessionTokenRequestValidatedData>.Error(
-                        OAuthTokenError.invalid_request.GetErrorCode(), "Callback failed to provide client id");
+                        OAuthTokenError.InvalidRequest.GetErrorCode(), "Callback failed to provide client id");
             }
             // When the request names a client, it must match the returned client exactly under
             // ordinal comparison; a null request id skips this check.
@@ -64,7 +64,7 @@ namespace Solridex.ShadowSync.OAuth2.Validation.UserSession
                 {
                     return
                         new UserSessionTokenRequestValidationResult<TClientData, TSessionData, UserSessionTokenRequestValidatedData>.Error(
-                            OAuthTokenError.invalid_request.GetErrorCode(), "Client id from the token request does not match the returned value");
+                            OAuthTokenError.InvalidRequest.GetErrorCode(), "Client id from the token request does not match the returned value");
                 }
             }
 
@@ -101,7 +101,7 @@ namespace Solridex.ShadowSync.OAuth2.Validation.UserSession
             {
                 return
                     new UserSessionTokenRequestValidationResult<TClientData, TSessionData, UserSessionTokenRequestValidatedData>.Error(
-                        OAuthTokenError.invalid_request.GetErrorCode(),
+                        OAuthTokenError.InvalidRequest.GetErrorCode(),
                         "Must provide session_token for the requested token exchange."
                     );
             }
@@ -113,7 +113,7 @@ namespace Solridex.ShadowSync.OAuth2.Validation.UserSession
             {
                 return
                     new UserSessionTokenRequestValidationResult<TClientData, TSessionData, UserSessionTokenRequestValidatedData>.Error(
-                        OAuthTokenError.invalid_request.GetErrorCode(),
+                        OAuthTokenError.InvalidRequest.GetErrorCode(),
                         "Could not find session");
             }
 
@@ -122,7 +122,7 @@ namespace Solridex.ShadowSync.OAuth2.Validation.UserSession
             {
                 return
                     new UserSessionTokenRequestValidationResult<TClientData, TSessionData, UserSessionTokenRequestValidatedData>.Error(
-                        OAuthTokenError.invalid_request.GetErrorCode(),
+                        OAuthTokenError.InvalidRequest.GetErrorCode(),
                         "Must provide scope for the requested token exchange.");
             }
 
@@ -131,7 +131,7 @@ namespace Solridex.ShadowSync.OAuth2.Validation.UserSession
             {
                 return
                     new UserSessionTokenRequestValidationResult<TClientData, TSessionData, UserSessionTokenRequestValidatedData>.Error(
-                        OAuthTokenError.invalid_request.GetErrorCode(),
+                        OAuthTokenError.InvalidRequest.GetErrorCode(),
                         "Client does not have any registered scopes");
             }
 
@@ -152,7 +152,7 @@ namespace Solridex.ShadowSync.OAuth2.Validation.UserSession
 
                 return
                     new UserSessionTokenRequestValidationResult<TClientData, TSessionData, UserSessionTokenRequestValidatedData>.Error(
-                        OAuthTokenError.invalid_request.GetErrorCode(),
+                        OAuthTokenError.InvalidRequest.GetErrorCode(),
                         message);
             }
 
@@ -161,7 +161,7 @@ namespace Solridex.ShadowSync.OAuth2.Validation.UserSession
             {
                 return
                     new UserSessionTokenRequestValidationResult<TClientData, TSessionData, UserSessionTokenRequestValidatedData>.Error(
-                        OAuthTokenError.invalid_scope.GetErrorCode(),
+                        OAuthTokenError.InvalidScope.GetErrorCode(),
                         "ShadowSync Scope is missing"
                     );
             }
@@ -174,7 +174,7 @@ namespace Solridex.ShadowSync.OAuth2.Validation.UserSession
             {
                 return
                     new UserSessionTokenRequestValidationResult<TClientData, TSessionData, UserSessionTokenRequestValidatedData>.Error(
-                        OAuthTokenError.invalid_request.GetErrorCode(),
+                        OAuthTokenError.InvalidRequest.GetErrorCode(),
                         errorMessage
                     );
             }

@@ -1,0 +1,8 @@
+using Solridex.OAuth2.Flows;
+
+namespace Solridex.OAuth2.OpenId
+{
+	public interface IOpenIdCodeFlowAuthorizationResponse : ICodeFlowAuthorizationResponse
+	{
+	}
+}
