@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using Solridex.InSync.Common;
 
 namespace Solridex.InSync.Devices.Workstation
 {

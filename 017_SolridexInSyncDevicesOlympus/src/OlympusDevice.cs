@@ -429,6 +429,41 @@ namespace Solridex.InSync.Devices.Olympus
         }
 
         /// <summary>
+        /// The name of a folder from the folder table; the volume argument is only traced, and it
+        /// is null when the recorder has no folder table.
+        /// </summary>
+        public string GetVolumeFolderName(uint volume, uint folder)
+        {
+            traceSource.TraceEvent(TraceEventType.Start, 0, "GetVolumeFolderName, volume: {0}, folder: {1}", volume, folder);
+            try
+            {
+                if (folderTableInfo != null)
+                {
+                    return folderTableInfo[folder];
+                }
+                return null;
+            }
+            finally { traceSource.TraceEvent(TraceEventType.Stop, 0); }
+        }
+
+        /// <summary>
+        /// Writes a folder name to the folder table, when the recorder has one.
+        /// </summary>
+        public void SetFolderName(uint volume, uint folder, string name)
+        {
+            traceSource.TraceEvent(TraceEventType.Start, 0, "SetFolderName, volume: {0}, folder: {1}", volume, folder);
+            try
+            {
+                if (folderTableInfo != null)
+                {
+                    folderTableInfo[folder] = name;
+                    folderTableInfo.Flush();
+                }
+            }
+            finally { traceSource.TraceEvent(TraceEventType.Stop, 0); }
+        }
+
+        /// <summary>
         /// Returns the ready volumes, narrowed to the active medium when the recorder reports it
         /// and supports it; otherwise all ready volumes are returned.
         /// </summary>

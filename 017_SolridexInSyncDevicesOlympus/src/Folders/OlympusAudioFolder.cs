@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using DSS.DssFormat;
+using Solridex.InSync.Common;
 
 namespace Solridex.InSync.Devices.Olympus.Folders
 {

@@ -97,6 +97,37 @@ namespace Solridex.InSync.Devices.Olympus.Folders
         private OlympusDevice device;
         private OlympusWorktypeFolder[] folders;
 
+        /// <summary>
+        /// One folder per work type of the device's list. The name "Worktypes" is the one the
+        /// view models look for.
+        /// </summary>
+        internal OlympusWorktypes(OlympusDevice device)
+        {
+            this.device = device;
+            this.Name = "Worktypes";
+            this.DisplayName = this.Name;
+
+            var worktypeList = device.worktypeList;
+            this.folders = new OlympusWorktypeFolder[worktypeList.NumOfWorktype];
+            for (UInt16 index = 0; index < this.folders.Length; index++)
+            {
+                this.folders[index] = new OlympusWorktypeFolder(device, index, worktypeList[index]);
+            }
+        }
+
+        /// <summary>
+        /// Writes the work type labels back to the device; a blank label is written as empty.
+        /// </summary>
+        internal void SaveSettings()
+        {
+            var worktypeList = this.device.worktypeList;
+            for (UInt16 index = 0; index < this.folders.Length; index++)
+            {
+                worktypeList[index] = this.folders[index].DisplayName ?? string.Empty;
+            }
+            worktypeList.Flush();
+        }
+
         public string Name { get; private set; }
         public string DisplayName { get; private set; }
 

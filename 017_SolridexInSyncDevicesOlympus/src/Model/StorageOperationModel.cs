@@ -43,13 +43,13 @@ namespace Solridex.InSync.Devices.Olympus.Model
 		{
 			get
 			{
-				var volumeCount = this.storageOperation.GetVolumeCount();
+				var volumeCount = this.storageOperation.NumOfMaxVolume;
 
 				// OLE-DM volume indices are 1-based, so with a count of 2 this yields volumes 1
 				// and 2; a count of 0 yields nothing.
 				for (uint index = 1; index <= volumeCount; index++)
 				{
-					yield return new StorageOperationVolumeModel(this.storageOperation.GetVolumeName(index), index);
+					yield return new StorageOperationVolumeModel(this.storageOperation[index], index);
 				}
 			}
 		}
