@@ -1,0 +1,9 @@
+namespace Solridex.Model.HeaderConfiguration
+{
+    /// <summary>
+    /// A value a search looks for in a field.
+    /// </summary>
+    public class QueryParameterFieldData : FieldData
+    {
+    }
+}
