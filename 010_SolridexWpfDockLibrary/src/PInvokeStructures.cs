@@ -84,11 +84,13 @@ namespace Solridex.WpfDockLibrary
     }
 
     /// <summary>
-    /// Public dock edges. Only top and bottom are supported.
+    /// Public dock edges.
     /// </summary>
     public enum DockPosition
     {
         Top,
-        Bottom
+        Bottom,
+        Left,
+        Right
     }
 }

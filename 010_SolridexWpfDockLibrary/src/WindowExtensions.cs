@@ -20,7 +20,7 @@ namespace Solridex.WpfDockLibrary
         /// <summary>
         /// The shell works in device pixels and WPF in device-independent units. With a 1.5 scale
         /// factor, a 40-unit-tall window asks for 60 pixels. The full monitor work-area width is
-        /// always used.
+        /// used at the top and bottom, the full height at the left and right.
         /// </summary>
         internal static async Task SetPositionAsync(this Window dockWindow, DockWindowRegistration registration)
         {
@@ -34,18 +34,29 @@ namespace Solridex.WpfDockLibrary
             var abd = dockWindow.ToAppBarData();
             abd.rc.left = (int)workArea.Left;
             abd.rc.right = (int)workArea.Right;
-            // Any position other than Bottom, including null, docks at the top.
-            if (registration.DockPosition != DockPosition.Bottom)
+            abd.rc.top = (int)workArea.Top;
+            abd.rc.bottom = (int)workArea.Bottom;
+            // Top and bottom take the full work-area width, left and right its full height. Any
+            // other position, including null, docks at the top.
+            if (registration.DockPosition == DockPosition.Bottom)
             {
-                abd.rc.top = (int)workArea.Top;
-                abd.rc.bottom = abd.rc.top + (int)Math.Round(size.Y);
-                abd.uEdge = (int)ABEdge.Top;
+                abd.rc.top = abd.rc.bottom - (int)Math.Round(size.Y);
+                abd.uEdge = (int)ABEdge.Bottom;
+            }
+            else if (registration.DockPosition == DockPosition.Left)
+            {
+                abd.rc.right = abd.rc.left + (int)Math.Round(size.X);
+                abd.uEdge = (int)ABEdge.Left;
+            }
+            else if (registration.DockPosition == DockPosition.Right)
+            {
+                abd.rc.left = abd.rc.right - (int)Math.Round(size.X);
+                abd.uEdge = (int)ABEdge.Right;
             }
             else
             {
-                abd.rc.bottom = (int)workArea.Bottom;
-                abd.rc.top = abd.rc.bottom - (int)Math.Round(size.Y);
-                abd.uEdge = (int)ABEdge.Bottom;
+                abd.rc.bottom = abd.rc.top + (int)Math.Round(size.Y);
+                abd.uEdge = (int)ABEdge.Top;
             }
 
             // ABM_QUERYPOS may move the rectangle away from the taskbar or other appbars. It only
@@ -56,15 +67,23 @@ namespace Solridex.WpfDockLibrary
                 throw new InvalidOperationException("ABM query position failed");
             }
 
-            // The query can shrink the height, so it is restored from the anchored edge before
-            // ABM_SETPOS.
-            if (registration.DockPosition != DockPosition.Bottom)
+            // The query can shrink the height (at the left and right, the width), so it is
+            // restored from the anchored edge before ABM_SETPOS.
+            if (registration.DockPosition == DockPosition.Bottom)
             {
-                abd.rc.bottom = abd.rc.top + (int)Math.Round(size.Y);
+                abd.rc.top = abd.rc.bottom - (int)Math.Round(size.Y);
+            }
+            else if (registration.DockPosition == DockPosition.Left)
+            {
+                abd.rc.right = abd.rc.left + (int)Math.Round(size.X);
+            }
+            else if (registration.DockPosition == DockPosition.Right)
+            {
+                abd.rc.left = abd.rc.right - (int)Math.Round(size.X);
             }
             else
             {
-                abd.rc.top = abd.rc.bottom - (int)Math.Round(size.Y);
+                abd.rc.bottom = abd.rc.top + (int)Math.Round(size.Y);
             }
 
             if (PInvokeApplicationBar.SHAppBarMessage((int)ABMsg.ABM_SETPOS, ref abd) == 0)

@@ -1,5 +1,9 @@
+using System;
 using System.IO;
+using System.Threading.Tasks;
 
+using Solridex.Encryption;
+using Solridex.InSync.Packages;
 using Solridex.Veracode.Cleansers;
 
 namespace Solridex.InSync
@@ -14,6 +18,38 @@ namespace Solridex.InSync
         {
             // We want to cleanse only the filename, not the path; because on Windows anywhere in the path could be a separator
             return Path.ChangeExtension(FilePathCleanser.AssertNuanceSafe(Path.GetRandomFileName()), extension);
+        }
+
+        // The package helpers below are the ones in REFACTOR, under the name the archive code calls.
+
+        static public CryptoProvider CreateCryptoProvider(IEncryptionSinkWithoutSalt sink, string fileNameForSalting)
+        {
+            return REFACTOR.CreateCryptoProvider(sink, fileNameForSalting);
+        }
+
+        static public Task<DeviceUploadPackage> LoadDeviceUploadPackageAsync(string packageFilePath, CryptoProvider crypto)
+        {
+            return REFACTOR.LoadDeviceUploadPackageAsync(packageFilePath, crypto);
+        }
+
+        static public Task LoadDictationStreamAsync(string packageFilePath, CryptoProvider crypto, Func<Stream, Task> action)
+        {
+            return REFACTOR.LoadDictationStreamAsync(packageFilePath, crypto, action);
+        }
+
+        static public void ValidateUploadPackage(DeviceUploadPackage savePackage)
+        {
+            REFACTOR.ValidateUploadPackage(savePackage);
+        }
+
+        static public Task SaveDeviceUploadPackageAsync(DeviceUploadPackage model, Stream dictationStream, string packageFilePath, CryptoProvider crypto)
+        {
+            return REFACTOR.SaveDeviceUploadPackageAsync(model, dictationStream, packageFilePath, crypto);
+        }
+
+        static public Task SaveDictationAsync(Stream dictationStream, string saveFilePath, CryptoProvider crypto)
+        {
+            return REFACTOR.SaveDictationAsync(dictationStream, saveFilePath, crypto);
         }
     }
 }

@@ -22,7 +22,7 @@ namespace Solridex.InSync
         public const string EncryptedDictationExtension = ".enc";
         public const string LockPackageExtension = ".lock";
 
-        public static bool HasValidFileExtensionForPackage(string packageFilePath)
+        public static bool HasValidFileExtensionForPackage(this string packageFilePath)
         {
             // The comparison is case-insensitive through ToLower, so ".ENC" counts as encrypted.
             string extension = Path.GetExtension(packageFilePath).ToLower();
@@ -131,29 +131,29 @@ namespace Solridex.InSync
         }
 
         public static async Task MoveFileWithChecksumAsync(
-            string sourceFilePath,
+            this string sourceFilePath,
             string targetFilePath,
-            HashAlgorithm hashAlg,
-            byte[] verifyChecksum = null)
+            HashAlgorithm hashAlgorithm,
+            byte[] checksum = null)
         {
             // The source is deleted only after the copy has been verified. A failed copy leaves
             // the source in place.
-            await CopyFileWithChecksumAsync(sourceFilePath, targetFilePath, hashAlg, verifyChecksum);
+            await CopyFileWithChecksumAsync(sourceFilePath, targetFilePath, hashAlgorithm, checksum);
             File.Delete(sourceFilePath);
         }
 
         [Obsolete("It should not be necessary to create a copy of a file in order to safely read from it")]
         public static async Task<string> MakeTemporaryCopyAsync(
-            string filePath,
-            string temporaryFolderPath,
-            HashAlgorithm hashAlg,
+            this string filePath,
+            string targetDirectoryPath,
+            HashAlgorithm hashAlgorithm,
             byte[] verifyChecksum = null)
         {
             var destinationFilePath = Path.Combine(
-             temporaryFolderPath,
+             targetDirectoryPath,
              FileOperations.GetRandomFileName(Path.GetExtension(filePath)));
 
-            await CopyFileWithChecksumAsync(filePath, destinationFilePath, hashAlg, verifyChecksum);
+            await CopyFileWithChecksumAsync(filePath, destinationFilePath, hashAlgorithm, verifyChecksum);
             return destinationFilePath;
         }
 
@@ -386,7 +386,7 @@ namespace Solridex.InSync
             }
         }
 
-        public static byte[] ComputeFileHash(string targetFilePath, HashAlgorithm hashAlgorithm)
+        public static byte[] ComputeFileHash(this string targetFilePath, HashAlgorithm hashAlgorithm)
         {
             using (var fileStream = new FileStream(
                 targetFilePath,

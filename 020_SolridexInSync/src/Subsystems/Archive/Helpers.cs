@@ -22,7 +22,7 @@ namespace Solridex.InSync.Subsystems.Archive
     /// <summary>
     /// Applies mapping only to a non-null input; a null input yields null without calling mapping.
     /// </summary>
-    public static U Map<T, U>(T nullable, Func<T, U> mapping) where T : class where U : class
+    public static U Map<T, U>(this T nullable, Func<T, U> mapping) where T : class where U : class
     {
       return nullable == null ? null : mapping(nullable);
     }

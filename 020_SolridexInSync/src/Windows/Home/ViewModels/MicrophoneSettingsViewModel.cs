@@ -1,4 +1,4 @@
-using Solridex.DataFlow;
+using Solridex.InSync.ViewModels;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 

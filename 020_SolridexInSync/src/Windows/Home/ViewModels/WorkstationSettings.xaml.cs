@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using Solridex.DataFlow;
+using Solridex.InSync.ViewModels;
 using Solridex.InSync.Windows.Commands;
 using Solridex.InSync.Windows.Home.Sinks;
 
