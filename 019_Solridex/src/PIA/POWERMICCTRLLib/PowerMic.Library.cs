@@ -11,7 +11,6 @@ namespace PIA.POWERMICCTRLLib {
     /// </summary>
     [Guid("9EF6F4F7-FF24-45DA-88CB-7C9659903133")]
     [ComImport()]
-    [TypeIdentifier]
     public interface IUSBDevice : IUSBDeviceAttr {
         /// <summary>
         /// Object for the USB device that is connected..
@@ -43,7 +42,6 @@ namespace PIA.POWERMICCTRLLib {
     /// <summary>
     /// Codes for the LED state on the mic
     /// </summary>
-    [TypeIdentifier("9EF6F4F7-FF24-45DA-88CB-7C9659903135", "PIA.POWERMICCTRLLib.MicLedStateType")]
     public enum MicLedStateType {
         /// <summary>
         /// LEDs are OFF
@@ -65,7 +63,6 @@ namespace PIA.POWERMICCTRLLib {
     /// <summary>
     /// PowerMicII button codes
     /// </summary>
-    [TypeIdentifier("9EF6F4F7-FF24-45DA-88CB-7C9659903135", "PIA.POWERMICCTRLLib.PMII_MICBUTTONS")]
     public enum PMII_MICBUTTONS {
         /// <summary>
         /// Transcribe button
@@ -122,7 +119,6 @@ namespace PIA.POWERMICCTRLLib {
     /// <summary>
     /// Type of USB device found
     /// </summary>
-    [TypeIdentifier("9EF6F4F7-FF24-45DA-88CB-7C9659903135", "PIA.POWERMICCTRLLib.USBDevicesType")]
     public enum USBDevicesType {
         /// <summary>
         /// Unknown device type
