@@ -1,4 +1,4 @@
-namespace Solridex.ShadowSync
+namespace Solridex.ShadowSync.Model
 {
 	public partial class ClientLabels
 	{

@@ -118,7 +118,7 @@ namespace Solridex.InSync.Packages
                     IXmlSerializer<DictationInfo> ser = new XmlModelObjectSerializer();
                     // The package is disposed at the end of this method, so the XML must be fully
                     // read here.
-                    model.DictationInfo = await package.DeserializeAsync(dictationInfoPart, async s => await s.ReadSerializableAsync(serializer: ser));
+                    model.DictationInfo = await package.DeserializeAsync(dictationInfoPart, async s => await StreamExtensions.ReadSerializableAsync(s, ser));
                 }
 
                 var ordersInfoPart = package.GetPartFromEntryName(ORDERS_INFO_ENTRY);
@@ -126,7 +126,7 @@ namespace Solridex.InSync.Packages
                 if (ordersInfoPart != null)
                 {
                     IXmlSerializer<PatientOrder> ser = new XmlModelObjectSerializer();
-                    model.OrderInfo = await package.DeserializeAsync(ordersInfoPart, async s => await s.ReadSerializableListAsync(serializer: ser));                    
+                    model.OrderInfo = await package.DeserializeAsync(ordersInfoPart, async s => await StreamExtensions.ReadSerializableListAsync(s, ser));                    
                 }
 
                 // Runs after DictationInfo is loaded so that it can add to it. If DictationInfo is

@@ -27,8 +27,9 @@ namespace Solridex.InSync.Packages
     /// empty package.
     /// </summary>
     public LegacyDeviceUploadPackage()
-      : base(FileMode.Create)
+      : base()
     {
+      Initialize();
     }
     /// <summary>
     /// Only records that disposal happened; the package itself is released by the base class.

@@ -15,20 +15,20 @@ namespace Solridex.InSync.Packages
     /// Returns null when there is no part with this entry name, so null means both "absent" and
     /// whatever null the deserializer itself returns.
     /// </summary>
-    public static T TryDeserialize<T>(this Package package, string entryName, Func<Stream, T> deserializer) where T : class
+    public static T TryDeserialize<T>(this Package package, string entryName, Func<Stream, T> deserialize) where T : class
     {
       var srcPart = package.GetPartFromEntryName(entryName);
       if (srcPart != null)
-        return Solridex.OpenPackagingConventions.PackageExtensions.Deserialize<T>(package, srcPart, deserializer);
+        return Solridex.OpenPackagingConventions.PackageExtensions.Deserialize<T>(package, srcPart, deserialize);
 
       return null;
     }
 
-    public static T? TryDeserializeStruct<T>(this Package package, string entryName, Func<Stream, T?> deserializer) where T : struct
+    public static T? TryDeserializeStruct<T>(this Package package, string entryName, Func<Stream, T?> deserialize) where T : struct
     {
       var srcPart = package.GetPartFromEntryName(entryName);
       if (srcPart != null)
-        return Solridex.OpenPackagingConventions.PackageExtensions.Deserialize<T?>(package, srcPart, deserializer);
+        return Solridex.OpenPackagingConventions.PackageExtensions.Deserialize<T?>(package, srcPart, deserialize);
 
       return null;
     }
@@ -52,33 +52,33 @@ namespace Solridex.InSync.Packages
       return null;
     }
 
-    public static void TrySerialize<T>(this Package package, Part part, T model, Action<Stream, T> serializer)
+    public static void TrySerialize<T>(this Package package, Part part, T model, Action<Stream, T> serialize)
     {
       if (part != null)
       {
-        Solridex.OpenPackagingConventions.PackageExtensions.Serialize<T>(package, part, model, (m, s) => serializer(s, m));
+        Solridex.OpenPackagingConventions.PackageExtensions.Serialize<T>(package, part, model, (m, s) => serialize(s, m));
       }
     }
     /// <summary>
     /// The null check covers only the part, not the value; model.Value throws
     /// InvalidOperationException when model has no value.
     /// </summary>
-    public static void TrySerialize<T>(this Package package, Part part, T? model, Action<Stream, T> serializer) where T : struct
+    public static void TrySerialize<T>(this Package package, Part part, T? model, Action<Stream, T> serialize) where T : struct
     {
       if (part != null)
       {
-        Solridex.OpenPackagingConventions.PackageExtensions.Serialize<T>(package, part, model.Value, (m, s) => serializer(s, m));
+        Solridex.OpenPackagingConventions.PackageExtensions.Serialize<T>(package, part, model.Value, (m, s) => serialize(s, m));
       }
     }
 
     /// <summary>
-    /// A null target adds nothing. type must be an absolute URI string.
+    /// A null targetUri adds nothing. relationshipType must be an absolute URI string.
     /// </summary>
-    public static void TryAddRelationship(this Package package, string id, Uri target, string type, RelationshipMode mode)
+    public static void TryAddRelationship(this Package package, string id, Uri targetUri, string relationshipType, RelationshipMode targetMode)
     {
-      if (target != null)
+      if (targetUri != null)
       {
-        var rel = new Solridex.OpenPackagingConventions.Relationship() { Id = id, Target = target.ToString(), Mode = mode, Type = new Uri(type) };
+        var rel = new Solridex.OpenPackagingConventions.Relationship() { Id = id, Target = targetUri.ToString(), Mode = targetMode, Type = new Uri(relationshipType) };
         package.AddRelationship(rel);
       }
     }

@@ -9,6 +9,10 @@ namespace Solridex.InSync.ServiceProxy
         Success,
         Failure,
         NotFound,
-        ConnectionFailure
+        ConnectionFailure,
+        /// <summary>
+        /// The service refused the session token (401).
+        /// </summary>
+        SessionTokenError
     }
 }

@@ -12,13 +12,10 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Solridex.Atom;
-using Solridex.Atom.SyndicationExtensions;
 using Solridex.ShadowSync.Model;
-using Solridex.InSync.Common.RestErrorHandling;
 using Solridex.InSync.ServiceProxy.Containers;
 using Solridex.InSync.ServiceProxy.Data;
 using Solridex.InSync.ServiceProxy.Extensions;
-using Solridex.InSync.ServiceProxy.Managers;
 using Solridex.InSync.ServiceProxy.ResponseSinks;
 
 #endregion

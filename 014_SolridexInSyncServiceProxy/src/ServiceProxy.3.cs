@@ -154,8 +154,7 @@ namespace Solridex.InSync.ServiceProxy
         /// <returns>The post operation result</returns>
         public async Task<Container<ServiceResponseTicketData>> PostTicketAsync(ISessionToken sessionToken, Uri ticketUri, int applicationId, Uri userId, string email, string phoneNumber, string message, CancellationToken cancellationToken)
         {
-            // The start trace names GetTranscription although this is the ticket post.
-            traceSource.TraceEvent (TraceEventType.Start, 0, "GetTranscription, application: {0}", applicationId);
+            traceSource.TraceEvent (TraceEventType.Start, 0, "PostTicketAsync, application: {0}", applicationId);
 
             try
             {

@@ -565,7 +565,7 @@ namespace Solridex.InSync.ServiceProxy
                         Uri? usersDefaultDocumentTypesURL =
                             links.GetRelatedLink("Users Default Document Types");
 
-                        if (documentTypesURL == null)
+                        if (usersDefaultDocumentTypesURL == null)
                         {
                             throw new InvalidOperationException("usersDefaultDocumentTypesURL is null");
                         }

@@ -60,8 +60,8 @@ namespace Solridex.InSync.ServiceProxy.Channels
           if (value == null)
             continue;
 
-          var formated1 = HttpUtility.UrlPathEncode(key);
-          var formated2 = HttpUtility.UrlPathEncode(value);
+          var formated1 = HttpUtility.UrlEncode(key);
+          var formated2 = HttpUtility.UrlEncode(value);
           // Only pairs already written get a leading "&", so the query never starts with one.
           var separator = parameters.Length > 0 ? "&" : string.Empty;
           parameters.Append(separator + formated1 + "=" + formated2);

@@ -13,7 +13,7 @@ namespace Solridex.InSync.ServiceProxy.Extensions
     {
       switch (tokenType)
       {
-        case SessionTokenType.Default:
+        case SessionTokenType.Solridex:
           return "SolridexSession";
 
         case SessionTokenType.Bearer:

@@ -8,7 +8,6 @@ namespace Solridex.ShadowSync.Model.Serializers
     /// <summary>
     /// The implementation for serializing and/or deserializing the ShadowSync data model.
     /// </summary>
-    [Obsolete("See XmlModelObjectSerializer")]
     public partial class XmlModelSerializer
     {
         /// <summary>

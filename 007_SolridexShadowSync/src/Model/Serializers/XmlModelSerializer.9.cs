@@ -357,7 +357,7 @@ namespace Solridex.ShadowSync.Model.Serializers
 			}
 			if (null != data.Attestation)
 			{
-				xmlWriter.WriteStartElement("Attestation", null);
+				xmlWriter.WriteStartElement("Attestation", "http://solridex.com/ShadowSync");
 				if (null != data.Attestation.Type)
 				{
 					xmlWriter.WriteAttributeString("AttestationType", data.Attestation.Type);
@@ -681,13 +681,13 @@ namespace Solridex.ShadowSync.Model.Serializers
 			}
 			if (data.DocumentTypes != null)
 			{
-				xmlWriter.WriteStartElement("DocumentTypes");
+				xmlWriter.WriteStartElement("DocumentTypes", "http://solridex.com/ShadowSync");
 				xmlWriter.WriteList(data.DocumentTypes, "Item", "http://solridex.com/ShadowSync", (xw, i) => xw.WriteUri(i));
 				xmlWriter.WriteEndElement();
 			}
 			if (data.Users != null)
 			{
-				xmlWriter.WriteStartElement("Users");
+				xmlWriter.WriteStartElement("Users", "http://solridex.com/ShadowSync");
 				xmlWriter.WriteList(data.Users, "Item", "http://solridex.com/ShadowSync", (xw, i) => xw.WriteUri(i));
 				xmlWriter.WriteEndElement();
 			}

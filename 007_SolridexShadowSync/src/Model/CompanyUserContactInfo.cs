@@ -1,0 +1,6 @@
+namespace Solridex.ShadowSync.Model
+{
+	public partial class CompanyUserContactInfo
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace Solridex.ShadowSync.Model
+{
+	public enum EmulationPromptType
+	{
+		PatientID,
+		AccountNumber,
+		OrderNumber
+	}
+}

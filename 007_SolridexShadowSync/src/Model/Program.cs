@@ -1,0 +1,14 @@
+namespace Solridex.ShadowSync.Model
+{
+	public partial class Program
+	{
+		#region Properties (1)
+
+		/// <summary>
+		/// Gets/Sets Name.
+		/// </summary>
+		public string Name { get; set; }
+
+		#endregion Properties
+	}
+}

@@ -1,0 +1,7 @@
+namespace Solridex.ShadowSync.Model
+{
+	public enum RecordingMethod
+	{
+		Append
+	}
+}
