@@ -25,12 +25,12 @@ namespace Solridex.InSync.Common
         /// <summary>
         /// Implicit values, so keep the member order if these are passed as numbers.
         /// </summary>
-        RunAtStartup,
-        RunAdminRunAtStartup,
-        RemoveRunAtStartup,
-        DisplayHome,
+        RUNATSTARTUP,
+        ADMINRUNATSTARTUP,
+        REMOVERUNATSTARTUP,
+        DISPLAYHOME,
         Upload,
-        ChangeServer
+        CHANGE_SERVER
     }
 
     public enum DefaultsEnumeration

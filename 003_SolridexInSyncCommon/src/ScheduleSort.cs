@@ -2,10 +2,10 @@ namespace Solridex.InSync.Common
 {
     public enum ScheduleSort
     {
-        AppointmentTime = 0,
-        PatientFullName = 1,
-        PatientLastFirst = 2,
-        PatientFirstLast = 3
+        StartTime = 0,
+        PatientName_FullName = 1,
+        PatientName_LastName = 2,
+        PatientName_FirstName = 3
     }
 
     public static class ScheduleSortExtensions
@@ -18,13 +18,13 @@ namespace Solridex.InSync.Common
         {
             switch (value)
             {
-                case ScheduleSort.AppointmentTime:
+                case ScheduleSort.StartTime:
                     return "Appointment Time";
-                case ScheduleSort.PatientFullName:
+                case ScheduleSort.PatientName_FullName:
                     return "Patient Full Name";
-                case ScheduleSort.PatientLastFirst:
+                case ScheduleSort.PatientName_LastName:
                     return "Patient Last Name, Patient First Name";
-                case ScheduleSort.PatientFirstLast:
+                case ScheduleSort.PatientName_FirstName:
                     return "Patient First Name, Patient Last Name";
                 default:
                     throw new System.ArgumentOutOfRangeException("Unknown Schedule Sort");

@@ -11,11 +11,6 @@ using System.Threading.Tasks;
 using System.Timers;
 using System.Windows;
 using System.Windows.Input;
-using Solridex.InSync.Authentication;
-using Solridex.InSync.Authentication.Proxies;
-using Solridex.InSync.Caching;
-using Solridex.InSync.Extensions;
-using Solridex.InSync.Interop;
 using Solridex.InSync.Subsystems.Preferences;
 using Solridex.InSync.ServiceProxy;
 using Solridex.InSync.Subsystems.UploadManagement;
@@ -28,10 +23,8 @@ using Solridex.InSync.Subsystems.DeviceManagement;
 using Solridex.InSync.Subsystems.FootPedals;
 using Solridex.InSync.Subsystems.Job;
 using Solridex.InSync.Subsystems.MicrophoneManagement;
-using Solridex.InSync.Subsystems.Model;
 using Solridex.InSync.Subsystems.Network;
 using Solridex.InSync.Subsystems.Operation;
-using Solridex.InSync.Subsystems.Operation.PostConditions;
 using Solridex.InSync.Subsystems.PACS;
 using Solridex.InSync.Subsystems.Session;
 using Solridex.InSync.Subsystems.SystemTrayManagement;
@@ -41,19 +34,15 @@ using Solridex.InSync.Subsystems.WindowsHook;
 using Solridex.InSync.ViewModels;
 using Solridex.InSync.Windows.Authentication;
 using Solridex.InSync.Windows.Authentication.ViewModels;
-using Solridex.InSync.Windows.Credentials;
-using Solridex.InSync.Windows.Credentials.ViewModels;
 using Solridex.InSync.Windows.Home;
 using Solridex.InSync.Windows.Home.Sinks;
 using Solridex.InSync.Windows.Home.ViewModels;
-using Solridex.InSync.Windows.PACS;
 using Solridex.InSync.Windows.Recording;
 using Solridex.InSync.Windows.Recording.ViewModels;
 using Solridex.InSync.Windows.Regions;
 using Solridex.InSync.Windows.Regions.ViewModels;
 using Solridex.WpfDockLibrary;
 using Microsoft.Win32;
-using ButtonState=Solridex.InSync.Interop.ButtonState;
 using DialogResult=System.Windows.Forms.DialogResult;
 using Keys=System.Windows.Forms.Keys;
 
@@ -82,30 +71,6 @@ namespace Solridex.InSync
 		IVersionSubsystemSink,
 		IWindowsHookSink
 	{
-		TraceSource traceSource;
-
-		PreferencesSubsystem preferences;
-		CacheManagementSubsystem cacheManagement;
-		SystemTrayManagementSubsystem systemTrayManagement;
-
-		SessionSubsystem sessionSubsystem;
-		AnalyticsSubsystem analyticsSubsystem;
-		AudioCuesSubsystem audioCuesSubsystem;
-		OperationSubsystem operationSubsystem;
-
-		LoginWindow loginWindow;
-		HomeWindow homeWindow;
-		SaveOptionsPromptWindow saveOptionsPromptWindow;
-		SaveSecuritySettingsPromptWindow saveSecuritySettingsPromptWindow;
-		PACSFieldWindow pacsFieldWindow;
-		RecordingCompactWindow recordingCompactWindow;
-		RecordingSettingsWindow recordingSettingsWindow;
-		ViewTranscriptionWindow viewTranscriptionWindow;
-		ScheduleSettingsWindow scheduleSettingsWindow;
-
-		HomeControllerViewModel homeControllerViewModel;
-		RecordingControllerViewModel recordingControllerViewModel;
-
 		async Task<ServerViewModel> AskForRegionAsync(SelectRegionViewModel selectRegionViewModel, Window owner, CancellationToken cancellationToken)
 		{
 			await new SelectRegionWindow
@@ -140,7 +105,7 @@ namespace Solridex.InSync
 			// returns null, not a result.
 			if (loginWindow != null)
 			{
-				traceSource.TraceEvent(TraceEventType.Information, (int) Trace.TraceEvents.General, "OAuth Login window is open");
+				traceSource.TraceEvent(TraceEventType.Information, Constants.TraceEventId.None, "OAuth Login window is open");
 				loginWindow.Restore();
 				return null;
 			}
@@ -165,7 +130,7 @@ namespace Solridex.InSync
 				}
 				catch (Exception ex)
 				{
-					traceSource.TraceEvent(TraceEventType.Error, (int)Trace.TraceEvents.General, $"Exception in {nameof(LoginWindow_Loaded)}: {ex}");
+					traceSource.TraceEvent(TraceEventType.Error, Constants.TraceEventId.None, $"Exception in {nameof(LoginWindow_Loaded)}: {ex}");
 				}
 			}
 
@@ -319,9 +284,9 @@ namespace Solridex.InSync
 				command.Execute(functionParameter);
 		}
 
-		async Task StartDictationAsync(bool addNew)
+		async Task StartDictationAsync(bool createNew)
 		{
-			traceSource.TraceEvent(TraceEventType.Start, (int) Trace.TraceEvents.General, nameof(StartDictationAsync));
+			traceSource.TraceEvent(TraceEventType.Start, Constants.TraceEventId.None, nameof(StartDictationAsync));
 			try
 			{
 				// first check specific windows on top of the record window
@@ -373,9 +338,9 @@ namespace Solridex.InSync
 
 						DisplayRecordingScreen(recordingController, userSession, op);
 
-						// if addNew was passed as true, add a new dictation if one is not already loaded
+						// if createNew was passed as true, add a new dictation if one is not already loaded
 						var dictation = recordingController.CurrentDictation;
-						if (addNew && dictation == null)
+						if (createNew && dictation == null)
 						{
 							dictation = await AddNewDictationAsync(recordingController, userSession.User, op);
 						}
@@ -396,19 +361,19 @@ namespace Solridex.InSync
 					}
 					catch (OperationTransitionException ex)
 					{
-						traceSource.TraceEvent(TraceEventType.Warning, (int) Trace.TraceEvents.General, "Operation Error in {0}: {1}", nameof(StartDictationAsync), ex);
+						traceSource.TraceEvent(TraceEventType.Warning, Constants.TraceEventId.None, "Operation Error in {0}: {1}", nameof(StartDictationAsync), ex);
 					}
 				}
 			}
 			catch (Exception ex)
 			{
-				traceSource.TraceEvent(TraceEventType.Error, (int) Trace.TraceEvents.General, "An error occurred while starting a new dictation: {0}", ex);
+				traceSource.TraceEvent(TraceEventType.Error, Constants.TraceEventId.None, "An error occurred while starting a new dictation: {0}", ex);
 				analyticsSubsystem.TrackException(ex);
 				DisplayMessage("An error occurred while starting a dictation.", "Start Dictation Failed", MessageBoxImage.Error);
 			}
 			finally
 			{
-				traceSource.TraceEvent(TraceEventType.Stop, (int) Trace.TraceEvents.General);
+				traceSource.TraceEvent(TraceEventType.Stop, Constants.TraceEventId.None);
 			}
 		}
 
@@ -425,7 +390,7 @@ namespace Solridex.InSync
 		
 		void DisplayCompactRecordingScreen(RecordingControllerViewModel recordingController, Operation operation)
 		{
-			traceSource.TraceEvent(TraceEventType.Start, (int)Trace.TraceEvents.General, nameof(DisplayCompactRecordingScreen));
+			traceSource.TraceEvent(TraceEventType.Start, Constants.TraceEventId.None, nameof(DisplayCompactRecordingScreen));
 			try
 			{
 				var recordingPreferences = preferences.GetRecordingPreferences();
@@ -433,8 +398,6 @@ namespace Solridex.InSync
 				// This is set before the window is built so the hotkey routing treats the
 				// controller as compact from the start.
 				recordingController.IsCompact = true;
-
-				bool useRecordingScreenPosition;
 
 				recordingCompactWindow = new RecordingCompactWindow
 				{
@@ -510,7 +473,7 @@ namespace Solridex.InSync
 			}
 			finally
 			{
-				traceSource.TraceEvent(TraceEventType.Stop, (int) Trace.TraceEvents.General);
+				traceSource.TraceEvent(TraceEventType.Stop, Constants.TraceEventId.None);
 			}
 		}
 
@@ -530,7 +493,7 @@ namespace Solridex.InSync
 
 		void DisplayRecordingScreen(RecordingControllerViewModel recordingController, UserSessionViewModel userSession, Operation operation)
 		{
-			traceSource.TraceEvent(TraceEventType.Start, (int) Trace.TraceEvents.General, nameof(DisplayRecordingScreen));
+			traceSource.TraceEvent(TraceEventType.Start, Constants.TraceEventId.None, nameof(DisplayRecordingScreen));
 			try
 			{
 				// An existing home or compact window is reused. A new one is only created when
@@ -596,14 +559,14 @@ namespace Solridex.InSync
 			}
 			finally
 			{
-				traceSource.TraceEvent(TraceEventType.Stop, (int) Trace.TraceEvents.General);
+				traceSource.TraceEvent(TraceEventType.Stop, Constants.TraceEventId.None);
 			}
 		}
 
 
 		public bool OnValidateAudioCue(string filename)
 		{
-			traceSource.TraceEvent(TraceEventType.Start, (int) Trace.TraceEvents.General, nameof(OnValidateAudioCue));
+			traceSource.TraceEvent(TraceEventType.Start, Constants.TraceEventId.None, nameof(OnValidateAudioCue));
 			try
 			{
 				bool result = audioCuesSubsystem.ValidateAudioCue(filename);
@@ -630,11 +593,11 @@ namespace Solridex.InSync
 			}
 			catch (Exception ex)
 			{
-				traceSource.TraceEvent(TraceEventType.Error, (int) Trace.TraceEvents.General, $"Error in {nameof(OnValidateAudioCue)}: {ex}");
+				traceSource.TraceEvent(TraceEventType.Error, Constants.TraceEventId.None, $"Error in {nameof(OnValidateAudioCue)}: {ex}");
 			}
 			finally
 			{
-				traceSource.TraceEvent(TraceEventType.Stop, (int) Trace.TraceEvents.General);
+				traceSource.TraceEvent(TraceEventType.Stop, Constants.TraceEventId.None);
 			}
 
 			return false;
@@ -642,7 +605,7 @@ namespace Solridex.InSync
 
 		void OnDisplaySoundSettings()
 		{
-			traceSource.TraceEvent(TraceEventType.Start, (int) Trace.TraceEvents.General, nameof(OnDisplaySoundSettings));
+			traceSource.TraceEvent(TraceEventType.Start, Constants.TraceEventId.None, nameof(OnDisplaySoundSettings));
 			try
 			{
 				analyticsSubsystem.TrackEvent(Subsystems.Analytics.AnalyticsEvents.Action, AnalyticsPropertyKeys.CommandAction, AnalyticsLabels.DisplayWindowsSounds);
@@ -651,13 +614,13 @@ namespace Solridex.InSync
 			}
 			catch (Exception ex)
 			{
-				traceSource.TraceEvent(TraceEventType.Error, (int) Trace.TraceEvents.General, $"An error occurred while displaying sound settings: {ex}");
+				traceSource.TraceEvent(TraceEventType.Error, Constants.TraceEventId.None, $"An error occurred while displaying sound settings: {ex}");
 				analyticsSubsystem.TrackException(ex);
 				DisplayMessage("An error occurred while displaying sound settings.", "Load Error", MessageBoxImage.Error);
 			}
 			finally
 			{
-				traceSource.TraceEvent(TraceEventType.Stop, (int) Trace.TraceEvents.General);
+				traceSource.TraceEvent(TraceEventType.Stop, Constants.TraceEventId.None);
 			}
 		}
 	}

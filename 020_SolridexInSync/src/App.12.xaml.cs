@@ -16,42 +16,30 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Media;
-using Solridex.DataAccessObjects.VendorProxy;
 using Solridex.DataFlow;
 using Solridex.Encryption;
 using Solridex.FootPedals;
 using Solridex.InSync;
-using Solridex.InSync.Clients;
 using Solridex.InSync.Common;
-using Solridex.InSync.Helpers;
-using Solridex.InSync.Helpers.ServiceProxy;
 using Solridex.InSync.Microphones;
 using Solridex.InSync.Properties;
 using Solridex.InSync.Recording;
 using Solridex.InSync.ServiceProxy;
-using Solridex.InSync.ServiceProxy.ASMXService;
-using Solridex.InSync.Sessions;
-using Solridex.InSync.Sharing;
 using Solridex.InSync.Subsystems;
 using Solridex.InSync.Subsystems.Archive;
-using Solridex.InSync.Subsystems.AudioOutput;
 using Solridex.InSync.Subsystems.AudioPlayer;
 using Solridex.InSync.Subsystems.CacheManagement;
 using Solridex.InSync.Subsystems.DeviceManagement;
-using Solridex.InSync.Subsystems.Dictation;
 using Solridex.InSync.Subsystems.FootPedals;
 using Solridex.InSync.Subsystems.Job;
-using Solridex.InSync.Subsystems.Logging;
 using Solridex.InSync.Subsystems.MicrophoneManagement;
 using Solridex.InSync.Subsystems.Network;
 using Solridex.InSync.Subsystems.Operation;
 using Solridex.InSync.Subsystems.PACS;
 using Solridex.InSync.Subsystems.Preferences;
 using Solridex.InSync.Subsystems.Session;
-using Solridex.InSync.Subsystems.Speech;
 using Solridex.InSync.Subsystems.SystemTrayManagement;
 using Solridex.InSync.Subsystems.Tickets;
-using Solridex.InSync.Subsystems.Tickets.Common;
 using Solridex.InSync.Subsystems.UploadManagement;
 using Solridex.InSync.Subsystems.Versions;
 using Solridex.InSync.Subsystems.WindowsHook;
@@ -59,35 +47,15 @@ using Solridex.InSync.ViewModels;
 using Solridex.InSync.Windows.Authentication.ViewModels;
 using Solridex.InSync.Windows.DeviceDictation;
 using Solridex.InSync.Windows.DeviceDictation.ViewModels;
-using Solridex.InSync.Windows.Home.Models;
 using Solridex.InSync.Windows.Home.Sinks;
 using Solridex.InSync.Windows.Home.ViewModels;
-using Solridex.InSync.Windows.Licenses;
-using Solridex.InSync.Windows.Shared.ViewModels;
-using Solridex.InSync.Windows.Splash.ViewModels;
-using Solridex.InSync.Windows.Views;
-using HeaderConfig;
 using NAudio.CoreAudioApi.Interfaces;
-using ShadowSync.Model.DictationModels;
 using AppResources = Solridex.InSync.Properties.Resources;
 using Application = System.Windows.Application;
-using ClientPasswordComplexitySettingsWSChildViewModel = Solridex.InSync.WebServiceModels.ClientPasswordComplexitySettings;
-using ClientPasswordComplexitySettingsWSViewModel = Solridex.InSync.WebServiceModels.ClientPasswordComplexitySettings;
 using Color = System.Windows.Media.Color;
-using Dictations = Solridex.InSync.ServiceProxy.Dictations;
-using DrWindowMessageType = Solridex.InSync.Windows.Home.ViewModels.DrWindowMessageType;
 using Exception = System.Exception;
 using MessageBox = System.Windows.MessageBox;
-using WSMicrophoneButtonConfiguration = Solridex.InSync.WebServiceModels.MicrophoneButtonConfiguration;
-using WSMicrophoneDeviceButtonMapping = Solridex.InSync.WebServiceModels.MicrophoneDeviceButtonMapping;
-using WSMicrophoneSettings = Solridex.InSync.WebServiceModels.MicrophoneSettings;
-using WSPowerMicSettings = Solridex.InSync.WebServiceModels.PowerMicSettings;
-using WSPreferredDictation = Solridex.InSync.WebServiceModels.PreferredDictation;
-using WSRecordingSettings = Solridex.InSync.WebServiceModels.RecordingSettings;
-using WSUserSettingsChildViewModel = Solridex.InSync.WebServiceModels.UserSettings;
-using WSUserSettingsViewModel = Solridex.InSync.WebServiceModels.UserSettings;
 using Window = System.Windows.Window;
-using ClientPasswordComplexityWSSettingsViewModel = Solridex.InSync.WebServiceModels.ClientSettings;
 
 namespace Solridex.InSync
 {
@@ -107,21 +75,23 @@ namespace Solridex.InSync
 			};
 
 			saveCredentialsViewModel.SaveCredentialsCommand = new ActionCommand(() => {
-				saveCredentialsViewModel.DialogResult = true;
-				saveCredentialsViewModel.SaveCredentialsType = SaveCredentialsType.WithoutPassword;
+				saveCredentialsViewModel.ShouldRememberUsername = true;
+				saveCredentialsViewModel.ShouldRememberPassword = false;
+				saveCredentialsViewModel.IsDone = true;
 			});
 
 			saveCredentialsViewModel.SaveCredentialsWithPasswordCommand = new ActionCommand(() => {
-				saveCredentialsViewModel.DialogResult = true;
-				saveCredentialsViewModel.SaveCredentialsType = SaveCredentialsType.WithPassword;
+				saveCredentialsViewModel.ShouldRememberUsername = true;
+				saveCredentialsViewModel.ShouldRememberPassword = true;
+				saveCredentialsViewModel.IsDone = true;
 			});
 
 			saveCredentialsViewModel.Cancel = new ActionCommand(() => {
-				saveCredentialsViewModel.DialogResult = true;
-				// Cancel still closes the dialog with DialogResult true. Callers tell cancel apart
-				// from a save by SaveCredentialsType being 0, which is neither WithoutPassword nor
-				// WithPassword.
-				saveCredentialsViewModel.SaveCredentialsType = 0;
+				// Cancel closes the dialog with both remember flags false, so callers save
+				// nothing.
+				saveCredentialsViewModel.ShouldRememberUsername = false;
+				saveCredentialsViewModel.ShouldRememberPassword = false;
+				saveCredentialsViewModel.IsDone = true;
 			});
 
 			return saveCredentialsViewModel;
@@ -134,20 +104,24 @@ namespace Solridex.InSync
 			};
 
 			removeCredentialsViewModel.RemoveCredentialsCommand = new ActionCommand(() => {
-				removeCredentialsViewModel.DialogResult = true;
-				removeCredentialsViewModel.RemoveCredentialsType = RemoveCredentialsType.Default;
+				// Removing the whole login also removes its password.
+				removeCredentialsViewModel.ShouldRemoveUsername = true;
+				removeCredentialsViewModel.ShouldRemovePassword = true;
+				removeCredentialsViewModel.IsDone = true;
 			});
 
 			removeCredentialsViewModel.RemovePasswordCommand = new ActionCommand(() => {
-				removeCredentialsViewModel.DialogResult = true;
-				removeCredentialsViewModel.RemoveCredentialsType = RemoveCredentialsType.PasswordOnly;
+				removeCredentialsViewModel.ShouldRemoveUsername = false;
+				removeCredentialsViewModel.ShouldRemovePassword = true;
+				removeCredentialsViewModel.IsDone = true;
 			});
 
 			removeCredentialsViewModel.Cancel = new ActionCommand(() => {
-				removeCredentialsViewModel.DialogResult = true;
-				// As in the save dialog, cancel closes with DialogResult true, and
-				// RemoveCredentialsType 0 is what marks that nothing should be removed.
-				removeCredentialsViewModel.RemoveCredentialsType = 0;
+				// As in the save dialog, cancel closes with both flags false, which marks that
+				// nothing should be removed.
+				removeCredentialsViewModel.ShouldRemoveUsername = false;
+				removeCredentialsViewModel.ShouldRemovePassword = false;
+				removeCredentialsViewModel.IsDone = true;
 			});
 
 			return removeCredentialsViewModel;
@@ -167,22 +141,16 @@ namespace Solridex.InSync
 			var canChangePassword = source.PropertyEquals(i => i.CanChangePassword, true);
 
 			viewModel.ChangePassword = CommandFactory.Create(canChangePassword, i => {
-				// The request runs on a worker task, so the view model's ClientTitleMessage is set
-				// off the calling thread. Because the token is passed to Task.Run, a token
-				// cancelled before the task starts means the delegate never runs and no message is
-				// shown.
+				// The request runs on a worker task, so the view model's ErrorMessage is set off the
+				// calling thread. Because the token is passed to Task.Run, a token cancelled before
+				// the task starts means the delegate never runs and no message is shown.
 				Task.Run(async delegate {
 
-					ChangePasswordResults changePasswordResults = null;
+					AuthenticationResultWithErrorData<Solridex.ShadowSync.Model.PasswordComplexitySettings> changePasswordResult = null;
 
-					var errorMessageBuilder = new StringBuilder();
+					viewModel.ErrorMessage = null;
 
-					// Every outcome built from this builder starts with the password requirements
-					// header, including success. The communication failure path does not use the
-					// builder and shows no header.
-					errorMessageBuilder.AppendLine(viewModel.PasswordRequirements.InSyncPasswordRequirementsHeaderMessage);
-
-					errorMessageBuilder.AppendLine();
+					viewModel.IsProcessing = true;
 
 					var client = viewModel.Client;
 
@@ -192,108 +160,73 @@ namespace Solridex.InSync
 						client = null;
 					}
 
-					var request = new ChangePasswordRequest {
+					var loginCredentials = new LoginCredentialsViewModel {
 						UserName = viewModel.UserName,
-						Client = client,
-						OldPassword = viewModel.OldPassword,
-						NewPassword = viewModel.NewPassword,
-						ConfirmPassword = viewModel.ConfirmNewPassword
+						ClientName = client,
+						Password = viewModel.Password
 					};
 
 					try {
 
-						changePasswordResults = await App.ChangePasswordAsync(request, cancellationToken);
+						changePasswordResult = await this.ProcessChangePasswordAsync(loginCredentials, viewModel.NewPassword, viewModel.VerifyPassword, viewModel.PasswordRequirements, cancellationToken);
 
-						// Every status except Success is also logged as an error along with the
-						// server's description.
-						switch (changePasswordResults.ChangePasswordStatus) { 
+						// Every outcome except Success is also logged as an error along with its
+						// message.
+						switch (changePasswordResult) {
 
-							case ChangePasswordStatus.Success:
+							case AuthenticationResultWithErrorData<Solridex.ShadowSync.Model.PasswordComplexitySettings>.Success _:
 
-								errorMessageBuilder.AppendLine(@"Your In-Sync password for User """ + changePasswordResults.UserName + @""" was successfully changed.");
+								viewModel.PasswordChangeSucceeded = true;
 
-								errorMessageBuilder.AppendLine();
-
-								errorMessageBuilder.AppendLine("You may now login.");
-
-								viewModel.ClientTitleMessage = errorMessageBuilder.ToString();
+								viewModel.IsDone = true;
 
 								break;
 
-							case ChangePasswordStatus.InvalidUsernameOrPassword:
+							case AuthenticationResultWithErrorData<Solridex.ShadowSync.Model.PasswordComplexitySettings>.Failure failure:
 
-								errorMessageBuilder.AppendLine(@"""" + changePasswordResults.UserName + @""" is not correct.");
+								viewModel.ErrorMessage = failure.ErrorMessage;
 
-								errorMessageBuilder.AppendLine();
+								// The server may send updated password rules with the failure; they
+								// replace the displayed requirements only when present.
+								if (failure.ErrorData != null) {
+									viewModel.PasswordRequirements = ViewModelFactory.Create(failure.ErrorData);
+								}
 
-								errorMessageBuilder.AppendLine("Please type the correct User Name and Old Password.");
-
-								viewModel.ClientTitleMessage = errorMessageBuilder.ToString();
-
-								logger.Enqueue(new LogEntry("Change Password Failed: " + changePasswordResults.Description, LoggingLevel.Error));
-
-								break;
-
-							case ChangePasswordStatus.UnableToChange:
-
-								errorMessageBuilder.AppendLine(@"You may not change your password at this time.");
-
-								viewModel.ClientTitleMessage = errorMessageBuilder.ToString();
-
-								logger.Enqueue(new LogEntry("Change Password Failed: " + changePasswordResults.Description, LoggingLevel.Error));
-
-								break;
-
-							case ChangePasswordStatus.PreviousPasswordReUsed:
-
-								errorMessageBuilder.AppendLine(@"The new password was previously used.");
-
-								errorMessageBuilder.AppendLine();
-
-								errorMessageBuilder.AppendLine("Please type a password you have not used before.");
-
-								viewModel.ClientTitleMessage = errorMessageBuilder.ToString();
-
-								logger.Enqueue(new LogEntry("Change Password Failed: " + changePasswordResults.Description, LoggingLevel.Error));
+								traceSource.TraceEvent(TraceEventType.Error, 0, "Change Password Failed: " + failure.ErrorMessage);
 
 								break;
 
 							default:
 
-								errorMessageBuilder.AppendLine(@"The password was not changed.");
+								viewModel.ErrorMessage = "The password was not changed.";
 
-								viewModel.ClientTitleMessage = errorMessageBuilder.ToString();
-
-								logger.Enqueue(new LogEntry("Change Password Failed: " + changePasswordResults.Description, LoggingLevel.Error));
+								traceSource.TraceEvent(TraceEventType.Error, 0, "Change Password Failed");
 
 								break;
 
 						}
 
-					} catch (CommunicationFailureException exception) {
-
-						// Communication failures get their message from the shared handler rather
-						// than the generic "not changed" text.
-						HandleCommunicationException(exception, (message) => viewModel.ClientTitleMessage = message);
-
 					} catch (Exception exception) {
 
-						errorMessageBuilder.AppendLine(@"The password was not changed.");
+						viewModel.ErrorMessage = "The password was not changed.";
 
-						viewModel.ClientTitleMessage = errorMessageBuilder.ToString();
+						traceSource.TraceEvent(TraceEventType.Error, 0, "Change Password Failed: " + exception.Message);
 
-						// changePasswordResults is non-null here only if the exception was thrown
-						// after the call returned, for example while building the message;
-						// otherwise the exception's own message is logged.
-						logger.Enqueue(new LogEntry("Change Password Failed: " + (changePasswordResults?.Description ?? exception.Message), LoggingLevel.Error));
+					} finally {
+
+						// Runs on every path so the dialog never stays in the processing state.
+						viewModel.IsProcessing = false;
 
 					}
 
 				}, cancellationToken);
 			});
 
-			// Unlike the credential dialogs, cancelling here reports DialogResult false.
-			viewModel.Cancel = new ActionCommand(() => viewModel.DialogResult = false);
+			// Cancelling reports that the password was not changed.
+			viewModel.Cancel = new ActionCommand(() => {
+				viewModel.PasswordChangeSucceeded = false;
+				viewModel.IsDone = true;
+			});
 
 			// The view model is attached to the source only after its commands are assigned, so
 			// the canChangePassword condition watches the finished view model.
@@ -311,9 +244,9 @@ namespace Solridex.InSync
 
 			if (!string.IsNullOrWhiteSpace(clientCode)) {
 
-				// The client is picked automatically only when the download already has a
-				// non-blank client code; otherwise the login asks for one.
-				loginOptions |= LoginOptions.AutoSelectClient;
+				// The login is held to the download's client only when the download already has a
+				// non-blank client code; otherwise any client is accepted.
+				loginOptions |= LoginOptions.RequireSpecificClient;
 
 			}
 
@@ -340,12 +273,15 @@ namespace Solridex.InSync
 
 			source.Property(i => i.UseDefaultValue).Attach(value => { }, () => { });
 
-			// The bypass argument is ignored; Apply always just closes the prompt with
-			// DialogResult true.
-			downloadDictationPromptViewModel.Apply = CommandFactory.Create<bool>(promptViewModelCanApply, (bypass) => downloadDictationPromptViewModel.DialogResult = true);
+			// The bypass argument is ignored; Apply always just closes the prompt as applied.
+			downloadDictationPromptViewModel.Apply = CommandFactory.Create<bool>(promptViewModelCanApply, (bypass) => {
+				downloadDictationPromptViewModel.IsApplied = true;
+				downloadDictationPromptViewModel.IsDone = true;
+			});
 
 			downloadDictationPromptViewModel.Cancel = new ActionCommand(() => {
-				downloadDictationPromptViewModel.DialogResult = false;
+				downloadDictationPromptViewModel.IsApplied = false;
+				downloadDictationPromptViewModel.IsDone = true;
 			});
 
 			downloadDictationPromptViewModel.AddUser = AsyncCommand.Create(source, async (_promptViewModel, _operation) => {
@@ -550,7 +486,7 @@ namespace Solridex.InSync
 
 				var microphoneSettings = this.preferences.MicrophoneSettings;
 
-				microphoneSettings.DeviceButtonMappings.Where(i => i.Microphone == microphone.MicrophoneType).ToList();
+				microphoneSettings.DeviceButtonMappings.Where(i => i.MicrophoneType == microphone.MicrophoneType).ToList();
 
 				var defaultConfiguration = await microphone.GetDefaultConfigurationAsync();
 				
@@ -591,9 +527,20 @@ namespace Solridex.InSync
 				Buttons = new ObservableCollection<MicrophoneButtonConfigurationViewModel>(microphoneButtonConfigurationViewModels)
 			};
 
-			// Reset closes with DialogResult null, which keeps it apart from both accept (true)
-			// and cancel (false).
-			microphoneConfigurationViewModel.Reset = new ActionCommand(() => microphoneConfigurationViewModel.DialogResult = null);
+			// Reset puts the device back to its default configuration, and each button then shows
+			// the command that configuration gives it, or none.
+			microphoneConfigurationViewModel.Reset = new ActionCommand(async () => {
+				try {
+					await microphone.ResetAsync();
+					foreach (var button in microphoneConfigurationViewModel.Buttons) {
+						var action = button.DeviceButtonFunction.ToMicrophoneButton(microphone, this.preferences.PowerMicSettings, this.preferences.MicrophoneSettings);
+						button.SelectedButton = action == null ? null : button.AvailableButtons.FirstOrDefault(i => i.Value == action.Value);
+					}
+				} catch (Exception ex) {
+					this.traceSource.TraceEvent(TraceEventType.Error, 0, $"Exception in Reset: {ex}");
+					this.DisplayMessage("Reset Failed. Please try again.", "Reset Failed", MessageBoxImage.Error);
+				}
+			});
 
 			return microphoneConfigurationViewModel;
 		}

@@ -1,9 +1,7 @@
 using Solridex.FootPedals;
-using Solridex.InSync.BusinessLogic;
 using Solridex.InSync.Common;
 using Solridex.InSync.Devices.Workstation;
 using Solridex.InSync.Microphones;
-using Solridex.InSync.Networking;
 using Solridex.InSync.PowerMic;
 using Solridex.InSync.Recording;
 using Solridex.InSync.RecMic;
@@ -23,9 +21,6 @@ using Solridex.InSync.Subsystems.SystemTrayManagement;
 using Solridex.InSync.Subsystems.Versions;
 using Solridex.InSync.Subsystems.WindowsHook;
 using Solridex.InSync.Windows;
-using Solridex.InSync.Windows.Dialog;
-using Solridex.InSync.Windows.RecordingPreferences;
-using Solridex.InSync.Windows.Update;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using System;
@@ -43,7 +38,6 @@ using System.Web;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
-using static Solridex.InSync.ViewModels.LoginViewModel;
 
 namespace Solridex.InSync
 {
@@ -317,9 +311,9 @@ namespace Solridex.InSync
         #region --- RecorderMicSettingsListener ---------------------------
 
         /// <summary>
-        /// This method collects the button mappings of the configured microphones into the commit data.
+        /// This method collects the button mappings of the configured microphones into the new button mappings.
         /// </summary>
-        static void CreateMicrophoneButtonMappingViewModels(Windows.Home.ViewModels.MicrophoneSettingsViewModel microphoneSettingsViewModel, MicrophoneType microphoneType, ref MicrophoneSettingsCommitData updatePreferencesData)
+        static void AddMicrophoneSettings(Windows.Home.ViewModels.MicrophoneSettingsViewModel microphoneSettingsViewModel, MicrophoneType microphoneType, List<MicrophoneDeviceButtonMapping> newButtonMappings)
         {
             // ToList takes a snapshot, so changes to the collection during the loop do not affect
             // it. A null view model or a null list adds nothing.
@@ -353,7 +347,7 @@ namespace Solridex.InSync
                                 };
                                 // Mappings are appended as found. Nothing here checks for a device
                                 // and button that are already present.
-                                updatePreferencesData.newButtonMappings.Add(mapping);
+                                newButtonMappings.Add(mapping);
                             }
                         }
                     }
@@ -471,9 +465,9 @@ namespace Solridex.InSync
             this.traceSource.TraceEvent(TraceEventType.Start, 0, $"OnSwitchUser, loginID: {(loginCredentials != null && loginCredentials.UserId != null ? loginCredentials.UserId.ToString() : string.Empty)}");
             try
             {
-                // Explicit credentials turn auto login off, so the chosen user is not replaced by
-                // a stored login. Null credentials use the normal login path.
-                var loginOptions = loginCredentials != null ? LoginOptions.DisableAutoLogin : LoginOptions.None;
+                // Auto login is not attempted, so explicit credentials are not replaced by a stored
+                // login. Null credentials use the normal login path.
+                var loginOptions = LoginOptions.None;
                 await this.LoginAsync(loginCredentials, loginOptions, operation);
             }
             catch (Exception e)

@@ -8,15 +8,9 @@ using System.Windows;
 using Solridex.DataFlow;
 using Solridex.Encryption;
 using Solridex.InSync.Common;
-using Solridex.InSync.ErrorHandling;
-using Solridex.InSync.Hardware.Audit;
-using Solridex.InSync.Model;
 using Solridex.InSync.Properties;
 using Solridex.InSync.Recording;
-using Solridex.InSync.Recording.Services;
 using Solridex.InSync.ServiceProxy.Data;
-using Solridex.InSync.Services;
-using Solridex.InSync.SocketService;
 using Solridex.InSync.Subsystems;
 using Solridex.InSync.Subsystems.Analytics;
 using Solridex.InSync.Subsystems.Archive;
@@ -31,58 +25,22 @@ using Solridex.InSync.Subsystems.Operation;
 using Solridex.InSync.Subsystems.PACS;
 using Solridex.InSync.Subsystems.Preferences;
 using Solridex.InSync.Subsystems.Session;
-using Solridex.InSync.Subsystems.SkypeManagement;
 using Solridex.InSync.Subsystems.SystemTrayManagement;
 using Solridex.InSync.Subsystems.Tickets;
 using Solridex.InSync.Subsystems.UploadManagement;
 using Solridex.InSync.Subsystems.Versions;
-using Solridex.InSync.Subsystems.Wizard;
 using Solridex.InSync.Subsystems.WindowsHook;
 using Solridex.InSync.ViewModels;
 using Solridex.InSync.Wpf.Controls;
-using Solridex.InSync.Services.Data;
 using Solridex.InSync.Sinks;
-using Solridex.InSync.Subsystems.VIP;
-using Solridex.InSync.Vip;
 using Solridex.InSync.Windows;
-using Solridex.InSync.Windows.About;
-using Solridex.InSync.Windows.Admin;
-using Solridex.InSync.Windows.Archive;
-using Solridex.InSync.Windows.Archive.ViewModels;
-using Solridex.InSync.Windows.Archive.Sinks;
 using Solridex.InSync.Windows.DeviceConfiguration;
-using Solridex.InSync.Windows.DeviceConfiguration.Sinks;
 using Solridex.InSync.Windows.DeviceConfiguration.ViewModels;
 using Solridex.InSync.Windows.Home;
 using Solridex.InSync.Windows.Home.Sinks;
-using Solridex.InSync.Windows.Locations;
-using Solridex.InSync.Windows.Preferences;
-using Solridex.InSync.Windows.Preferences.Sinks;
-using Solridex.InSync.Windows.RecMic.Sinks;
-using Solridex.InSync.Windows.RecMic.ViewModels;
-using Solridex.InSync.Windows.Scanning;
-using Solridex.InSync.Windows.VIP.Lockout;
-using Solridex.InSync.Windows.VIP.Login;
-using Solridex.InSync.Windows.VIP.Whitelist;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Crashes;
-using Solridex.InSync.Subsystems.CriticalResults;
-using Solridex.InSync.Windows.Preferences.Account;
-using Solridex.InSync.Windows.Preferences.ViewModels;
-using Solridex.InSync.Windows.CriticalResults;
-using Solridex.InSync.Windows.CriticalResults.Sinks;
-using Solridex.InSync.Windows.CriticalResults.Models;
-using Solridex.InSync.Windows.CriticalResults.ViewModels;
-using Solridex.InSync.Windows.Operation;
-using Solridex.InSync.Windows.Operation.Sinks;
-using Solridex.InSync.ServiceProxy.JsonObjects;
-using Solridex.InSync.Serialization.Json;
-using Solridex.InSync.Subsystems.Authentication;
-using Solridex.InSync.Security.OAuth;
-using Solridex.InSync.Security.OAuth.Redirect;
-using Solridex.InSync.Subsystems.Junction;
 using System.Configuration.Internal;
-using Solridex.InSync.ViewModels.Filters;
 
 namespace Solridex.InSync
 {
@@ -396,6 +354,7 @@ namespace Solridex.InSync
 
 		private class MicrophoneProcedure
 		{
+			public readonly string Name;
 			public readonly MicrophoneProcedureFunction Press;
 			public readonly MicrophoneProcedureFunction Release;
 
@@ -403,14 +362,16 @@ namespace Solridex.InSync
 			/// This is a press-only procedure, so Release is null and callers must check it before
 			/// use.
 			/// </summary>
-			public MicrophoneProcedure(MicrophoneProcedureFunction press)
+			public MicrophoneProcedure(string name, MicrophoneProcedureFunction press)
 			{
+				Name = name;
 				Press = press;
 				Release = null;
 			}
 
-			public MicrophoneProcedure(MicrophoneProcedureFunction press, MicrophoneProcedureFunction release)
+			public MicrophoneProcedure(string name, MicrophoneProcedureFunction press, MicrophoneProcedureFunction release)
 			{
+				Name = name;
 				Press = press;
 				Release = release;
 			}

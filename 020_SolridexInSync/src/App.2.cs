@@ -13,16 +13,13 @@ using System.Windows;
 using Solridex.Core;
 using Solridex.InSync.Common;
 using Solridex.InSync.Devices;
-using Solridex.InSync.Model;
 using Solridex.InSync.ServiceProxy;
 using Solridex.InSync.ServiceProxy.Channels;
 using Solridex.InSync.ServiceProxy.Data;
-using Solridex.InSync.ShadowSync.Model;
 using Solridex.InSync.Subsystems.Analytics;
 using Solridex.InSync.Subsystems.Archive;
 using Solridex.InSync.Subsystems.AudioPlayer;
 using Solridex.InSync.Subsystems.CacheManagement;
-using Solridex.InSync.Subsystems.Dao;
 using Solridex.InSync.Subsystems.DeviceManagement;
 using Solridex.InSync.Subsystems.FootPedals;
 using Solridex.InSync.Subsystems.Job;
@@ -37,12 +34,10 @@ using Solridex.InSync.Subsystems.WindowsHook;
 using Solridex.InSync.ViewModels;
 using Solridex.InSync.Windows;
 using Solridex.InSync.Windows.Authentication.ViewModels;
-using Solridex.InSync.Windows.Authentication.Web;
 using Solridex.InSync.Windows.Home.Sinks;
 using Solridex.Veracode.Cleansers;
 using System.Net;
 using System.Linq.Expressions;
-using Solridex.InSync.Common.Patterns;
 using Solridex.InSync.Recording;
 using Solridex.InSync.RecMic;
 using Solridex.InSync.Subsystems.MicrophoneManagement;
@@ -55,8 +50,6 @@ using Solridex.DataFlow;
 using Solridex.InSync.Microphones;
 using Solridex.InSync.SpeechMike;
 using Solridex.InSync.PowerMic;
-using Solridex.InSync.Subsystems.Network.Circuits;
-using Solridex.InSync.Subsystems.Network.Hubs;
 
 namespace Solridex.InSync
 {

@@ -8,21 +8,14 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
-using Solridex.Cleansers;
 using Solridex.Core;
 using Solridex.DataFlow;
 using Solridex.Encryption;
 using Solridex.FootPedals;
-using Solridex.InSync.Cache;
 using Solridex.InSync.Common;
 using Solridex.InSync.Devices;
 using Solridex.InSync.Devices.Workstation;
 using Solridex.InSync.Microphones;
-using Solridex.InSync.MicrophoneConfiguration;
-using Solridex.InSync.MicrophoneConfiguration.Microsoft;
-using Solridex.InSync.MicrophoneConfiguration.Nuance;
-using Solridex.InSync.MicrophoneConfiguration.Philips;
-using Solridex.InSync.MicrophoneConfiguration.Universal;
 using Solridex.InSync.Packages;
 using Solridex.InSync.PowerMic;
 using Solridex.InSync.RecMic;
@@ -30,63 +23,39 @@ using Solridex.InSync.Recording;
 using Solridex.InSync.ServiceProxy;
 using Solridex.InSync.ServiceProxy.Data;
 using Solridex.InSync.SpeechMike;
-using Solridex.InSync.Subsystems.ActiveRecordingGuard;
 using Solridex.InSync.Subsystems.Analytics;
 using Solridex.InSync.Subsystems.Archive;
 using Solridex.InSync.Subsystems.AudioPlayer;
 using Solridex.InSync.Subsystems.CacheManagement;
 using Solridex.InSync.Subsystems.DeviceManagement;
-using Solridex.InSync.Subsystems.DeviceManagement.ViewModels;
-using Solridex.InSync.Subsystems.Dictation;
-using Solridex.InSync.Subsystems.DocumentTemplateManagement;
-using Solridex.InSync.Subsystems.DocumentTemplateManagement.Models;
-using Solridex.InSync.Subsystems.DocumentTemplateManagement.ViewModels;
 using Solridex.InSync.Subsystems.FootPedals;
 using Solridex.InSync.Subsystems.Job;
-using Solridex.InSync.Subsystems.Job.Models;
-using Solridex.InSync.Subsystems.Log;
-using Solridex.InSync.Subsystems.Log.ViewModels;
 using Solridex.InSync.Subsystems.MicrophoneManagement;
 using Solridex.InSync.Subsystems.Network;
 using Solridex.InSync.Subsystems.Operation;
 using Solridex.InSync.Subsystems.PACS;
-using Solridex.InSync.Subsystems.PACS.ViewModels;
 using Solridex.InSync.Subsystems.Preferences;
-using Solridex.InSync.Subsystems.RecordingSearches;
 using Solridex.InSync.Subsystems.Session;
 using Solridex.InSync.Subsystems.SystemTrayManagement;
 using Solridex.InSync.Subsystems.Tickets;
 using Solridex.InSync.Subsystems.UploadManagement;
-using Solridex.InSync.Subsystems.UploadManagement.Models;
 using Solridex.InSync.Subsystems.Versions;
 using Solridex.InSync.Subsystems.WindowsHook;
 using Solridex.InSync.ValueConverters;
 using Solridex.InSync.ViewModels;
 using Solridex.InSync.Windows;
-using Solridex.InSync.Windows.Administration;
-using Solridex.InSync.Windows.Administration.ViewModels;
 using Solridex.InSync.Windows.Authentication;
 using Solridex.InSync.Windows.Authentication.ViewModels;
-using Solridex.InSync.Windows.ChangeLogin.ViewModels;
-using Solridex.InSync.Windows.ChangePINWorkstationMode;
-using Solridex.InSync.Windows.ChangePINWorkstationMode.ViewModels;
-using Solridex.InSync.Windows.Compose;
-using Solridex.InSync.Windows.Compose.ViewModels;
 using Solridex.InSync.Windows.Home;
 using Solridex.InSync.Windows.Home.Sinks;
 using Solridex.InSync.Windows.Home.ViewModels;
-using Solridex.InSync.Windows.SkipPackage;
-using Solridex.InSync.Windows.SkipPackage.ViewModels;
 using Solridex.Model.HeaderConfiguration;
 using Solridex.ShadowSync.Model;
-using Solridex.Wpf.Controls.DropDownEndorsement;
-using Solridex.Wpf.Controls.DropDownEndorsement.Model;
 using Solridex.WpfDockLibrary;
 using Solridex.WpfPatterns;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
-using EncryptionUtility = Solridex.InSync.Utility.EncryptionUtility;
 using Path = System.IO.Path;
 
 namespace Solridex.InSync {
@@ -105,7 +74,7 @@ namespace Solridex.InSync {
 		private async Task<AuthenticationResult> GetWorkstationDeviceAsync(UserSessionViewModel userSession, string workstationIdentifier, CancellationToken cancellationToken) {
 			traceSource.TraceEvent(TraceEventType.Start, 0, nameof(GetWorkstationDeviceAsync));
 			try {
-				var getDeviceResult = await serviceProxy.GetDeviceAsync((int) SolridexClient.DeviceType.Workstation, workstationIdentifier, false, false, cancellationToken);
+				var getDeviceResult = await serviceProxy.GetDeviceAsync(DeviceApiTypes.InSyncWorkstation, workstationIdentifier, false, false, cancellationToken);
 				switch (getDeviceResult.Status) {
 					case ContainerStatus.Success:
 						var device = getDeviceResult.Data;
@@ -114,10 +83,10 @@ namespace Solridex.InSync {
 						var currentClient = userSession.User.Client;
 
 						// Suppress unwanted options.
-						if (device.Data.ShowsDictationLog == true || device.Data.PrintsDictationLog == true || device.Data.TypeId != (int) SolridexClient.DeviceType.Workstation) {
+						if (device.Data.ShowsDictationLog == true || device.Data.PrintsDictationLog == true || device.Data.TypeId != DeviceApiTypes.InSyncWorkstation) {
 							device.Data.ShowsDictationLog = false;
 							device.Data.PrintsDictationLog = false;
-							device.Data.TypeId = (int) SolridexClient.DeviceType.Workstation;
+							device.Data.TypeId = DeviceApiTypes.InSyncWorkstation;
 
 							// The edit uses the user session token, while the folder reads and
 							// writes below use the device session token from the fetched device.
@@ -209,13 +178,13 @@ namespace Solridex.InSync {
 						return new AuthenticationResult.Success();
 					// Every non-success status returns the same user-facing message. Only the
 					// trace text differs, which tells the statuses apart in logs.
-					case ContainerStatus.ExceptionError:
+					case ContainerStatus.ConnectionFailure:
 						traceSource.TraceEvent(TraceEventType.Warning, 0, "Get Device Connection Failed");
 						return new AuthenticationResult.Failure("Unable to obtain workstation information.");
-					case ContainerStatus.RequestFailed:
+					case ContainerStatus.Failure:
 						traceSource.TraceEvent(TraceEventType.Warning, 0, "Get Device Failed");
 						return new AuthenticationResult.Failure("Unable to obtain workstation information.");
-					case ContainerStatus.DataNull:
+					case ContainerStatus.NotFound:
 						traceSource.TraceEvent(TraceEventType.Warning, 0, "Device Not Found");
 						return new AuthenticationResult.Failure("Unable to obtain workstation information.");
 					default: // Something else went wrong.

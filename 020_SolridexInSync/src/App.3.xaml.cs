@@ -10,10 +10,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using Solridex.FootPedals;
 using Solridex.InSync.Common;
-using Solridex.InSync.Common.Enums;
-using Solridex.InSync.Common.Exceptions;
-using Solridex.InSync.Common.WPF;
-using Solridex.InSync.Devices.Enums;
 using Solridex.InSync.Subsystems;
 using Solridex.InSync.Subsystems.Archive;
 using Solridex.InSync.Subsystems.CacheManagement;
@@ -22,59 +18,40 @@ using Solridex.InSync.Subsystems.AudioPlayer;
 using Solridex.InSync.Subsystems.Database;
 using Solridex.InSync.Subsystems.Database.Entities;
 using Solridex.InSync.Subsystems.FootPedals;
-using Solridex.InSync.Subsystems.HeaderConfig;
 using Solridex.InSync.Subsystems.Job;
 using Solridex.InSync.Subsystems.Network;
 using Solridex.InSync.Subsystems.Operation;
 using Solridex.InSync.Subsystems.PACS;
-using Solridex.InSync.Subsystems.Packages;
 using Solridex.InSync.Subsystems.Preferences;
 using Solridex.InSync.Subsystems.Session;
 using Solridex.InSync.Subsystems.SystemTrayManagement;
 using Solridex.InSync.Subsystems.Tickets;
-using Solridex.InSync.Subsystems.Upload;
 using Solridex.InSync.Subsystems.UploadManagement;
 using Solridex.InSync.Subsystems.MicrophoneManagement;
 using Solridex.InSync.Subsystems.Versions;
 using Solridex.InSync.Subsystems.WindowsHook;
 using Solridex.InSync.Windows;
 using Solridex.InSync.Packages;
-using Solridex.InSync.Subsystems.CreatePDFArchives;
 using Solridex.InSync.Windows.Home.Sinks;
 using Solridex.InSync.Windows.Home.ViewModels;
-using Solridex.InSync.Windows.Home.Views;
 using Solridex.InSync.Windows.Recording.ViewModels;
-using Solridex.InSync.Windows.Recording.Views;
-using Solridex.InSync.Windows.Login.ViewModels;
-using Solridex.InSync.Windows.Login.Views;
 using Solridex.Model.HeaderConfiguration;
 using Solridex.Model.HeaderConfiguration.Fields;
 using Solridex.InSync.Wpf.ValueConverters;
-using Solridex.InSync.Subsystems.UploadManagement.DocumentStore;
-using Solridex.Model.HeaderConfiguration.Conditionals.FieldOperations;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using Solridex.InSync.ViewModels;
-using Solridex.InSync.Devices.Enum;
 using Solridex.InSync.Subsystems.Analytics;
-using XmlNode = Solridex.Model.HeaderConfiguration.Nodes.XmlNode;
 using HeaderField = Solridex.Model.HeaderConfiguration.Field;
+using Fields = Solridex.Model.HeaderConfiguration.Fields;
 using Solridex.InSync.ServiceProxy;
 using Solridex.InSync.ServiceProxy.Containers;
-using Solridex.Model.HeaderConfiguration.DataProcessing.SearchConfigurations.WorkflowConfiguration;
 using System.Net.NetworkInformation;
 using Solridex.InSync.Devices;
 using Solridex.ShadowSync.Model;
-using Solridex.InSync.Devices.Microphone;
-using Solridex.InSync.Common.Extensions;
 using Solridex.Encryption;
 using Microsoft.AppCenter;
-using Solridex.InSync.Subsystems.Microphone;
-using Solridex.InSync.Devices.Microphone.Enum;
 using Solridex.InSync.Recording;
-using Solridex.InSync.Recording.Enums;
-using ApplicationSettings = Solridex.InSync.Subsystems.Preferences.ApplicationSettings;
-using Solridex.InSync.Subsystems.Microphone.Container;
 
 namespace Solridex.InSync
 {
@@ -385,22 +362,22 @@ namespace Solridex.InSync
                 switch (loginException.LoginExceptionType)
                 {
                     case LoginExceptionType.Unauthorized:
-                        traceSource.TraceEvent(TraceEventType.Warning, (int)TraceEventTypes.Trace, "Login Unauthorized");
+                        traceSource.TraceEvent(TraceEventType.Warning, Constants.TraceEventId.None, "Login Unauthorized");
                         var errorMessage = loginException.TextResponse;
                         var unauthorizedErrorMessage = !string.IsNullOrEmpty(errorMessage)
                             ? errorMessage
                             : "Invalid User name, Password or Client. Please try to login again.";
                         return new AuthenticationResult<Solridex.InSync.ServiceProxy.Data.OAuthSessionToken>.Failure(unauthorizedErrorMessage);
                     case LoginExceptionType.Forbidden:
-                        traceSource.TraceEvent(TraceEventType.Warning, (int)TraceEventTypes.Trace, "Login Forbidden");
+                        traceSource.TraceEvent(TraceEventType.Warning, Constants.TraceEventId.None, "Login Forbidden");
                         return new AuthenticationResult<Solridex.InSync.ServiceProxy.Data.OAuthSessionToken>.Failure("The current user does not have rights to access InSync. Please try to login again.");
 
                     case LoginExceptionType.InvalidCredentials:
-                        traceSource.TraceEvent(TraceEventType.Warning, (int)TraceEventTypes.Trace, "Invalid Credentials");
+                        traceSource.TraceEvent(TraceEventType.Warning, Constants.TraceEventId.None, "Invalid Credentials");
                         return new AuthenticationResult<Solridex.InSync.ServiceProxy.Data.OAuthSessionToken>.Failure("Invalid User name, Password or Client. Please try to login again.");
 
                     case LoginExceptionType.AccountLocked:
-                        traceSource.TraceEvent(TraceEventType.Warning, (int)TraceEventTypes.Trace, "Account Locked");
+                        traceSource.TraceEvent(TraceEventType.Warning, Constants.TraceEventId.None, "Account Locked");
                         var minutesLocked = loginException.MinutesLocked;
                         // A lock time of zero minutes means the account is locked with no end
                         // time, so a different message is shown.
@@ -408,12 +385,12 @@ namespace Solridex.InSync
                             : string.Format("Your account has been locked for {0} minutes due to excessive failed login attempts. Please contact your administrator to reset your password and/or remove this lock.", minutesLocked);
                         return new AuthenticationResult<Solridex.InSync.ServiceProxy.Data.OAuthSessionToken>.Failure(accountLockedMessage);
 
-                    case LoginExceptionType.ExpiredPassword:
-                        traceSource.TraceEvent(TraceEventType.Warning, (int)TraceEventTypes.Trace, "Password Expired");
+                    case LoginExceptionType.PasswordExpired:
+                        traceSource.TraceEvent(TraceEventType.Warning, Constants.TraceEventId.None, "Password Expired");
                         return new AuthenticationResult<Solridex.InSync.ServiceProxy.Data.OAuthSessionToken>.Failure("Your password must be changed. Please try to login again.");
 
                     default:
-                        traceSource.TraceEvent(TraceEventType.Warning, (int)TraceEventTypes.Trace, "Login Error");
+                        traceSource.TraceEvent(TraceEventType.Warning, Constants.TraceEventId.None, "Login Error");
                         return new AuthenticationResult<Solridex.InSync.ServiceProxy.Data.OAuthSessionToken>.Failure("The connection to the server cannot be established. Please try to login again.");
                 }
             }
@@ -427,7 +404,7 @@ namespace Solridex.InSync
         /// </summary>
         public async Task<AuthenticationResultWithErrorData<PasswordComplexitySettings>> ProcessChangePasswordAsync(LoginCredentialsViewModel loginCredentials, SecureString newPassword, SecureString verifyPassword, ClientPasswordComplexitySettingsViewModel passwordRequirements, CancellationToken cancellationToken)
         {
-            traceSource.TraceEvent(TraceEventType.Start, (int)TraceEventTypes.Trace, nameof(ProcessChangePasswordAsync));
+            traceSource.TraceEvent(TraceEventType.Start, Constants.TraceEventId.None, nameof(ProcessChangePasswordAsync));
 
             try
             {
@@ -478,7 +455,7 @@ namespace Solridex.InSync
                     switch (loginException.LoginExceptionType)
                     {
                         case LoginExceptionType.Unauthorized:
-                            this.traceSource.TraceEvent(TraceEventType.Warning, (int)TraceEventTypes.Trace, "Login Unauthorized");
+                            this.traceSource.TraceEvent(TraceEventType.Warning, Constants.TraceEventId.None, "Login Unauthorized");
                             var errorMessage = loginException.TextResponse;
                             var unauthorizedErrorMessage = !string.IsNullOrEmpty(errorMessage)
                                 ? errorMessage
@@ -486,29 +463,29 @@ namespace Solridex.InSync
                             return new AuthenticationResultWithErrorData<PasswordComplexitySettings>.Failure(unauthorizedErrorMessage);
 
                         case LoginExceptionType.Forbidden:
-                            this.traceSource.TraceEvent(TraceEventType.Warning, (int)TraceEventTypes.Trace, "Login Forbidden");
+                            this.traceSource.TraceEvent(TraceEventType.Warning, Constants.TraceEventId.None, "Login Forbidden");
                             return new AuthenticationResultWithErrorData<PasswordComplexitySettings>.Failure("The current user does not have rights to access InSync. Please try to login again.");
 
                         case LoginExceptionType.InvalidCredentials:
-                            this.traceSource.TraceEvent(TraceEventType.Warning, (int)TraceEventTypes.Trace, "Invalid Credentials");
+                            this.traceSource.TraceEvent(TraceEventType.Warning, Constants.TraceEventId.None, "Invalid Credentials");
                             return new AuthenticationResultWithErrorData<PasswordComplexitySettings>.Failure("Invalid User name, Password or Client. Please try to login again.");
 
                         case LoginExceptionType.AccountLocked:
-                            this.traceSource.TraceEvent(TraceEventType.Warning, (int)TraceEventTypes.Trace, "Account Locked");
+                            this.traceSource.TraceEvent(TraceEventType.Warning, Constants.TraceEventId.None, "Account Locked");
                             var minutesLocked = loginException.MinutesLocked;
                             var accountLockedMessage = minutesLocked == 0 ? "Your account has been locked indefinitely due to excessive failed login attempts. Please contact your administrator to reset your password and/or remove this lock."
                                 : string.Format("Your account has been locked for {0} minutes due to excessive failed login attempts. Please contact your administrator to reset your password and/or remove this lock.", minutesLocked);
                             return new AuthenticationResultWithErrorData<PasswordComplexitySettings>.Failure(accountLockedMessage);
 
-                        case LoginExceptionType.ExpiredPassword:
-                            this.traceSource.TraceEvent(TraceEventType.Warning, (int)TraceEventTypes.Trace, "Password Expired");
+                        case LoginExceptionType.PasswordExpired:
+                            this.traceSource.TraceEvent(TraceEventType.Warning, Constants.TraceEventId.None, "Password Expired");
                             // This is the only case that falls through. The settings it records
                             // are attached to a failure from the OAuth step below.
                             newPasswordRequirements = loginException.PasswordComplexitySettings;
                             break;
 
                         default:
-                            this.traceSource.TraceEvent(TraceEventType.Warning, (int)TraceEventTypes.Trace, "Login Error");
+                            this.traceSource.TraceEvent(TraceEventType.Warning, Constants.TraceEventId.None, "Login Error");
                             return new AuthenticationResultWithErrorData<PasswordComplexitySettings>.Failure("The connection to the server cannot be established.  Please try to login again.");
                     }
                 }
@@ -531,13 +508,13 @@ namespace Solridex.InSync
             }
             catch (Exception ex)
             {
-                traceSource.TraceEvent(TraceEventType.Error, (int)TraceEventTypes.Trace, string.Format("Error in {0}: {1}", nameof(ProcessChangePasswordAsync), ex));
+                traceSource.TraceEvent(TraceEventType.Error, Constants.TraceEventId.None, string.Format("Error in {0}: {1}", nameof(ProcessChangePasswordAsync), ex));
                 analyticsSubsystem.TrackException(ex);
 
             }
             finally
             {
-                this.traceSource.TraceEvent(TraceEventType.Stop, (int)TraceEventTypes.Trace);
+                this.traceSource.TraceEvent(TraceEventType.Stop, Constants.TraceEventId.None);
             }
 
             // Reached only after an unexpected exception has been logged and tracked. Every other
@@ -552,7 +529,7 @@ namespace Solridex.InSync
         /// </summary>
         public async Task<AuthenticationResult<LoginResultViewModel>> ProcessLegacyLoginAsync(LoginCredentialsViewModel loginCredentials, CancellationToken cancellationToken)
         {
-            traceSource.TraceEvent(TraceEventType.Start, (int)TraceEventTypes.Trace, nameof(ProcessLegacyLoginAsync));
+            traceSource.TraceEvent(TraceEventType.Start, Constants.TraceEventId.None, nameof(ProcessLegacyLoginAsync));
 
             try
             {
@@ -630,12 +607,12 @@ namespace Solridex.InSync
             }
             catch (Exception ex)
             {
-                traceSource.TraceEvent(TraceEventType.Error, (int)TraceEventTypes.Trace, string.Format("Exception in {0}: {1}", nameof(ProcessLegacyLoginAsync), ex));
+                traceSource.TraceEvent(TraceEventType.Error, Constants.TraceEventId.None, string.Format("Exception in {0}: {1}", nameof(ProcessLegacyLoginAsync), ex));
                 analyticsSubsystem.TrackException(ex);
             }
             finally
             {
-                traceSource.TraceEvent(TraceEventType.Stop, (int)TraceEventTypes.Trace);
+                traceSource.TraceEvent(TraceEventType.Stop, Constants.TraceEventId.None);
             }
 
             return new AuthenticationResult<LoginResultViewModel>.Failure("Login Failed");

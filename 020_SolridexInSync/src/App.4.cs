@@ -416,8 +416,7 @@ namespace Solridex.InSync
             try
             {
                 OptionsViewModel options = this.optionsViewModel;
-                // Buttons are ignored until the Options view model exists, because the procedures
-                // are read from it.
+                // Buttons are ignored until the Options view model exists.
                 if (options == null)
                 {
                     return;
@@ -440,7 +439,7 @@ namespace Solridex.InSync
                 }
 
                 // Does not matter which mic...we are just getting the procedure to execute here.
-                var procedures = options.SpeechMikeSettings.Procedures.Concat(options.RecMicSettings.Procedures);
+                var procedures = MicrophoneProcedures.Procedures;
                 Trace.TraceInformation("buttonName: " + buttonName);
                 foreach (MicrophoneProcedure item in procedures)
                 {
@@ -739,18 +738,19 @@ namespace Solridex.InSync
             var location = Assembly.GetExecutingAssembly().Location;
             // The elevated copy of this executable writes the registry. The argument names the
             // desired state, so the same path both sets and clears run-at-startup.
-            Common.StartupArguments arguments = runOnStartup ? Common.StartupArguments.RunOnStartup : Common.StartupArguments.Default;
+            Common.StartupArguments arguments = runOnStartup ? Common.StartupArguments.RUNATSTARTUP : Common.StartupArguments.REMOVERUNATSTARTUP;
             // Elevation through runas may show a consent prompt. If the process has not exited
             // after 5 seconds, StartProcessAndWait throws and the setting is left to the child
             // process.
             int startProcessResult = StartProcessAndWait(location, arguments.ToString(), asAdmin: true, waitTime: 5 * 1000);
-            // The exit code is mapped onto Common.ExitCodes by its numeric text. Any code other
-            // than Success ends in an exception, so callers must handle failures.
+            // The exit code is mapped onto Common.ExitCodes by its numeric text. The elevated copy
+            // exits with RunAtStartupCompleted; any other code ends in an exception, so callers
+            // must handle failures.
             if(!Enum.TryParse(startProcessResult.ToString(), out Common.ExitCodes commandExitCode))
             {
                 throw new ArgumentException("Invalid return code on registry update");
             }
-            else if(commandExitCode != Common.ExitCodes.Success)
+            else if(commandExitCode != Common.ExitCodes.RunAtStartupCompleted)
             {
                 throw new InvalidOperationException("Unable to update registry");
             }

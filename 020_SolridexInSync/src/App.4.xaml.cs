@@ -23,7 +23,6 @@ using Solridex.InSync.Subsystems.WindowsHook;
 using Solridex.InSync.ViewModels;
 using Solridex.InSync.Windows.Home.Sinks;
 using Solridex.InSync.Common;
-using Solridex.InSync.Wpf.Windows.Common;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
@@ -267,7 +266,7 @@ namespace Solridex.InSync
                 // TryGetLocation can find a location that arrived in this same response.
                 this.databaseSubsystem.SetLocationsForClient(client_aux, clientLocations.Select(cl => ServiceProxyBridge.CreateLocation(cl)));
 
-                var defaultLocation = userSettings.Data.DefaultLocation;
+                var defaultLocation = clientSettings.Content.DefaultLocation;
                 // The cast to object makes this a reference null check that no overloaded equality
                 // operator on the location type can change. If there is no default, or it is not
                 // found locally, the user's stored location is left unchanged.

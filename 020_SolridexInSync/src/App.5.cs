@@ -194,14 +194,14 @@ namespace Solridex.InSync
 					// must allow for that.
 					if (patientVisit.Patient != null)
 						patient = ViewModelFactory.CreatePatient(patientVisit.Patient,
-							item.PatientLink, client.Id, cacheManagement, rebuildCache: false);
+							item.PatientLink, client.Id, cacheManagement, addToCache: false);
 
 
-					// View models are created with rebuildCache set to false, and the three caches
+					// View models are created with addToCache set to false, and the three caches
 					// are saved once after the loop. An exception inside the loop leaves them
 					// unsaved.
 					var appointment = ViewModelFactory.CreateAppointment(item.Id, item.PatientVisitLink, client.Id, patientVisit, 
-						cacheManagement, rebuildCache: false);
+						cacheManagement, addToCache: false);
 					matchingScheduleAppointments.Add(Tuple.Create(patient, appointment));
 				}
 				
@@ -372,14 +372,14 @@ namespace Solridex.InSync
 			if (promptTextBox != null) {
 				// The containing controls are awaited from the outer one inward before the text
 				// box itself is awaited and focused.
-				await recordingControl;
-				await recordingDetailControl;
+				await FixIsVisible(recordingControl);
+				await FixIsVisible(recordingDetailControl);
 			} else {
 				promptTextBox = recordingCompactWindow?.promptTextBox;
 				if (promptTextBox == null)
 					return;
 			}
-			await promptTextBox;
+			await FixIsVisible(promptTextBox);
 			promptTextBox.Focus();
 		}
 
@@ -391,10 +391,10 @@ namespace Solridex.InSync
 			// In the normal schedule view a primary dictation stays in the list and is reset to a
 			// blank one with a new file. In every other case the entry is removed from the list.
 			if (!recordingController.IsOnHoldScheduleView && recordedDictation.IsPrimary) {
-				// Becomes Primary when the appointment already has a dictation, and New when it
+				// Becomes Server when the appointment already has a dictation, and None when it
 				// has none or there is no appointment.
 				recordedDictation.DictationStatus = (recordedDictation.Appointment?.HasDictation ?? false) ?
-					DictationStatuses.Primary : DictationStatuses.New;
+					DictationStatuses.Server : DictationStatuses.None;
 				recordedDictation.IsNew = true;
 				recordedDictation.DateDictated = null;
 				recordedDictation.DictationLength = TimeSpan.FromSeconds(0);

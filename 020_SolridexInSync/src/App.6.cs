@@ -2,7 +2,6 @@ using Solridex.DataFlow;
 using Solridex.Encryption;
 using Solridex.InSync;
 using Solridex.InSync.Common;
-using Solridex.InSync.Configuration;
 using Solridex.InSync.Devices;
 using Solridex.InSync.Packages;
 using Solridex.InSync.Properties;
@@ -12,11 +11,8 @@ using Solridex.InSync.Subsystems.AudioCues;
 using Solridex.InSync.Subsystems.AudioPlayer;
 using Solridex.InSync.Subsystems.CacheManagement;
 using Solridex.InSync.Subsystems.DeviceManagement;
-using Solridex.InSync.Subsystems.FindBy;
 using Solridex.InSync.Subsystems.FootPedals;
 using Solridex.InSync.Subsystems.Job;
-using Solridex.InSync.Subsystems.LogOn;
-using Solridex.InSync.Subsystems.Logging;
 using Solridex.InSync.Subsystems.MicrophoneManagement;
 using Solridex.InSync.Subsystems.Network;
 using Solridex.InSync.Subsystems.Operation;
@@ -33,8 +29,6 @@ using Solridex.InSync.ViewModels;
 using Solridex.InSync.Windows.Home;
 using Solridex.InSync.Windows.Home.Sinks;
 using Solridex.InSync.Windows.Home.ViewModels;
-using Solridex.InSync.Windows.LogOn;
-using Solridex.InSync.Windows.LogOn.ViewModels;
 using Solridex.InSync.Windows.Recording;
 using Solridex.InSync.Windows.Recording.ViewModels;
 using Solridex.ShadowSync.Model;
@@ -195,8 +189,8 @@ namespace Solridex.InSync
                     throw new InvalidOperationException("Dictation is complete");
 
                 // Set before the cache model is built from this view model and before any file
-                // work. If a later step throws, the status stays Hold.
-                recordedDictation.DictationStatus = DictationStatuses.Hold;
+                // work. If a later step throws, the status stays Recording.
+                recordedDictation.DictationStatus = DictationStatuses.Recording;
 
                 // A missing file means this hold adds a new entry to the recording folder, so
                 // counts are refreshed only in that case. Replacing an existing package leaves the
@@ -314,7 +308,7 @@ namespace Solridex.InSync
 
                 // Both flags are set before the model is created with true, so the upload package
                 // is built from the completed state.
-                recordedDictation.DictationStatus = DictationStatuses.Complete;
+                recordedDictation.DictationStatus = DictationStatuses.RecordingComplete;
                 recordedDictation.IsRecordingComplete = true;
 
                 
@@ -594,18 +588,18 @@ namespace Solridex.InSync
                     : new List<Uri>();
 
                 // initially filtered for the following:
-                // 1) show 'No Work' dictations
+                // 1) show 'No Work' (Recording) dictations
                 // 2) dictation is not hidden
                 // 3) dictation status type is enabled
                 // 4) dictation resource is enabled
                 // also included here
-                // 5) 'AppointmentDefault' case
+                // 5) 'AppointmentDefault' (None) case
                 var filteredAppointments = viewModel.ScheduleDictations
                     .Select(s => new { s, statusType = s.DictationStatusType })
                     .Select(a => new { amp = a, resourceId = a.s.Appointment?.ScheduleResource?.Id })
                     .Select(amp => new { ams = amp, isHidden = amp.amp.s.IsHidden })
-                    .Where(ams => ams.ams.amp.statusType == DictationStatusTypes.AppointmentDefault
-                                  || ams.ams.amp.statusType == DictationStatusTypes.NoWork
+                    .Where(ams => ams.ams.amp.statusType == DictationStatusTypes.None
+                                  || ams.ams.amp.statusType == DictationStatusTypes.Recording
                                   || (preferences.GetScheduleDictationStatusType(ams.ams.amp.statusType) ?? true))
                     .Where(ams => ams.ams.resourceId == null
                                   || (userResourceList.Any(i => ams.ams.resourceId == i) &&

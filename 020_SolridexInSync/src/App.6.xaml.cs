@@ -165,7 +165,7 @@ namespace Solridex.InSync
 				// different client than the download's client. When the client code is known, the
 				// login is forced onto that client.
 				if (currentUser == null || currentUser.ClientCode != clientName) {
-					var loginOptions = (!string.IsNullOrWhiteSpace(clientName) ? LoginOptions.ForceNewClient : LoginOptions.None);
+					var loginOptions = (!string.IsNullOrWhiteSpace(clientName) ? LoginOptions.RequireSpecificClient : LoginOptions.None);
 					// The login waits when another operation is busy instead of being turned away.
 					var operation = new Solridex.InSync.Subsystems.Operation.Operation {
 						Description = "Login",

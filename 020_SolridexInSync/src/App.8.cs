@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Collections.ObjectModel;
+using Solridex.DataFlow;
 using Solridex.InSync.Subsystems.Archive;
 using Solridex.InSync.Subsystems.CacheManagement;
 using Solridex.InSync.Subsystems.DeviceManagement;
@@ -17,69 +18,19 @@ using Solridex.InSync.Subsystems.UploadManagement;
 using Solridex.InSync.Subsystems.MicrophoneManagement;
 using Thread = System.Threading.Thread;
 using Timer = System.Timers.Timer;
-using Solridex.InSync.Subsystems.MicrophoneManagement.Microphone;
 using Solridex.InSync.Subsystems.SystemTrayManagement;
 using Solridex.InSync.Subsystems.Tickets;
 using Solridex.InSync.Subsystems.Versions;
 using Solridex.InSync.Subsystems.WindowsHook;
 using Solridex.InSync.ViewModels;
-using Solridex.InSync.Windows.Authentication.Views;
 using Solridex.InSync.Windows.Authentication.ViewModels;
-using Solridex.InSync.Windows.Availability.Handlers;
-using Solridex.InSync.Windows.Availability.ViewModels;
-using Solridex.InSync.Windows.CheckoutJob.ViewModels;
-using Solridex.InSync.Windows.ChooseTemplate.Handlers;
-using Solridex.InSync.Windows.ChooseTemplate.ViewModels;
-using Solridex.InSync.Windows.Common.Availability.Handlers;
-using Solridex.InSync.Windows.Common.Availability.ViewModels;
-using Solridex.InSync.Windows.Common.UpdateAccount.ViewModels;
-using Solridex.InSync.Windows.Timecard.Handlers;
-using Solridex.InSync.Windows.Timecard.ViewModels;
-using Solridex.InSync.Windows.Common.UpdateLocation.ViewModels;
-using Solridex.InSync.Windows.Common.UpdatePassword.ViewModels;
-using Solridex.InSync.Windows.Configure;
-using Solridex.InSync.Windows.ConfirmDecision.Handlers;
-using Solridex.InSync.Windows.ConfirmDecision.ViewModels;
-using Solridex.InSync.Windows.ConfirmDictate.ViewModels;
-using Solridex.InSync.Windows.ConfirmEnd.ViewModels;
-using Solridex.InSync.Windows.ConfirmSave.ViewModels;
-using Solridex.InSync.Windows.Dictate.Handlers;
-using Solridex.InSync.Windows.Dictate.ViewModels;
 using Solridex.InSync.Windows.Home;
 using Solridex.InSync.Windows.Home.ViewModels;
 using Solridex.InSync.Windows.Home.Sinks;
-using Solridex.InSync.Windows.ImportDictation.Handlers;
-using Solridex.InSync.Windows.ImportDictation.ViewModels;
-using Solridex.InSync.Windows.JobInformation.ViewModels;
-using Solridex.InSync.Windows.Leader.Handlers;
-using Solridex.InSync.Windows.Leader.ViewModels;
-using Solridex.InSync.Windows.Mail.Handlers;
-using Solridex.InSync.Windows.Mail.ViewModels;
-using Solridex.InSync.Windows.NewUploadKey.ViewModels;
-using Solridex.InSync.Windows.OpenDocuments.ViewModels;
-using Solridex.InSync.Windows.Preview;
-using Solridex.InSync.Windows.Preview.Handlers;
-using Solridex.InSync.Windows.Preview.ViewModels;
-using Solridex.InSync.Windows.ReleaseJobToDraft.Handlers;
-using Solridex.InSync.Windows.ReleaseJobToDraft.ViewModels;
-using Solridex.InSync.Windows.ReleaseJobToPool.Handlers;
-using Solridex.InSync.Windows.ReleaseJobToPool.ViewModels;
-using Solridex.InSync.Windows.SPA.ViewModels;
-using Solridex.InSync.Windows.Statistics.ViewModels;
-using Solridex.InSync.Windows.TimecardBreak.Handlers;
-using Solridex.InSync.Windows.TimecardBreak.ViewModels;
 using Microsoft.AppCenter;
 using Brush = System.Drawing.Brush;
-using Solridex.Microphones;
 using Solridex.InSync.Devices;
 using Microsoft.AppCenter.Crashes;
-using Solridex.InSync.Subsystems.MicrophoneManagement.RecMic;
-using RecMicMicrophone = Solridex.InSync.Subsystems.MicrophoneManagement.RecMic.RecMicMicrophone;
-using Solridex.InSync.Devices.SpeechMike;
-using Solridex.InSync.Subsystems.MicrophoneManagement.SpeechMike;
-using Solridex.InSync.Subsystems.MicrophoneManagement.PowerMic;
-using PowerMicMicrophone = Solridex.InSync.Subsystems.MicrophoneManagement.PowerMic.PowerMicMicrophone;
-using Solridex.InSync.Subsystems.MicrophoneManagement.FootPedal;
 using NAudio.CoreAudioApi;
 
 namespace Solridex.InSync
@@ -199,28 +150,28 @@ namespace Solridex.InSync
                 // Login command
                 theSwitchUserViewModel.LoginCommand = AsyncCommand.Create(
                     canLoginHasValue,
-                    async (bool i, Operation op) => { await OnLogin(op); },
+                    async (bool i, Operation op) => { await OnLoginAsync(op); },
                     new Operation { Description = "Login" },
                     operationSubsystem);
 
                 // Logout command
                 theSwitchUserViewModel.LogoutCommand = AsyncCommand.Create(
                     canLogoutHasValue,
-                    async (bool i, Operation op) => { await OnLogout(op); },
+                    async (bool i, Operation op) => { await OnLogoutAsync(op); },
                     new Operation { Description = "Logout" },
                     operationSubsystem);
 
                 // Change password command
                 theSwitchUserViewModel.ChangePassword = AsyncCommand.Create(
                     canChangePasswordHasValue,
-                    async (bool i, Operation op) => { await OnChangePassword(op); },
+                    async (bool i, Operation op) => { await OnChangePasswordAsync(op); },
                     new Operation { Description = "Change Password" },
                     operationSubsystem);
 
                 // Switch user command
                 theSwitchUserViewModel.SwitchUser = AsyncCommand.Create(
                     sourceViewModel,
-                    async (parameter, i, op) => { await OnSwitchUser((LoginCredentialsViewModel)parameter, op); },
+                    async (parameter, i, op) => { await OnSwitchUserAsync((LoginCredentialsViewModel)parameter, op); },
                     new Operation { Description = "Switch User" },
                     operationSubsystem);
 

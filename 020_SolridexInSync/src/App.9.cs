@@ -119,17 +119,17 @@ namespace Solridex.InSync
 			// Status filters with no stored preference default to true, so all four start checked.
 			var dictationStatusTypes = new ObservableCollection<SelectableOptionViewModel<DictationStatusTypes>>
 			{
-				new SelectableOptionViewModel<DictationStatusTypes>(DictationStatusTypes.Redictation, "Dictations on other device", (preferences.GetScheduleDictationStatusType(DictationStatusTypes.Redictation) ?? true)),
+				new SelectableOptionViewModel<DictationStatusTypes>(DictationStatusTypes.Server, "Dictations on other device", (preferences.GetScheduleDictationStatusType(DictationStatusTypes.Server) ?? true)),
 				new SelectableOptionViewModel<DictationStatusTypes>(DictationStatusTypes.Uploading, "Dictation uploading", (preferences.GetScheduleDictationStatusType(DictationStatusTypes.Uploading) ?? true)),
-				new SelectableOptionViewModel<DictationStatusTypes>(DictationStatusTypes.Complete, "Dictation complete", (preferences.GetScheduleDictationStatusType(DictationStatusTypes.Complete) ?? true)),
+				new SelectableOptionViewModel<DictationStatusTypes>(DictationStatusTypes.Uploaded, "Dictation complete", (preferences.GetScheduleDictationStatusType(DictationStatusTypes.Uploaded) ?? true)),
 				new SelectableOptionViewModel<DictationStatusTypes>(DictationStatusTypes.Transcribed, "Transcribed", (preferences.GetScheduleDictationStatusType(DictationStatusTypes.Transcribed) ?? true))
 			};
 
 			var scheduleSortTypes = new ObservableCollection<SelectableOptionViewModel<ScheduleSort>>
 			{
-				new SelectableOptionViewModel<ScheduleSort>(ScheduleSort.Id, ScheduleSortExtensions.ToDisplayText(ScheduleSort.Id)),
-				new SelectableOptionViewModel<ScheduleSort>(ScheduleSort.PatientId, ScheduleSortExtensions.ToDisplayText(ScheduleSort.PatientId)),
-				new SelectableOptionViewModel<ScheduleSort>(ScheduleSort.Patient, ScheduleSortExtensions.ToDisplayText(ScheduleSort.Patient)),
+				new SelectableOptionViewModel<ScheduleSort>(ScheduleSort.PatientName_FirstName, ScheduleSortExtensions.ToDisplayText(ScheduleSort.PatientName_FirstName)),
+				new SelectableOptionViewModel<ScheduleSort>(ScheduleSort.PatientName_LastName, ScheduleSortExtensions.ToDisplayText(ScheduleSort.PatientName_LastName)),
+				new SelectableOptionViewModel<ScheduleSort>(ScheduleSort.PatientName_FullName, ScheduleSortExtensions.ToDisplayText(ScheduleSort.PatientName_FullName)),
 				new SelectableOptionViewModel<ScheduleSort>(ScheduleSort.StartTime, ScheduleSortExtensions.ToDisplayText(ScheduleSort.StartTime))
 			};
 
@@ -275,14 +275,21 @@ namespace Solridex.InSync
 
 			// Cancel reports a selection only when the server that was current on opening is still
 			// in the list; with no initial server it reports false.
-			void OnCancelSelectServer(SelectRegionViewModel viewModel) => viewModel.IsServerSelected = initialServer?.Id != null && viewModel.Servers.Any(i => i.Id == initialServer.Id);
-
-			void OnSelectServer(ServerViewModel viewModel)
+			void OnCancelSelectServer(SelectRegionViewModel viewModel)
 			{
-				// Persists the choice, then disables Add again.
-				connectionSettingsSubsystem.SetCurrentServerId(viewModel.Id);
+				viewModel.IsServerSelected = initialServer?.Id != null && viewModel.Servers.Any(i => i.Id == initialServer.Id);
+				// The dialog ends with the server that was current on opening, or with none.
+				viewModel.Server = viewModel.IsServerSelected ? viewModel.Servers.First(i => i.Id == initialServer.Id) : null;
+				viewModel.IsDone = true;
+			}
+
+			async void OnSelectServer(ServerViewModel viewModel)
+			{
+				// Persists the choice, then disables Add again and ends the dialog.
+				await connectionSettingsSubsystem.SaveSettingsForServerChangeAsync(viewModel.Id);
 				selectRegionViewModel.IsAddAllowed = false;
 				selectRegionViewModel.IsServerSelected = true;
+				selectRegionViewModel.IsDone = true;
 			}
 
 			void OnShowHiddenServerOptions(SelectRegionViewModel viewModel)
@@ -330,10 +337,15 @@ namespace Solridex.InSync
 				await loginWindow.BackAsync(CancellationToken.None);
 			}
 
-			void OnAddServer(string id, string name, Uri address)
+			async void OnAddServer(string id, string name, Uri address)
 			{
 				try
 				{
+					// A new region is hidden and sorts last, as the regions of the settings file.
+					var server = new Subsystems.Connections.Entities.Server { Id = id, Name = name, Address = address, SortPriority = int.MaxValue, IsHidden = true };
+					await connectionSettingsSubsystem.UpdateServerAsync(server);
+					addRegionViewModel.Server = ViewModelFactory.Create(server);
+					addRegionViewModel.IsDone = true;
 				}
 				catch (Exception exception)
 				{
@@ -444,6 +456,92 @@ namespace Solridex.InSync
 			selectCredentialsViewModel.RemoveLoginCredentialsCommand = CommandFactory.Create(isNotLoggingIn, OnRemoveLoginCredentials);
 			source.Fill(selectCredentialsViewModel);
 			return selectCredentialsViewModel;
+
+			// A new login, with no remembered credentials.
+			async void OnManualLogin(bool isNotLoggingIn)
+			{
+				await LoginWithCredentialsAsync(null);
+			}
+
+			// The row command passes the row's credentials as its parameter first; the selected
+			// credentials command passes the selected credentials second.
+			async void OnLoginWithRowCredentials<TFirst, TSecond>(TFirst first, TSecond second)
+			{
+				await LoginWithCredentialsAsync(second as LoginCredentialsViewModel ?? first as LoginCredentialsViewModel);
+			}
+
+			async void OnRemoveLoginCredentials(object parameter, bool isNotLoggingIn)
+			{
+				await RemoveCredentialsAsync(parameter as LoginCredentialsViewModel);
+			}
+
+			// Remembered credentials with both the user name and the password log in on their
+			// own; otherwise, or when that fails, the user logs in by hand. Failures are reported
+			// and never rethrown.
+			async Task LoginWithCredentialsAsync(LoginCredentialsViewModel loginCredentialsViewModel)
+			{
+				traceSource.TraceEvent(TraceEventType.Start, 0, nameof(LoginWithCredentialsAsync));
+				try
+				{
+					LoginResultViewModel loginResult =
+						loginCredentialsViewModel?.RememberUserName == true && loginCredentialsViewModel.RememberPassword
+							? await ProcessAutomaticLoginAsync(loginCredentialsViewModel, appCancellationToken)
+							: null;
+
+					if (loginResult == null)
+						loginResult = await ProcessManualLoginAsync(selectCredentialsViewModel, loginCredentialsViewModel, appCancellationToken);
+
+					loginViewModel.LoginResult = loginResult;
+				}
+				catch (Exception ex)
+				{
+					traceSource.TraceEvent(TraceEventType.Error, 0, $"Exception in {nameof(LoginWithCredentialsAsync)}: {ex}");
+					DisplayMessage("Unable to login.", "Login Failed", MessageBoxImage.Error);
+				}
+				finally
+				{
+					traceSource.TraceEvent(TraceEventType.Stop, 0);
+				}
+			}
+
+			// Asks whether to forget the whole login or only its password, then updates both the
+			// list and the stored preferences.
+			async Task RemoveCredentialsAsync(LoginCredentialsViewModel loginCredentialsViewModel)
+			{
+				traceSource.TraceEvent(TraceEventType.Start, 0, nameof(RemoveCredentialsAsync));
+				try
+				{
+					Uri credentialId = loginCredentialsViewModel?.UserId;
+					if (credentialId == null)
+						throw new InvalidOperationException("Credential id is null");
+
+					var removeCredentialsViewModel = CreateRemoveCredentialsViewModel(loginCredentialsViewModel.RememberPassword);
+					await AskToRemoveCredentialsAsync(removeCredentialsViewModel, loginWindow, appCancellationToken);
+
+					if (removeCredentialsViewModel.ShouldRemoveUsername)
+					{
+						if (!selectCredentialsViewModel.LoginCredentials.Remove(loginCredentialsViewModel))
+							throw new InvalidOperationException("Credential could not be removed from list");
+
+						preferences.RemoveRememberedLogin(credentialId);
+					}
+					else if (removeCredentialsViewModel.ShouldRemovePassword)
+					{
+						loginCredentialsViewModel.RememberPassword = false;
+						var login = ModelFactory.Create(loginCredentialsViewModel, authenticationEncryption);
+						preferences.UpdateRememberedLogin(login);
+					}
+				}
+				catch (Exception ex)
+				{
+					traceSource.TraceEvent(TraceEventType.Error, 0, $"Exception in {nameof(RemoveCredentialsAsync)}: {ex}");
+					DisplayMessage("Unable to remove login credentials.", "Remove Failed", MessageBoxImage.Error);
+				}
+				finally
+				{
+					traceSource.TraceEvent(TraceEventType.Stop, 0);
+				}
+			}
 		}
 	}
 }

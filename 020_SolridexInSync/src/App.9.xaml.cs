@@ -304,7 +304,7 @@ namespace Solridex.InSync
 
 					try
 					{
-						traceSource.TraceEvent(TraceEventType.Start, 0, nameof(OnPromptSaveOptions));
+						traceSource.TraceEvent(TraceEventType.Start, 0, "OnPromptSaveOptions");
 						try
 						{
 
@@ -359,7 +359,7 @@ namespace Solridex.InSync
 
 						bool wasSuccessful = await operationSubsystem.ExecuteAsync(
 							operation: operation,
-							getValueAsync: op => IsRecordingWindowReadyToCloseAsync(viewModel.RecordingController, operation));
+							func: op => IsRecordingWindowReadyToCloseAsync(viewModel.RecordingController, operation));
 
 						// If the recording controller is not ready, the window stays open and
 						// isReadyToClose stays false, so the next close attempt asks again.

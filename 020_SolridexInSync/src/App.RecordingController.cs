@@ -1,4 +1,3 @@
-using Solridex.InSync.Audio;
 using Solridex.InSync.ServiceProxy;
 using Solridex.InSync.ServiceProxy.Data;
 using Solridex.InSync.ServiceProxy.Extensions;
@@ -13,9 +12,7 @@ using Solridex.InSync.Subsystems.Preferences;
 using Solridex.InSync.Subsystems.Session;
 using Solridex.InSync.Subsystems.Tickets;
 using Solridex.InSync.Subsystems.WindowsHook;
-using Solridex.InSync.Subsystems.WindowsHook.Models;
 using Solridex.InSync.ViewModels;
-using Solridex.InSync.Windows.Extensions;
 using Solridex.InSync.Windows.Recording;
 using Solridex.InSync.Windows.Recording.ViewModels;
 using Solridex.ShadowSync.Model;
@@ -293,7 +290,7 @@ namespace Solridex.InSync
                     var cancellationToken = cancellationTokenWrapper.CancellationToken;
                     // The format is fixed to XPS, so only the XPS branch of the switches below
                     // ever runs here.
-                    var formatType = Common.TranscriptionFormatFileType.Xps;
+                    var formatType = Common.TranscriptionFormatFileType.XPS;
                     var transcriptionData = await serviceProxy.GetTranscriptionAsync(
                         userSession.SessionToken,
                         currentTranscription.TranscriptionUri, cancellationToken);
@@ -364,10 +361,10 @@ namespace Solridex.InSync
 
                         Uri? uri = formatType switch
                         {
-                            Common.TranscriptionFormatFileType.Pdf => transcriptionViewModel.PdfDocumentFormatUri,
+                            Common.TranscriptionFormatFileType.PDF => transcriptionViewModel.PdfDocumentFormatUri,
                             Common.TranscriptionFormatFileType.Html => transcriptionViewModel.HtmlDocumentFormatUri,
-                            Common.TranscriptionFormatFileType.Tiff => transcriptionViewModel.TiffDocumentFormatUri,
-                            Common.TranscriptionFormatFileType.Xps => transcriptionViewModel.XpsDocumentFormatUri,
+                            Common.TranscriptionFormatFileType.TIFF => transcriptionViewModel.TiffDocumentFormatUri,
+                            Common.TranscriptionFormatFileType.XPS => transcriptionViewModel.XpsDocumentFormatUri,
                             _ => null
                         };
                         if (uri is not null)
@@ -376,16 +373,16 @@ namespace Solridex.InSync
                                 userSession.SessionToken, uri, cancellationToken);
                             switch (formatType)
                             {
-                                case Common.TranscriptionFormatFileType.Pdf:
+                                case Common.TranscriptionFormatFileType.PDF:
                                     transcriptionViewModel.PdfDocumentFileUri = documentFileUri;
                                     break;
                                 case Common.TranscriptionFormatFileType.Html:
                                     transcriptionViewModel.HtmlDocumentFileUri = documentFileUri;
                                     break;
-                                case Common.TranscriptionFormatFileType.Tiff:
+                                case Common.TranscriptionFormatFileType.TIFF:
                                     transcriptionViewModel.TiffDocumentFileUri = documentFileUri;
                                     break;
-                                case Common.TranscriptionFormatFileType.Xps:
+                                case Common.TranscriptionFormatFileType.XPS:
                                     transcriptionViewModel.XpsDocumentFileUri = documentFileUri;
                                     break;
                             }
@@ -515,7 +512,7 @@ namespace Solridex.InSync
             }
 
             var fileName = GetDictationFileName(RecordingFolderPath, preferences.UseEncryption);
-            var dictation = ViewModelFactory.CreateRecordedDictation2(fileName, DictationStatuses.New, user, null, null,
+            var dictation = ViewModelFactory.CreateRecordedDictation2(fileName, Common.DictationStatuses.None, user, null, null,
                 recordingStartDateTime, false, false);
             await AddDictationToScheduleAsync(recordingController, dictation, operation,
                 cancellationTokenWrapper.CancellationToken);

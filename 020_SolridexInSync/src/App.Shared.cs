@@ -10,88 +10,40 @@ using System.Windows.Interop;
 using System.Windows.Shell;
 using Solridex.InSync.Common;
 using Solridex.InSync.Devices;
-using Solridex.InSync.Extensions;
 using Solridex.InSync.HeaderConfigurations;
-using Solridex.InSync.Helpers;
-using Solridex.InSync.JobRunningIndicator;
-using Solridex.InSync.Localization;
-using Solridex.InSync.ProjectConfiguration;
-using Solridex.InSync.Resources.Localizations;
-using Solridex.InSync.RichText;
 using Solridex.InSync.ServiceProxy;
 using Solridex.InSync.ServiceProxy.Data;
-using Solridex.InSync.ServiceProxy.Exceptions;
-using Solridex.InSync.Settings;
-using Solridex.InSync.Stats;
-using Solridex.InSync.Style;
 using Solridex.InSync.Subsystems.Archive;
 using Solridex.InSync.Subsystems.AudioPlayer;
 using Solridex.InSync.Subsystems.CacheManagement;
 using Solridex.InSync.Subsystems.Database;
 using Solridex.InSync.Subsystems.Database.Entities;
 using Solridex.InSync.Subsystems.DeviceManagement;
-using Solridex.InSync.Subsystems.DocumentManagement;
-using Solridex.InSync.Subsystems.DocumentManagement.Caching;
 using Solridex.InSync.Subsystems.FootPedals;
-using Solridex.InSync.Subsystems.HeaderConfigurations;
-using Solridex.InSync.Subsystems.HeaderConfigurations.Enumeration;
-using Solridex.InSync.Subsystems.JobRunningIndicator;
 using Solridex.InSync.Subsystems.Job;
-using Solridex.InSync.Subsystems.Job.Caching;
-using Solridex.InSync.Subsystems.Job.Caching.Models;
-using Solridex.InSync.Subsystems.Logging;
-using Solridex.InSync.Subsystems.MediaFileManagement;
 using Solridex.InSync.Subsystems.MicrophoneManagement;
 using Solridex.InSync.Subsystems.Network;
 using Solridex.InSync.Subsystems.Operation;
 using Solridex.InSync.Subsystems.PACS;
 using Solridex.InSync.Subsystems.Preferences;
 using Solridex.InSync.Subsystems.Session;
-using Solridex.InSync.Subsystems.SessionSimulation;
-using Solridex.InSync.Subsystems.ShadowSyncLogging;
 using Solridex.InSync.Subsystems.SystemTrayManagement;
 using Solridex.InSync.Subsystems.Tickets;
 using Solridex.InSync.Subsystems.UploadManagement;
 using Solridex.InSync.Subsystems.Versions;
 using Solridex.InSync.Subsystems.WindowsHook;
-using Solridex.InSync.Subsystems.WindowsHook.Enumeration;
-using Solridex.InSync.Updating;
 using Solridex.InSync.ViewModels;
-using Solridex.InSync.ViewModels.Devices.Sinks;
-using Solridex.InSync.ViewModels.Devices.Workstation.Sinks;
-using Solridex.InSync.ViewModels.Shadow.Modules;
-using Solridex.InSync.Windows.About;
-using Solridex.InSync.Windows.AdvancedSettings;
-using Solridex.InSync.Windows.Archive.Options;
-using Solridex.InSync.Windows.CaseNote;
-using Solridex.InSync.Windows.Conclusion.Sinks;
-using Solridex.InSync.Windows.Conclusion.Sinks.Exit;
-using Solridex.InSync.Windows.Conclusion.Sinks.NewJob;
-using Solridex.InSync.Windows.Conclusion.Sinks.Preview;
-using Solridex.InSync.Windows.DictationVisualizer.Sinks;
-using Solridex.InSync.Windows.Finalize;
-using Solridex.InSync.Windows.History;
 using Solridex.InSync.Windows.Home;
 using Solridex.InSync.Windows.Home.Sinks;
-using Solridex.InSync.Windows.Icons;
-using Solridex.InSync.Windows.MicrophoneConfiguration.ViewModels;
-using Solridex.InSync.Windows.Microphones;
-using Solridex.InSync.Windows.PrintDialog.ViewModels;
 using Solridex.InSync.Windows.Recording;
 using Solridex.InSync.Windows.Recording.ViewModels;
-using Solridex.InSync.Windows.Reviewing.Addendums.ViewModels;
-using Solridex.InSync.Windows.Statistics.ViewModels;
 using Solridex.InSync.Windows.Tickets;
-using Solridex.InSync.Windows.Upload;
 using Solridex.Model.HeaderConfiguration.Searching;
 using Solridex.Veracode.Cleansers;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using NAudio.CoreAudioApi.Interfaces;
-using others = Solridex.InSync.Resources.Localizations;
-using SearchingBoolean = Solridex.Model.HeaderConfiguration.Searching.Boolean;
-using InSyncProperties = Solridex.InSync.Resources.Properties.Resources;
 
 
 
@@ -474,7 +426,7 @@ namespace Solridex.InSync
                 }
 
                 // Get search target translation.
-                var translation = this.GetSearchTargetLabel(searchConfiguration.Target, labels, false);
+                var translation = GetSearchTargetLabel(searchConfiguration.Target, labels, false);
                 // Without a label for the target, the status message stays empty.
                 if (translation != null)
                 {

@@ -530,13 +530,13 @@ namespace Solridex.InSync
                 {
                     if (archiveFileName != null && uploadFileName != null)
                     {
-                        // Only completed dictations whose file name matches are switched to the
+                        // Only completed dictations (in the Uploading group) whose file name matches are switched to the
                         // archive file name and marked uploaded; others are left unchanged.
-                        var scheduleDictation = recordingController.ScheduleDictations.FirstOrDefault(i => i.FileName != null && i.FileName == uploadFileName && i.DictationStatusType == Solridex.InSync.Common.DictationStatusTypes.Completed);
+                        var scheduleDictation = recordingController.ScheduleDictations.FirstOrDefault(i => i.FileName != null && i.FileName == uploadFileName && i.DictationStatusType == Solridex.InSync.Common.DictationStatusTypes.Uploading);
                         if (scheduleDictation != null)
                         {
                             scheduleDictation.FileName = archiveFileName;
-                            scheduleDictation.DictationStatus = Solridex.InSync.Common.DictationStatuses.Uploaded;
+                            scheduleDictation.DictationStatus = Solridex.InSync.Common.DictationStatuses.InTransciption;
                         }
                     }
                 }

@@ -1,4 +1,3 @@
-using Solridex.DataFlow.IEncryptionPattern;
 using Solridex.InSync.HeaderConfigurations;
 using Solridex.InSync.ServiceProxy.Containers;
 using Solridex.InSync.ServiceProxy.Data;
@@ -26,6 +25,7 @@ using Solridex.InSync.Windows.Home.Sinks;
 using Solridex.InSync.Windows.Recording.ViewModels;
 using Solridex.Model.HeaderConfiguration;
 using Solridex.Model.HeaderConfiguration.Searching;
+using Fields = Solridex.Model.HeaderConfiguration.Fields;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

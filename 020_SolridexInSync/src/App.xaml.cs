@@ -28,7 +28,6 @@ using Solridex.InSync.Windows.Messages;
 using Solridex.InSync.Windows.Messages.ViewModels;
 using Solridex.InSync.Windows.Recording;
 using Solridex.InSync.Windows.Recording.ViewModels;
-using Solridex.InSync.Wpf.Controls.Extensions;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

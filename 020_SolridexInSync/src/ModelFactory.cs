@@ -8,6 +8,7 @@ using Solridex.InSync.Subsystems.Database.Entities;
 using Solridex.InSync.Subsystems.Preferences;
 using Solridex.InSync.ViewModels;
 using Solridex.ShadowSync.Model;
+using Login = Solridex.InSync.Subsystems.Preferences.Login;
 
 namespace Solridex.InSync
 {

@@ -2,15 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Solridex.InSync.Common;
-using Solridex.InSync.Common.Legacy;
 using Solridex.InSync.ServiceProxy;
 using Solridex.InSync.ServiceProxy.Containers;
 using Solridex.InSync.ServiceProxy.Data;
-using Solridex.InSync.ServiceProxy.SyncWs;
 using Solridex.InSync.Subsystems.Database.Entities;
 using Solridex.InSync.ViewModels;
 using Solridex.ShadowSync.Model;
 using Location = Solridex.InSync.Subsystems.Database.Entities.Location;
+using Client = Solridex.InSync.Subsystems.Database.Entities.Client;
+using ClientSettings = Solridex.InSync.Subsystems.Database.Entities.ClientSettings;
+using DocumentType = Solridex.InSync.Subsystems.Database.Entities.DocumentType;
 namespace Solridex.InSync
 {
     /// <summary>

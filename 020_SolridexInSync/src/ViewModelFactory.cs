@@ -1076,6 +1076,18 @@ namespace Solridex.InSync
         }
 
         /// <summary>
+        /// The servers to choose from, in sort order: those not hidden, and the one with the given
+        /// Id even when it is hidden.
+        /// </summary>
+        public static ObservableCollection<ServerViewModel> Create(IEnumerable<Server> servers, string currentServerId)
+        {
+            return new ObservableCollection<ServerViewModel>(servers
+                .Where(i => !(i.IsHidden ?? true) || (currentServerId != null && i.Id == currentServerId))
+                .Select(Create)
+                .OrderBy(i => i.SortPriority));
+        }
+
+        /// <summary>
         /// Convenience overload with no cache. The display name is then always the user/client
         /// fallback.
         /// </summary>

@@ -65,13 +65,16 @@ namespace RecMicSdk
 
     public class RecMicDevice
     {
-        public RecMicDevice(string serialNumber, bool hasSlideSwitch)
+        public RecMicDevice(string serialNumber, bool hasSlideSwitch, string productName = "RecMic")
         {
             SerialNumber = serialNumber;
             HasSlideSwitch = hasSlideSwitch;
+            ProductName = productName;
         }
 
         public string SerialNumber { get; }
+
+        public string ProductName { get; }
 
         public bool HasSlideSwitch { get; }
 
@@ -83,6 +86,14 @@ namespace RecMicSdk
         public void SetLedState(LedState ledState)
         {
             LedState = ledState;
+        }
+
+        /// <summary>
+        /// Puts the buttons back to their factory layout. This stand-in's buttons cannot be
+        /// reprogrammed: they always send the codes of that layout, so there is nothing to put back.
+        /// </summary>
+        public void ResetButtonConfiguration()
+        {
         }
 
         public void Press(int button) => ButtonPressed?.Invoke(this, button);

@@ -65,13 +65,16 @@ namespace SpeechMikeSdk
 
     public class SpeechMikeDevice
     {
-        public SpeechMikeDevice(string serialNumber, bool hasSlideSwitch)
+        public SpeechMikeDevice(string serialNumber, bool hasSlideSwitch, string productName = "SpeechMike")
         {
             SerialNumber = serialNumber;
             HasSlideSwitch = hasSlideSwitch;
+            ProductName = productName;
         }
 
         public string SerialNumber { get; }
+
+        public string ProductName { get; }
 
         public bool HasSlideSwitch { get; }
 
@@ -83,6 +86,14 @@ namespace SpeechMikeSdk
         public void SetLedState(LedState ledState)
         {
             LedState = ledState;
+        }
+
+        /// <summary>
+        /// Puts the buttons back to their factory layout. This stand-in's buttons cannot be
+        /// reprogrammed: they always send the codes of that layout, so there is nothing to put back.
+        /// </summary>
+        public void ResetButtonConfiguration()
+        {
         }
 
         public void Press(int button) => ButtonPressed?.Invoke(this, button);

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Threading;
@@ -63,6 +64,32 @@ namespace Solridex.InSync.Microphones.Tests
                     device.Release((int)SpeechMikeDeviceButton.FunctionK6);
                     Assert.Equal(RecordingListener.Line("pressed", (MicrophoneDeviceButtonFunction)SpeechMikeDeviceButton.FunctionK6), listener.Next());
                     Assert.Equal(RecordingListener.Line("released", (MicrophoneDeviceButtonFunction)SpeechMikeDeviceButton.FunctionK6), listener.Next());
+                }
+            }
+            finally
+            {
+                SpeechMikeDeviceManager.Detach(device);
+            }
+        }
+
+        [Fact]
+        public async Task SpeechMikeIsConfigurableWithEachSupportedButtonInItsDefaultConfiguration()
+        {
+            var device = new SpeechMikeDevice("SM-2", false, "SpeechMike Premium");
+            SpeechMikeDeviceManager.Attach(device);
+            try
+            {
+                using (var manager = new SpeechMikeManager())
+                {
+                    await manager.InitializeAsync();
+                    var microphone = Assert.IsAssignableFrom<IConfigurableMicrophone>(manager.Microphones.Single(i => i.Id == "SM-2"));
+                    var configuration = (await microphone.GetDefaultConfigurationAsync()).ToList();
+
+                    Assert.Equal("SpeechMike Premium", microphone.Name);
+                    Assert.Equal(microphone.SupportedButtons, configuration.Select(i => i.Button.Value));
+                    Assert.Equal((MicrophoneDeviceButtonFunction)SpeechMikeDeviceButton.Record,
+                        configuration.Single(i => i.Button == MicrophoneDeviceButton.Record).ButtonFunction);
+                    await microphone.ResetAsync();
                 }
             }
             finally

@@ -1,6 +1,7 @@
 using Solridex.Model.HeaderConfiguration;
 using Solridex.Model.HeaderConfiguration.Fields;
 using Solridex.InSync.ValueConverters;
+using Solridex.InSync.Wpf.ValueConverters;
 using System;
 using System.Windows.Data;
 

@@ -1,5 +1,4 @@
 using System;
-using Solridex.InSync.Recording.Dictation;
 
 namespace Solridex.InSync.ViewModels
 {

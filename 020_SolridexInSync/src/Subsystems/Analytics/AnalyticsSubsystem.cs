@@ -1,5 +1,4 @@
 using Solridex.InSync.Common;
-using Solridex.InSync.Subsystems.Editor;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;

@@ -1,6 +1,5 @@
 namespace Solridex.InSync.Subsystems.Archive {
     using Solridex.Encryption;
-    using Solridex.Foundation.FileSystem;
     using Solridex.InSync.Common;
     using Solridex.InSync.Packages;
     using Solridex.InSync.ServiceProxy.Data;
@@ -35,8 +34,8 @@ namespace Solridex.InSync.Subsystems.Archive {
             this.traceSource = new TraceSource(this.GetType().FullName);
 
             this.encryptionSinkWithoutSalt = new EncryptionSinkWithoutSalt(
-                key: new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 },
-                initVector: new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 });
+                Password: new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 },
+                IV: new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 });
         }
 
         public async Task InitializeAsync() {
@@ -631,9 +630,9 @@ namespace Solridex.InSync.Subsystems.Archive {
 
                 updateItem.DateStatusUpdated = DateTimeOffset.Now;
 
-                if (string.IsNullOrWhiteSpace(updateItem.DictationStatus) || updateItem.DictationStatus.GetValue() != DictationStatuses.Completed) {
+                if (string.IsNullOrWhiteSpace(updateItem.DictationStatus) || updateItem.DictationStatus.GetValue() != DictationStatuses.Transcribed) {
 
-                    updateItem.DictationStatus = DictationStatuses.Sent.GetDisplayName();
+                    updateItem.DictationStatus = DictationStatuses.InTransciption.GetDisplayName();
                 }
 
                 await GetTranscriptionIdAsync(updateItem, sessionToken, cancellationToken);
@@ -679,7 +678,7 @@ namespace Solridex.InSync.Subsystems.Archive {
 
             try {
 
-                if (currentDictation.DictationStatus.GetValue() == DictationStatuses.Completed) {
+                if (currentDictation.DictationStatus.GetValue() == DictationStatuses.Transcribed) {
                     return;
                 }
 
@@ -703,7 +702,7 @@ namespace Solridex.InSync.Subsystems.Archive {
 
                 if (workflowSearchResult.Any(i => i.IsTranscribed == true)) {
 
-                    currentDictation.DictationStatus = DictationStatuses.Completed.GetDisplayName();
+                    currentDictation.DictationStatus = DictationStatuses.Transcribed.GetDisplayName();
                 }
             }
             finally {

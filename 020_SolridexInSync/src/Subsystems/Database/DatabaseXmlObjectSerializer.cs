@@ -13,7 +13,7 @@ namespace Solridex.InSync.Subsystems.Database
 	/// Reads and writes a Client in the Database namespace. Only Id and Code are carried; Name is
 	/// never written or read.
 	/// </summary>
-	public class DatabaseXmlObjectSerializer : IXmlSerializer<Client>
+	public partial class DatabaseXmlObjectSerializer : IXmlSerializer<Client>
 	{
 		public const string NAMESPACE_Database = "http://vendor.example/InSync/5/Database";
 		private IXmlSerializer<DateTimeOffset?> externalSerializer0;

@@ -19,12 +19,10 @@ using Solridex.InSync.Subsystems.Operation;
 using Solridex.InSync.Subsystems.Session;
 using Solridex.InSync.Subsystems.WindowsHook;
 using Solridex.InSync.ViewModels;
-using Solridex.InSync.Wpf.Core;
 using Solridex.InSync.Windows.DeviceConfiguration.ViewModels;
 using Solridex.InSync.Windows.DeviceDictation;
 using Solridex.InSync.Windows.DeviceDictation.ViewModels;
 using Solridex.Veracode.Cleansers;
-using Wpf.Core;
 
 namespace Solridex.InSync.Subsystems.DeviceManagement
 {
@@ -1167,8 +1165,8 @@ namespace Solridex.InSync.Subsystems.DeviceManagement
                 case ContainerStatus.Success:
                     return await GetServerDeviceDataAsync(deviceViewModel, result.Data);
                 case ContainerStatus.SessionTokenError:
-                case ContainerStatus.Error:
-                case ContainerStatus.Offline:
+                case ContainerStatus.Failure:
+                case ContainerStatus.ConnectionFailure:
                     return GetLocalDeviceData(deviceViewModel);
                 default:
                     throw new InvalidOperationException(string.Format("Unknown status code: {0}",

@@ -4,7 +4,6 @@ using Solridex.InSync.Subsystems.CacheManagement;
 using Solridex.InSync.Subsystems.Database.Entities;
 using Solridex.InSync.Subsystems.Preferences;
 using Solridex.InSync.Subsystems.Session;
-using Solridex.InSync.Subsystems.Users;
 using Solridex.InSync.Subsystems.WindowsHook;
 using Solridex.InSync.ViewModels;
 using Solridex.InSync.ServiceProxy;

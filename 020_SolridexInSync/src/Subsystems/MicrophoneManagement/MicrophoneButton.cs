@@ -34,6 +34,74 @@ namespace Solridex.InSync.Subsystems.MicrophoneManagement
         TogglePlay,
         PlayOnly,
         RecordOnly,
-        Stop
+        Stop,
+
+        // The two positions of a slide switch, for microphones whose record and play sit on one.
+        SlideUp,
+        SlideDown
+    }
+
+    public static class MicrophoneButtonExtensions
+    {
+        /// <summary>
+        /// The name of a command as the options list it. Commands that are not offered for
+        /// choosing (the obsolete ones, Scan and the slide positions) give null.
+        /// </summary>
+        public static string ToDisplayText(this MicrophoneButton button)
+        {
+            switch (button)
+            {
+                case MicrophoneButton.NewDictation:
+                    return "New Dictation";
+
+                case MicrophoneButton.JumpToStart:
+                    return "Jump To Start";
+
+                case MicrophoneButton.Rewind:
+                    return "Rewind";
+
+                case MicrophoneButton.FastFoward:
+                    return "Fast Forward";
+
+                case MicrophoneButton.JumpToEnd:
+                    return "Jump To End";
+
+                case MicrophoneButton.RecordMode:
+                    return "Record Mode";
+
+                case MicrophoneButton.Hold:
+                    return "Hold";
+
+                case MicrophoneButton.Complete:
+                    return "Complete";
+
+                case MicrophoneButton.Stat:
+                    return "Stat";
+
+                case MicrophoneButton.RecordingWindow:
+                    return "Recording Window";
+
+                case MicrophoneButton.HoldRecord:
+                    return "Hold Record";
+
+                case MicrophoneButton.ToggleRecord:
+                    return "Toggle Recording";
+
+                case MicrophoneButton.TogglePlay:
+                    return "Toggle Playback";
+
+                case MicrophoneButton.PlayOnly:
+                    return "Play Only";
+
+                case MicrophoneButton.RecordOnly:
+                    return "Record Only";
+
+                case MicrophoneButton.Stop:
+                    return "Stop";
+
+                default:
+                    return null;
+            }
+        }
     }
 }

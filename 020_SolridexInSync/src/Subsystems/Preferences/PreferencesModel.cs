@@ -5,7 +5,6 @@ using Solridex.InSync.Subsystems.AudioPlayer;
 using System.Collections.Concurrent;
 using System.Windows;
 using Solridex.InSync.Common;
-using Solridex.InSync.Subsystems.Preferences.Models;
 
 namespace Solridex.InSync.Subsystems.Preferences
 {

@@ -1,9 +1,9 @@
+using Solridex.Core;
 using Solridex.InSync.Common;
 using Solridex.InSync.Subsystems.AudioPlayer;
 using Solridex.InSync.Subsystems.MicrophoneManagement;
 using Solridex.InSync.ViewModels;
 using Solridex.InSync.Wpf.Configuration.ViewModels;
-using Solridex.ShodowSync.FootPedals.Configuration.Model;
 using Solridex.ShadowSync.Model.Serializers;
 using System;
 using System.Collections.Generic;
@@ -16,7 +16,6 @@ using System.Windows;
 using System.Windows.Threading;
 using System.Xml;
 using System.Threading.Tasks;
-using Solridex.InSync.Subsystems.Preferences.Models;
 using System.Windows.Forms;
 
 namespace Solridex.InSync.Subsystems.Preferences

@@ -406,7 +406,7 @@ namespace Solridex.InSync.Subsystems.Session
 
                 // INVALID SESSION (LOGOUT)
                 var op = new Operation.Operation() { Description = "Logout", ShouldWaitWhenBusy = true };
-                await operationSubsystem.ExecuteAsync<Operation.Operation>(op, async op2 =>
+                await operationSubsystem.ExecuteAsync(op, async op2 =>
                 {
                     await ClearCurrentSessionAsync(op2);
                 });

@@ -6,6 +6,7 @@ using System.Drawing;
 using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using MouseEventArgs = System.Windows.Forms.MouseEventArgs;
 using System.Windows.Threading;
 using Solridex.InSync.Properties;
 using Solridex.InSync.ServiceProxy.Data;

@@ -246,7 +246,7 @@ namespace Solridex.InSync.Subsystems.UploadManagement
         {
             // Automated triggers skip while offline or while a run is busy; InitiateUploads called
             // directly does not check the network.
-            if (this.networkStatus == InternetStatus.Offline)
+            if (this.networkStatus == InternetStatus.Unavailable)
             {
                 return;
             }
@@ -319,7 +319,7 @@ namespace Solridex.InSync.Subsystems.UploadManagement
                 {
                     if (uploads.Any(i => i == uploadDictation.FilePath))
                     {
-                        await SetUploadingStatusAsync(uploadDictation, DictationStatuses.WaitingUpload);
+                        await SetUploadingStatusAsync(uploadDictation, DictationStatuses.Queued);
                     }
                 }
 
@@ -441,8 +441,8 @@ namespace Solridex.InSync.Subsystems.UploadManagement
 
                                         uploadSucceeded = true;
                                     }
-                                    catch (ClientInactiveException) { hasInactiveClient = true; await this.SetUploadingStatusAsync(currentUpload, DictationStatuses.ClientInactive); throw; }
-                                    catch (UploadConnectionException) { hasConnectionError = true; await this.SetUploadingStatusAsync(currentUpload, DictationStatuses.UploadConnectionFailed); throw; }
+                                    catch (ClientInactiveException) { hasInactiveClient = true; await this.SetUploadingStatusAsync(currentUpload, DictationStatuses.InactiveClient); throw; }
+                                    catch (UploadConnectionException) { hasConnectionError = true; await this.SetUploadingStatusAsync(currentUpload, DictationStatuses.ConnectionError); throw; }
                                     catch (Exception) { await this.SetUploadingStatusAsync(currentUpload, DictationStatuses.UploadError); throw; }
                                 }
                                 catch (Exception ex)
@@ -541,10 +541,10 @@ namespace Solridex.InSync.Subsystems.UploadManagement
                         }
 
                         break;
-                    case ContainerStatus.Inconclusive:
-                    case ContainerStatus.Error:
+                    case ContainerStatus.NotFound:
+                    case ContainerStatus.Failure:
                     default: throw new InvalidOperationException("Get Device Failed");
-                    case ContainerStatus.NetworkConnectionFailure: throw new UploadConnectionException("GetDevice Connection Failure");
+                    case ContainerStatus.ConnectionFailure: throw new UploadConnectionException("GetDevice Connection Failure");
                 }
 
                 // Add dictation if file URI is null
@@ -573,10 +573,10 @@ namespace Solridex.InSync.Subsystems.UploadManagement
                             }
                             break;
 
-                        case ContainerStatus.Inconclusive:
-                        case ContainerStatus.Error:
+                        case ContainerStatus.NotFound:
+                        case ContainerStatus.Failure:
                         default: throw new InvalidOperationException("Post Device Failed");
-                        case ContainerStatus.NetworkConnectionFailure: throw new UploadConnectionException("Post Device Connection Failure");
+                        case ContainerStatus.ConnectionFailure: throw new UploadConnectionException("Post Device Connection Failure");
                     }
                 }
 
@@ -602,7 +602,7 @@ namespace Solridex.InSync.Subsystems.UploadManagement
                 archiveDictationInfo.Clone(currentUpload);
                 DateTimeOffset dateDictated = archiveDictationInfo.DateDictated ?? DateTimeOffset.Now;
                 archiveDictationInfo.DateSent = DateTimeOffset.Now;
-                archiveDictationInfo.DictationStatus = DictationStatuses.Uploaded.GetDisplayName();
+                archiveDictationInfo.DictationStatus = DictationStatuses.InTransciption.GetDisplayName();
                 // Built from day of year and whole seconds since midnight, with no padding; for
                 // example 5 February at 00:01:40 gives "36" and "100", which is "36100".
                 archiveDictationInfo.ReceiptCode = (dateDictated.DayOfYear.ToString() + Math.Truncate(dateDictated.TimeOfDay.TotalSeconds).ToString());

@@ -738,7 +738,7 @@ namespace Solridex.InSync.Subsystems.WindowsHook {
         }
 
         private nint SessionChangeMessageHook(nint hwnd, int msg, nint wParam, nint lParam, ref bool handled) {
-            if(msg == PInvokeSessions.WM_WTS_SESSION_CHANGE) {
+            if(msg == PInvokeSessions.WM_WTSSESSION_CHANGE) {
                 this.traceSource.TraceEvent(TraceEventType.Start, 0, "SessionChangeMessageHook");
                 try {
 

@@ -8,6 +8,7 @@ using System.Windows.Input;
 using Solridex.InSync.Subsystems.Database.Entities;
 using Solridex.InSync.HeaderConfigurations;
 using Solridex.InSync.ValueConverters;
+using Solridex.InSync.Wpf.ValueConverters;
 using Solridex.InSync.ViewModels;
 using Solridex.InSync.Windows.Recording.ViewModels;
 using Solridex.Model.HeaderConfiguration;
@@ -262,7 +263,7 @@ namespace Solridex.InSync.Windows.ArtifactSearch
 
                 dataGridTextColumn.Binding = binding;
                 dataGridTextColumn.Header = column.Field.ApplyVisitor(fieldLabelVisitor,column.Label);
-                Tag.SetText(dataGridTextColumn, columnHashText);
+                Solridex.WpfPatterns.AttachedProperties.Tag.SetText(dataGridTextColumn, columnHashText);
                 dataGrid.Columns.Add(dataGridTextColumn);
             }
         }

@@ -6,9 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
 using Solridex.InSync.Common;
-using Solridex.InSync.ServiceProxy.DataContracts;
 using Solridex.InSync.Windows.Authentication.ViewModels;
-using Solridex.InSync.Windows.Authentication.Views;
 using Solridex.WpfPatterns;
 
 namespace Solridex.InSync.Windows.Authentication

@@ -4,8 +4,6 @@ using System.Windows.Controls;
 using Solridex.InSync.Packages;
 using Solridex.InSync.Windows.Home.ViewModels;
 using Solridex.InSync.Wpf.Controls;
-using Solridex.InSync.Wpf.Controls.Utilities;
-using Solridex.InSync.Wpf.Patterns;
 using Solridex.InSync.Wpf.ValueConverters;
 
 namespace Solridex.InSync.Windows.Home

@@ -3,8 +3,6 @@ using System.Windows.Controls;
 using Solridex.InSync.Packages;
 using Solridex.InSync.Windows.Home.ViewModels;
 using Solridex.InSync.Wpf.Controls;
-using Solridex.InSync.Wpf.Controls.Utilities;
-using Solridex.InSync.Wpf.Patterns;
 
 namespace Solridex.InSync.Windows.Home
 {

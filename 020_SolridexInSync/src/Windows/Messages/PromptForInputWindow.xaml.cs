@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Solridex.InSync.Common;
-using Solridex.InSync.Service;
-using Solridex.InSync.Services;
 using Solridex.InSync.Windows.Recording.ViewModels;
 using Solridex.InSync.Windows.Messages.ViewModels;
 

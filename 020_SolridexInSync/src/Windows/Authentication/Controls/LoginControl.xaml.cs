@@ -39,7 +39,7 @@ namespace Solridex.InSync.Windows.Authentication.Controls
                 return;
             }
 
-            this.AuthenticationViewModel.Password = this.textBoxPassword.Password;
+            this.AuthenticationViewModel.Password = this.textBoxPassword.SecurePassword;
         }
     }
 }

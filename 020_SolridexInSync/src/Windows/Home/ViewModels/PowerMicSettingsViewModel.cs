@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows.Input;
-using Solridex.InSync.Resources;
 using Solridex.InSync.Subsystems.MicrophoneManagement;
 using Solridex.InSync.ViewModels;
 

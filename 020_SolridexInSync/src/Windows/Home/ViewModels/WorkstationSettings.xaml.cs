@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using Solridex.DataFlow;
 using Solridex.InSync.ViewModels;
-using Solridex.InSync.Windows.Commands;
 using Solridex.InSync.Windows.Home.Sinks;
 
 namespace Solridex.InSync.Windows.Home.ViewModels

@@ -1,5 +1,4 @@
 using Solridex.InSync.Common;
-using Solridex.InSync.Service;
 using System.ComponentModel;
 
 namespace Solridex.InSync.Windows.Messages.ViewModels

@@ -1,5 +1,4 @@
 using Solridex.InSync.Common;
-using Solridex.InSync.Service;
 using System;
 using System.ComponentModel;
 

@@ -67,7 +67,7 @@ namespace Solridex.InSync.Windows.Recording.Controls
 			ScheduleListBox.Items.SortDescriptions.Clear();
 			// With no controller, the list sorts by appointment date, the same as any unlisted
 			// ScheduleSort value.
-			switch (RecordingController == null ? ScheduleSort.AppointmentDate : RecordingController.SelectedScheduleSort)
+			switch (RecordingController == null ? ScheduleSort.StartTime : RecordingController.SelectedScheduleSort)
 			{
 				case ScheduleSort.PatientName_FirstName:
 					ScheduleListBox.Items.SortDescriptions.Add(new System.ComponentModel.SortDescription("Patient.Name.First", System.ComponentModel.ListSortDirection.Ascending));

@@ -65,7 +65,7 @@ namespace Solridex.InSync.Windows.Recording.ViewModels
       IsUpdatingTemplates = false;
       CurrentRecordingMode = RecordingMode.Append;
       IsOnHoldScheduleView = false;
-      SelectedScheduleSort = ScheduleSort.Time;
+      SelectedScheduleSort = ScheduleSort.StartTime;
       UncompletedDictations = 0;
       IsUpdatingAppointment = false;
       // Both favourite filters start switched on.

@@ -3,8 +3,6 @@ using System.ComponentModel;
 using System.Security.Policy;
 
 using Solridex.Core;
-using Solridex.InSync.Args;
-using Solridex.InSync.Recording.ViewModels;
 
 namespace Solridex.InSync.Windows.Recording.ViewModels
 {

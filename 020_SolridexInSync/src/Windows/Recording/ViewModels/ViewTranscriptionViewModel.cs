@@ -2,9 +2,6 @@ using System.ComponentModel;
 using System.IO;
 
 using Solridex.Core;
-using Solridex.InSync.API;
-using Solridex.InSync.Args;
-using Solridex.InSync.Recording.ViewModels;
 
 using Solridex.InSync.ViewModels;
 
