@@ -6,7 +6,7 @@ using System.Windows.Controls;
 namespace Solridex.InSync.Wpf.Controls
 {
 	/// <summary>
-	/// A window that shows one page at a time with Back, Next, Finish and Cancel. The Sink decides
+	/// A window that shows one page at a time with Back, Next, Finish, Close and Cancel. The Sink decides
 	/// the pages: Next and Finish are handed to it, Back returns to the page shown before.
 	/// </summary>
 	public partial class Wizard : Window
@@ -111,6 +111,11 @@ namespace Solridex.InSync.Wpf.Controls
 		private async void FinishButton_Click(object sender, RoutedEventArgs e)
 		{
 			await FinishAsync();
+		}
+
+		private void CloseButton_Click(object sender, RoutedEventArgs e)
+		{
+			Close();
 		}
 
 		private void CancelButton_Click(object sender, RoutedEventArgs e)

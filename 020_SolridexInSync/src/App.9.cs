@@ -307,10 +307,14 @@ namespace Solridex.InSync
 			async void OnAddServer(bool isAddAllowed)
 			{
 				selectRegionViewModel.AddRegionViewModel = CreateAddRegionViewModel();
-				await loginWindow.NavigateAsync(new AddRegionPage { AddRegionViewModel = selectRegionViewModel.AddRegionViewModel }, cancellationToken);
-				// Back runs once NavigateAsync returns, putting the window back on the region
-				// list.
-				await loginWindow.BackAsync(cancellationToken);
+				// The region is chosen with no login window open, so the add form is a dialog of
+				// its own; an added region is listed and selected.
+				var server = await AskToAddRegionAsync(selectRegionViewModel.AddRegionViewModel, cancellationToken);
+				if (server != null)
+				{
+					selectRegionViewModel.Servers = ViewModelFactory.Create(connectionSettingsSubsystem.Servers, server.Id);
+					selectRegionViewModel.Server = selectRegionViewModel.Servers.FirstOrDefault(i => i.Id == server.Id);
+				}
 			}
 		}
 
@@ -332,9 +336,9 @@ namespace Solridex.InSync
 			source.Fill(addRegionViewModel);
 			return addRegionViewModel;
 
-			async void OnCancelAddServerViewModel(AddRegionViewModel viewModel)
+			void OnCancelAddServerViewModel(AddRegionViewModel viewModel)
 			{
-				await loginWindow.BackAsync(CancellationToken.None);
+				viewModel.IsDone = true;
 			}
 
 			async void OnAddServer(string id, string name, Uri address)

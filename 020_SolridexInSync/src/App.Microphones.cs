@@ -42,6 +42,8 @@ namespace Solridex.InSync
                 new MicrophoneProcedure(nameof(MicrophoneButton.PlayOnly), new MicrophoneProcedureFunction(RecordingFunction.Play)),
                 new MicrophoneProcedure(nameof(MicrophoneButton.RecordOnly), new MicrophoneProcedureFunction(RecordingFunction.Record)),
                 new MicrophoneProcedure(nameof(MicrophoneButton.Stop), new MicrophoneProcedureFunction(RecordingFunction.Pause)),
+                new MicrophoneProcedure(nameof(MicrophoneButton.SlideUp), new MicrophoneProcedureFunction(RecordingFunction.Play)),
+                new MicrophoneProcedure(nameof(MicrophoneButton.SlideDown), new MicrophoneProcedureFunction(RecordingFunction.Record)),
             };
 
             public static string GetSpeechMikePressProcedure(MicrophoneButton button) => button.ToString();

@@ -13,10 +13,10 @@ namespace Solridex.InSync.Windows.DeviceConfiguration
         public static readonly DependencyProperty ConfigureDeviceProgressViewModelProperty =
             DependencyProperty.Register("ConfigureDeviceProgressViewModel", typeof (ConfigureDeviceProgressViewModel), typeof (ProgressPage));
 
-        public static readonly DependencyProperty IsBackButtonVisibleProperty = DependencyProperty.Register("IsBackButtonVisible", typeof(bool), typeof(ProgressPage) , new UIPropertyMetadata(null));
-        public static readonly DependencyProperty IsCloseButtonVisibleProperty = DependencyProperty.Register("IsCloseButtonVisible", typeof(bool), typeof(ProgressPage) , new UIPropertyMetadata(null));
-        public static readonly DependencyProperty IsFinishButtonVisibleProperty = DependencyProperty.Register("IsFinishButtonVisible", typeof(bool), typeof(ProgressPage) , new UIPropertyMetadata(null));
-        public static readonly DependencyProperty IsNextButtonVisibleProperty = DependencyProperty.Register("IsNextButtonVisible", typeof(bool), typeof(ProgressPage) , new UIPropertyMetadata(null));
+        public static readonly DependencyProperty IsBackButtonVisibleProperty = DependencyProperty.Register("IsBackButtonVisible", typeof(bool), typeof(ProgressPage) , new UIPropertyMetadata(false));
+        public static readonly DependencyProperty IsCloseButtonVisibleProperty = DependencyProperty.Register("IsCloseButtonVisible", typeof(bool), typeof(ProgressPage) , new UIPropertyMetadata(false));
+        public static readonly DependencyProperty IsFinishButtonVisibleProperty = DependencyProperty.Register("IsFinishButtonVisible", typeof(bool), typeof(ProgressPage) , new UIPropertyMetadata(false));
+        public static readonly DependencyProperty IsNextButtonVisibleProperty = DependencyProperty.Register("IsNextButtonVisible", typeof(bool), typeof(ProgressPage) , new UIPropertyMetadata(false));
         public static readonly DependencyProperty IsCancelButtonVisibleProperty = DependencyProperty.Register("IsCancelButtonVisible", typeof(bool), typeof(ProgressPage) , new UIPropertyMetadata(false));
         
         public ConfigureDeviceProgressViewModel ConfigureDeviceProgressViewModel
