@@ -117,9 +117,10 @@ namespace Solridex.InSync.Subsystems.SingleInstance
             using (var stream = sharedMemory.CreateViewStream())
             using (var reader = new BinaryReader(stream))
             {
-                // Reading stops at the first zero byte, which the clearing below leaves after the
-                // last name.
-                while (reader.PeekChar() != -1)
+                // Reading runs to the end of the view; the zero bytes the clearing below leaves
+                // after the last name read as empty names. The end is checked on the stream, as
+                // PeekChar decodes the length prefix of a long name as text and can throw.
+                while (stream.Position < stream.Length)
                 {
                     var fileName = reader.ReadString();
                     // Empty strings are skipped rather than treated as the end.
@@ -155,7 +156,7 @@ namespace Solridex.InSync.Subsystems.SingleInstance
             using (var stream = sharedMemory.CreateViewStream())
             using (var reader = new BinaryReader(stream))
             {
-                while (reader.PeekChar() != -1)
+                while (stream.Position < stream.Length)
                 {
                     var existingfileName = reader.ReadString();
                     if (String.IsNullOrEmpty(existingfileName)) { continue; }
