@@ -44,12 +44,12 @@ namespace Solridex.ShadowSync.Model.Serializers
                 switch (xmlReader.NodeType)
                 {
                     case XmlNodeType.Element:
-                        // Only children in ShadowSyncNamespace are read. A child with a
-                        // known local name in another namespace, or in none, is skipped. ShadowSyncNamespace
+                        // Only children in this serializer's Namespace are read. A child with a
+                        // known local name in another namespace, or in none, is skipped. Namespace
                         // has to stay a constant because it is used as a case label.
                         switch (xmlReader.NamespaceURI)
                         {
-                            case ShadowSyncNamespace:
+                            case Namespace:
                                 switch (xmlReader.LocalName)
                                 {
                                     case "LastChecked":
@@ -107,12 +107,12 @@ namespace Solridex.ShadowSync.Model.Serializers
         {
             if (data.LastChecked != null)
             {
-                xmlWriter.WriteElementString("LastChecked", ShadowSyncNamespace, data.LastChecked.Value.ToAtomDateString());
+                xmlWriter.WriteElementString("LastChecked", Namespace, data.LastChecked.Value.ToAtomDateString());
             }
 
             if (data.PoolCount != null)
             {
-                xmlWriter.WriteElementString("PoolCount", ShadowSyncNamespace, data.PoolCount.Value.ToString());
+                xmlWriter.WriteElementString("PoolCount", Namespace, data.PoolCount.Value.ToString());
             }
 
             // Every write above is synchronous. Awaiting a completed task only gives the method an
@@ -148,7 +148,7 @@ namespace Solridex.ShadowSync.Model.Serializers
                     case XmlNodeType.Element:
                         switch (xmlReader.NamespaceURI)
                         {
-                            case ShadowSyncNamespace:
+                            case Namespace:
                                 switch (xmlReader.LocalName)
                                 {
                                     case "AlwaysLoadFirstPatientVisitArtifact":
@@ -242,79 +242,79 @@ namespace Solridex.ShadowSync.Model.Serializers
             // matches by local name, so order does not matter to it.
             if (data.QAIsOptional != null)
             {
-                xmlWriter.WriteElementString("QAIsOptional", ShadowSyncNamespace, data.QAIsOptional.Value.ToString());
+                xmlWriter.WriteElementString("QAIsOptional", Namespace, data.QAIsOptional.Value.ToString());
             }
 
             if (data.QAPercent != null)
             {
-                xmlWriter.WriteElementString("QAPercent", ShadowSyncNamespace, data.QAPercent.Value.ToString());
+                xmlWriter.WriteElementString("QAPercent", Namespace, data.QAPercent.Value.ToString());
             }
 
             if (data.CanCorrect != null)
             {
-                xmlWriter.WriteElementString("CanCorrect", ShadowSyncNamespace, data.CanCorrect.Value.ToString());
+                xmlWriter.WriteElementString("CanCorrect", Namespace, data.CanCorrect.Value.ToString());
             }
 
             if (data.CanChooseQALevel != null)
             {
-                xmlWriter.WriteElementString("CanChooseQALevel", ShadowSyncNamespace, data.CanChooseQALevel.Value.ToString());
+                xmlWriter.WriteElementString("CanChooseQALevel", Namespace, data.CanChooseQALevel.Value.ToString());
             }
 
             if (data.CanDeliverToClient != null)
             {
-                xmlWriter.WriteElementString("CanDeliverToClient", ShadowSyncNamespace, data.CanDeliverToClient.Value.ToString());
+                xmlWriter.WriteElementString("CanDeliverToClient", Namespace, data.CanDeliverToClient.Value.ToString());
             }
 
             if (data.CanViewPrior != null)
             {
-                xmlWriter.WriteElementString("CanViewPrior", ShadowSyncNamespace, data.CanViewPrior.Value.ToString());
+                xmlWriter.WriteElementString("CanViewPrior", Namespace, data.CanViewPrior.Value.ToString());
             }
 
             if (data.MarkPriorAsQT != null)
             {
-                xmlWriter.WriteElementString("MarkPriorAsQT", ShadowSyncNamespace, data.MarkPriorAsQT.Value.ToString());
+                xmlWriter.WriteElementString("MarkPriorAsQT", Namespace, data.MarkPriorAsQT.Value.ToString());
             }
 
             if (data.CanInvalidate != null)
             {
-                xmlWriter.WriteElementString("CanInvalidate", ShadowSyncNamespace, data.CanInvalidate.Value.ToString());
+                xmlWriter.WriteElementString("CanInvalidate", Namespace, data.CanInvalidate.Value.ToString());
             }
 
             if (data.DefaultWorkflowOverride != null)
             {
                 // DefaultWorkflowOverride is a Uri written through ToString(), which gives the
                 // canonical form; that text can differ from the string the Uri was built from.
-                xmlWriter.WriteElementString("DefaultWorkflowOverride", ShadowSyncNamespace, data.DefaultWorkflowOverride.ToString().RemoveInvalidXmlCharacters());
+                xmlWriter.WriteElementString("DefaultWorkflowOverride", Namespace, data.DefaultWorkflowOverride.ToString().RemoveInvalidXmlCharacters());
             }
 
             if (data.AlwaysSearchForPatientRelatedArtifactsOnLoad != null)
             {
-                xmlWriter.WriteElementString("AlwaysSearchForPatientRelatedArtifactsOnLoad", ShadowSyncNamespace, data.AlwaysSearchForPatientRelatedArtifactsOnLoad.Value.ToString());
+                xmlWriter.WriteElementString("AlwaysSearchForPatientRelatedArtifactsOnLoad", Namespace, data.AlwaysSearchForPatientRelatedArtifactsOnLoad.Value.ToString());
             }
 
             if (data.AlwaysShowSinglePatientArtifact != null)
             {
-                xmlWriter.WriteElementString("AlwaysShowSinglePatientArtifact", ShadowSyncNamespace, data.AlwaysShowSinglePatientArtifact.Value.ToString());
+                xmlWriter.WriteElementString("AlwaysShowSinglePatientArtifact", Namespace, data.AlwaysShowSinglePatientArtifact.Value.ToString());
             }
 
             if (data.AlwaysShowSinglePatientRelatedArtifact != null)
             {
-                xmlWriter.WriteElementString("AlwaysShowSinglePatientRelatedArtifact", ShadowSyncNamespace, data.AlwaysShowSinglePatientRelatedArtifact.Value.ToString());
+                xmlWriter.WriteElementString("AlwaysShowSinglePatientRelatedArtifact", Namespace, data.AlwaysShowSinglePatientRelatedArtifact.Value.ToString());
             }
 
             if (data.AlwaysLoadFirstPatientVisitArtifact != null)
             {
-                xmlWriter.WriteElementString("AlwaysLoadFirstPatientVisitArtifact", ShadowSyncNamespace, data.AlwaysLoadFirstPatientVisitArtifact.Value.ToString());
+                xmlWriter.WriteElementString("AlwaysLoadFirstPatientVisitArtifact", Namespace, data.AlwaysLoadFirstPatientVisitArtifact.Value.ToString());
             }
 
             if (data.AlwaysShowSinglePatientArtifactFromAuthorListing != null)
             {
-                xmlWriter.WriteElementString("AlwaysShowSinglePatientArtifactFromAuthorListing", ShadowSyncNamespace, data.AlwaysShowSinglePatientArtifactFromAuthorListing.Value.ToString());
+                xmlWriter.WriteElementString("AlwaysShowSinglePatientArtifactFromAuthorListing", Namespace, data.AlwaysShowSinglePatientArtifactFromAuthorListing.Value.ToString());
             }
 
             if (data.CanPrint != null)
             {
-                xmlWriter.WriteElementString("CanPrint", ShadowSyncNamespace, data.CanPrint.Value.ToString());
+                xmlWriter.WriteElementString("CanPrint", Namespace, data.CanPrint.Value.ToString());
             }
 
             await Task.FromResult(0);
@@ -346,7 +346,7 @@ namespace Solridex.ShadowSync.Model.Serializers
                     case XmlNodeType.Element:
                         switch (xmlReader.NamespaceURI)
                         {
-                            case ShadowSyncNamespace:
+                            case Namespace:
                                 switch (xmlReader.LocalName)
                                 {
                                     case "Id":
@@ -399,19 +399,19 @@ namespace Solridex.ShadowSync.Model.Serializers
                 // text that reaches the writer is whatever RemoveInvalidXmlCharacters returns.
                 // XmlWriter under default settings throws ArgumentException on characters XML does
                 // not allow.
-                xmlWriter.WriteElementString("Id", ShadowSyncNamespace, data.Id.ToString().RemoveInvalidXmlCharacters());
+                xmlWriter.WriteElementString("Id", Namespace, data.Id.ToString().RemoveInvalidXmlCharacters());
             }
 
             if (data.Name != null)
             {
                 // An empty Name is not null, so it is still written as an empty element and reads
                 // back as an empty string.
-                xmlWriter.WriteElementString("Name", ShadowSyncNamespace, data.Name.RemoveInvalidXmlCharacters());
+                xmlWriter.WriteElementString("Name", Namespace, data.Name.RemoveInvalidXmlCharacters());
             }
 
             if (data.Order != null)
             {
-                xmlWriter.WriteElementString("Order", ShadowSyncNamespace, data.Order.Value.ToString());
+                xmlWriter.WriteElementString("Order", Namespace, data.Order.Value.ToString());
             }
 
             await Task.FromResult(0);
@@ -442,7 +442,7 @@ namespace Solridex.ShadowSync.Model.Serializers
                     case XmlNodeType.Element:
                         switch (xmlReader.NamespaceURI)
                         {
-                            case ShadowSyncNamespace:
+                            case Namespace:
                                 switch (xmlReader.LocalName)
                                 {
                                     case "Name":
@@ -482,7 +482,7 @@ namespace Solridex.ShadowSync.Model.Serializers
         {
             if (data.Name != null)
             {
-                xmlWriter.WriteElementString("Name", ShadowSyncNamespace, data.Name.RemoveInvalidXmlCharacters());
+                xmlWriter.WriteElementString("Name", Namespace, data.Name.RemoveInvalidXmlCharacters());
             }
 
             await Task.FromResult(0);
@@ -514,7 +514,7 @@ namespace Solridex.ShadowSync.Model.Serializers
                     case XmlNodeType.Element:
                         switch (xmlReader.NamespaceURI)
                         {
-                            case ShadowSyncNamespace:
+                            case Namespace:
                                 switch (xmlReader.LocalName)
                                 {
                                     case "Info":
@@ -566,22 +566,22 @@ namespace Solridex.ShadowSync.Model.Serializers
         {
             if (data.IsUpgradeRequired != null)
             {
-                xmlWriter.WriteElementString("IsUpgradeRequired", ShadowSyncNamespace, data.IsUpgradeRequired.Value.ToString());
+                xmlWriter.WriteElementString("IsUpgradeRequired", Namespace, data.IsUpgradeRequired.Value.ToString());
             }
 
             if (data.IsUpgradeAvailable != null)
             {
-                xmlWriter.WriteElementString("IsUpgradeAvailable", ShadowSyncNamespace, data.IsUpgradeAvailable.Value.ToString());
+                xmlWriter.WriteElementString("IsUpgradeAvailable", Namespace, data.IsUpgradeAvailable.Value.ToString());
             }
 
             if (data.Info != null)
             {
-                xmlWriter.WriteElementString("Info", ShadowSyncNamespace, data.Info.RemoveInvalidXmlCharacters());
+                xmlWriter.WriteElementString("Info", Namespace, data.Info.RemoveInvalidXmlCharacters());
             }
 
             if (data.VersionNumber != null)
             {
-                xmlWriter.WriteElementString("VersionNumber", ShadowSyncNamespace, data.VersionNumber.RemoveInvalidXmlCharacters());
+                xmlWriter.WriteElementString("VersionNumber", Namespace, data.VersionNumber.RemoveInvalidXmlCharacters());
             }
 
             await Task.FromResult(0);
@@ -613,7 +613,7 @@ namespace Solridex.ShadowSync.Model.Serializers
                     case XmlNodeType.Element:
                         switch (xmlReader.NamespaceURI)
                         {
-                            case ShadowSyncNamespace:
+                            case Namespace:
                                 switch (xmlReader.LocalName)
                                 {
                                     case "IsActive":
@@ -665,29 +665,29 @@ namespace Solridex.ShadowSync.Model.Serializers
         {
             if (data.Name != null)
             {
-                xmlWriter.WriteElementString("Name", ShadowSyncNamespace, data.Name.RemoveInvalidXmlCharacters());
+                xmlWriter.WriteElementString("Name", Namespace, data.Name.RemoveInvalidXmlCharacters());
             }
 
             if (data.MaxErrorCount != null)
             {
-                xmlWriter.WriteElementString("MaxErrorCount", ShadowSyncNamespace, data.MaxErrorCount.Value.ToString());
+                xmlWriter.WriteElementString("MaxErrorCount", Namespace, data.MaxErrorCount.Value.ToString());
             }
 
             if (data.MaxErrorDeduction != null)
             {
                 // InvariantCulture keeps a dot as the decimal separator whatever the thread
                 // culture, so 2.5 is written as "2.5" and never as "2,5".
-                xmlWriter.WriteElementString("MaxErrorDeduction", ShadowSyncNamespace, data.MaxErrorDeduction.Value.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                xmlWriter.WriteElementString("MaxErrorDeduction", Namespace, data.MaxErrorDeduction.Value.ToString(System.Globalization.CultureInfo.InvariantCulture));
             }
 
             if (data.SortOrder != null)
             {
-                xmlWriter.WriteElementString("SortOrder", ShadowSyncNamespace, data.SortOrder.Value.ToString());
+                xmlWriter.WriteElementString("SortOrder", Namespace, data.SortOrder.Value.ToString());
             }
 
             if (data.IsActive != null)
             {
-                xmlWriter.WriteElementString("IsActive", ShadowSyncNamespace, data.IsActive.Value.ToString());
+                xmlWriter.WriteElementString("IsActive", Namespace, data.IsActive.Value.ToString());
             }
 
             await Task.FromResult(0);
@@ -719,7 +719,7 @@ namespace Solridex.ShadowSync.Model.Serializers
                     case XmlNodeType.Element:
                         switch (xmlReader.NamespaceURI)
                         {
-                            case ShadowSyncNamespace:
+                            case Namespace:
                                 switch (xmlReader.LocalName)
                                 {
                                     case "Comment":
@@ -770,24 +770,24 @@ namespace Solridex.ShadowSync.Model.Serializers
         {
             if (data.QARating != null)
             {
-                xmlWriter.WriteElementString("QARating", ShadowSyncNamespace, data.QARating.ToString().RemoveInvalidXmlCharacters());
+                xmlWriter.WriteElementString("QARating", Namespace, data.QARating.ToString().RemoveInvalidXmlCharacters());
             }
 
             if (data.Comment != null)
             {
-                xmlWriter.WriteElementString("Comment", ShadowSyncNamespace, data.Comment.RemoveInvalidXmlCharacters());
+                xmlWriter.WriteElementString("Comment", Namespace, data.Comment.RemoveInvalidXmlCharacters());
             }
 
             if (data.ErrorMarker != null)
             {
-                xmlWriter.WriteElementString("ErrorMarker", ShadowSyncNamespace, data.ErrorMarker.RemoveInvalidXmlCharacters());
+                xmlWriter.WriteElementString("ErrorMarker", Namespace, data.ErrorMarker.RemoveInvalidXmlCharacters());
             }
 
             if (data.DictationTime != null)
             {
                 // DictationTime is written with ToAtomString, the counterpart of the reader used
                 // for it in ReadQAFeedbackRatingAsync.
-                xmlWriter.WriteElementString("DictationTime", ShadowSyncNamespace, data.DictationTime.Value.ToAtomString());
+                xmlWriter.WriteElementString("DictationTime", Namespace, data.DictationTime.Value.ToAtomString());
             }
 
             await Task.FromResult(0);
@@ -818,7 +818,7 @@ namespace Solridex.ShadowSync.Model.Serializers
                     case XmlNodeType.Element:
                         switch (xmlReader.NamespaceURI)
                         {
-                            case ShadowSyncNamespace:
+                            case Namespace:
                                 switch (xmlReader.LocalName)
                                 {
                                     case "Description":
@@ -862,17 +862,17 @@ namespace Solridex.ShadowSync.Model.Serializers
         {
             if (data.Name != null)
             {
-                xmlWriter.WriteElementString("Name", ShadowSyncNamespace, data.Name.RemoveInvalidXmlCharacters());
+                xmlWriter.WriteElementString("Name", Namespace, data.Name.RemoveInvalidXmlCharacters());
             }
 
             if (data.Description != null)
             {
-                xmlWriter.WriteElementString("Description", ShadowSyncNamespace, data.Description.RemoveInvalidXmlCharacters());
+                xmlWriter.WriteElementString("Description", Namespace, data.Description.RemoveInvalidXmlCharacters());
             }
 
             if (data.IsActive != null)
             {
-                xmlWriter.WriteElementString("IsActive", ShadowSyncNamespace, data.IsActive.Value.ToString());
+                xmlWriter.WriteElementString("IsActive", Namespace, data.IsActive.Value.ToString());
             }
 
             await Task.FromResult(0);
@@ -904,7 +904,7 @@ namespace Solridex.ShadowSync.Model.Serializers
                     case XmlNodeType.Element:
                         switch (xmlReader.NamespaceURI)
                         {
-                            case ShadowSyncNamespace:
+                            case Namespace:
                                 switch (xmlReader.LocalName)
                                 {
                                     case "Category":
@@ -960,34 +960,34 @@ namespace Solridex.ShadowSync.Model.Serializers
         {
             if (data.Category != null)
             {
-                xmlWriter.WriteElementString("Category", ShadowSyncNamespace, data.Category.ToString().RemoveInvalidXmlCharacters());
+                xmlWriter.WriteElementString("Category", Namespace, data.Category.ToString().RemoveInvalidXmlCharacters());
             }
 
             if (data.Description != null)
             {
-                xmlWriter.WriteElementString("Description", ShadowSyncNamespace, data.Description.RemoveInvalidXmlCharacters());
+                xmlWriter.WriteElementString("Description", Namespace, data.Description.RemoveInvalidXmlCharacters());
             }
 
             if (data.Points != null)
             {
                 // As with MaxErrorDeduction, the invariant culture fixes the separator; for
                 // example, -0.25 is written as "-0.25".
-                xmlWriter.WriteElementString("Points", ShadowSyncNamespace, data.Points.Value.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                xmlWriter.WriteElementString("Points", Namespace, data.Points.Value.ToString(System.Globalization.CultureInfo.InvariantCulture));
             }
 
             if (data.SortOrder != null)
             {
-                xmlWriter.WriteElementString("SortOrder", ShadowSyncNamespace, data.SortOrder.Value.ToString());
+                xmlWriter.WriteElementString("SortOrder", Namespace, data.SortOrder.Value.ToString());
             }
 
             if (data.IsActive != null)
             {
-                xmlWriter.WriteElementString("IsActive", ShadowSyncNamespace, data.IsActive.Value.ToString());
+                xmlWriter.WriteElementString("IsActive", Namespace, data.IsActive.Value.ToString());
             }
 
             if (data.Shortcut != null)
             {
-                xmlWriter.WriteElementString("Shortcut", ShadowSyncNamespace, data.Shortcut.RemoveInvalidXmlCharacters());
+                xmlWriter.WriteElementString("Shortcut", Namespace, data.Shortcut.RemoveInvalidXmlCharacters());
             }
 
             await Task.FromResult(0);
@@ -1019,7 +1019,7 @@ namespace Solridex.ShadowSync.Model.Serializers
                     case XmlNodeType.Element:
                         switch (xmlReader.NamespaceURI)
                         {
-                            case ShadowSyncNamespace:
+                            case Namespace:
                                 switch (xmlReader.LocalName)
                                 {
                                     case "CanChangeIsFeedbackGraded":
@@ -1071,22 +1071,22 @@ namespace Solridex.ShadowSync.Model.Serializers
         {
             if (data.Program != null)
             {
-                xmlWriter.WriteElementString("Program", ShadowSyncNamespace, data.Program.ToString().RemoveInvalidXmlCharacters());
+                xmlWriter.WriteElementString("Program", Namespace, data.Program.ToString().RemoveInvalidXmlCharacters());
             }
 
             if (data.IsFeedbackGraded != null)
             {
-                xmlWriter.WriteElementString("IsFeedbackGraded", ShadowSyncNamespace, data.IsFeedbackGraded.Value.ToString());
+                xmlWriter.WriteElementString("IsFeedbackGraded", Namespace, data.IsFeedbackGraded.Value.ToString());
             }
 
             if (data.CanChangeIsFeedbackGraded != null)
             {
-                xmlWriter.WriteElementString("CanChangeIsFeedbackGraded", ShadowSyncNamespace, data.CanChangeIsFeedbackGraded.Value.ToString());
+                xmlWriter.WriteElementString("CanChangeIsFeedbackGraded", Namespace, data.CanChangeIsFeedbackGraded.Value.ToString());
             }
 
             if (data.RatingsEnabled != null)
             {
-                xmlWriter.WriteElementString("RatingsEnabled", ShadowSyncNamespace, data.RatingsEnabled.Value.ToString());
+                xmlWriter.WriteElementString("RatingsEnabled", Namespace, data.RatingsEnabled.Value.ToString());
             }
 
             await Task.FromResult(0);

@@ -17,6 +17,7 @@ namespace Solridex.ShadowSync.Model.Serializers
         /// switch.
         /// </summary>
         private const string ShadowSyncNamespace = "http://solridex.com/ShadowSync";
+        private const string Namespace = ShadowSyncNamespace;
         private const string LegacyUserFieldsNamespace = "http://solridex.com/Transcription/LegacyUserFields";
 
         /// <summary>
