@@ -267,7 +267,6 @@ namespace Solridex.InSync
             this.preferences.CustomUploadFileNameList = securitySettings.CurrentFileNamingOptionList?.Select(i => i.Value).ToList();
 
             var workstationSettings = options.WorkstationSettings;
-            this.preferences.RunOnStartup = workstationSettings.RunOnStartup == true;
             this.preferences.ShowHomeWindowOnStartup = workstationSettings.ShowHomeWindowOnStartup == true;
             this.preferences.SuppressPromptToConfigure = workstationSettings.NoPromptToConfigureWhenConnected == true;
             this.preferences.HideAvailableUpgrades = workstationSettings.HideAvailableUpgrades == true;
@@ -321,6 +320,10 @@ namespace Solridex.InSync
                     myFavorites.DefaultLocation?.Id,
                     operation);
             }
+
+            // Last: the change starts the elevated copy, which throws when elevation is refused,
+            // and only this choice is then lost.
+            this.preferences.RunOnStartup = workstationSettings.RunOnStartup == true;
         }
     }
 }

@@ -192,8 +192,9 @@ namespace Solridex.InSync
         }
 
         /// <summary>
-        /// An available upgrade is offered unless the preferences hide it; closing the window goes
-        /// on with this version, and starting the upgrade ends the application.
+        /// An available upgrade is offered unless the preferences hide it; the window's choice to
+        /// hide them is kept in the preferences. Closing the window goes on with this version, and
+        /// starting the upgrade ends the application.
         /// </summary>
         async Task IVersionSubsystemSink.OnCurrentProgramVersionUpgradeAvailableAsync(UpgradeProgramViewModel upgradeProgramViewModel)
         {
@@ -208,6 +209,7 @@ namespace Solridex.InSync
                 upgradeProgramViewModel.Upgrade = (sender, e) => isUpgrading = this.OnUpgradeProgram(upgradeProgramViewModel, window);
                 this.analyticsSubsystem.TrackWindow(Subsystems.Analytics.AnalyticsPages.UpgradeAvailable, window);
                 window.ShowDialog();
+                this.preferences.HideAvailableUpgrades = upgradeProgramViewModel.HideAvailableUpgrades == true;
                 if (isUpgrading)
                 {
                     this.Shutdown((int)ExitCodes.DoUpgrade);

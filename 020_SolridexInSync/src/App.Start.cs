@@ -107,6 +107,7 @@ namespace Solridex.InSync
                     VersionNumber = this.Version,
                     UncompletedDictations = 0,
                     UserSession = session,
+                    ConnectionStatus = this.networkSubsystem.NetworkStatus,
                 };
                 this.homeViewModel.RecordDictationCommand = new ActionCommand(async () => await this.StartDictationAsync(createNew: true));
                 this.homeViewModel.ChangeRegionCommand = new ActionCommand(async () => await this.ChangeRegionAsync(CancellationToken.None));

@@ -567,9 +567,9 @@ namespace ShadowSyncServer
 
         /// <summary>
         /// A version as seen from a program that runs it: whether a later one is out, and whether
-        /// it is below the version the program requires.
+        /// it is below the version the program requires; its download address is the Download link.
         /// </summary>
-        private Task<HttpResponseMessage> VersionAsync((int Id, Solridex.ShadowSync.Model.Program Program, string Required, List<ProgramVersion> Versions) program, ProgramVersion version)
+        private Task<HttpResponseMessage> VersionAsync((int Id, Solridex.ShadowSync.Model.Program Program, string Required, List<ProgramVersion> Versions, List<string> Downloads) program, ProgramVersion version)
         {
             var latest = program.Versions.Max(i => new Version(i.VersionNumber));
             version.IsUpgradeAvailable = new Version(version.VersionNumber) < latest;
@@ -577,7 +577,8 @@ namespace ShadowSyncServer
 
             var path = "Program/" + program.Id;
             return AtomAsync(Entry(store.Url(path + "/Version/" + (program.Versions.IndexOf(version) + 1)), program.Program.Name + " " + version.VersionNumber, Model(version, "ProgramVersion"),
-                Related("Program", path)));
+                Related("Program", path),
+                Related("Download", program.Downloads[program.Versions.IndexOf(version)])));
         }
 
         private Task<HttpResponseMessage> GetProgramAsync(Call call)

@@ -103,7 +103,7 @@ namespace ShadowSyncServer
         public List<PatientOrder> Orders { get; } = new List<PatientOrder>();
         public List<TemplateRecord> Templates { get; } = new List<TemplateRecord>();
         public List<TranscriptionRecord> Transcriptions { get; } = new List<TranscriptionRecord>();
-        public List<(int Id, Solridex.ShadowSync.Model.Program Program, string Required, List<ProgramVersion> Versions)> Programs { get; } = new List<(int, Solridex.ShadowSync.Model.Program, string, List<ProgramVersion>)>();
+        public List<(int Id, Solridex.ShadowSync.Model.Program Program, string Required, List<ProgramVersion> Versions, List<string> Downloads)> Programs { get; } = new List<(int, Solridex.ShadowSync.Model.Program, string, List<ProgramVersion>, List<string>)>();
 
         public List<DeviceRecord> Devices { get; } = new List<DeviceRecord>();
         public List<DictationRecord> Dictations { get; } = new List<DictationRecord>();
@@ -234,7 +234,8 @@ namespace ShadowSyncServer
                         (int)element.Attribute("Id"),
                         await ReadAsync<Solridex.ShadowSync.Model.Program>(element.Element(s + "Program")),
                         (string)element.Attribute("Required"),
-                        await ReadAllAsync<ProgramVersion>(element.Elements(s + "ProgramVersion"))));
+                        await ReadAllAsync<ProgramVersion>(element.Elements(s + "ProgramVersion")),
+                        element.Elements(s + "ProgramVersion").Select(i => (string)i.Attribute("Download")).ToList()));
                     break;
                 default:
                     throw new InvalidOperationException("Unknown element in the data file: " + element.Name);

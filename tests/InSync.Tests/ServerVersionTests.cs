@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Security.Cryptography;
 using System.Threading;
@@ -91,9 +92,27 @@ namespace Solridex.InSync.Tests
 			var current = await versions.GetCurrentProgramVersionAsync(sink.Program, running, ct);
 
 			Assert.Equal("6.1.0", latest.VersionNumber);
+			Assert.Equal(fixture.Url("Downloads/InSync-6.1.0.exe"), latest.UpgradeUri);
 			Assert.Equal(running, current.VersionNumber);
 			Assert.Equal(required, current.IsUpgradeRequired);
 			Assert.Equal(available, current.IsUpgradeAvailable);
+		}
+
+		/// <summary>
+		/// The version InSync.exe is built with, as App.Version reads it from the file, is one the
+		/// stand-in knows and needs no upgrade: validation routes it to valid and the start goes on.
+		/// </summary>
+		[Fact]
+		public async Task TheBuiltVersionIsValid()
+		{
+			var file = FileVersionInfo.GetVersionInfo(typeof(VersionSubsystem).Assembly.Location);
+			var running = $"{file.FileMajorPart}.{file.FileMinorPart}.{file.FileBuildPart}";
+
+			var current = await new VersionSubsystem(new Sink(await fixture.ProxyAsync(), folder)).GetCurrentProgramVersionAsync(Programs.InSync, running, CancellationToken.None);
+
+			Assert.Equal(running, current.VersionNumber);
+			Assert.False(current.IsUpgradeRequired);
+			Assert.False(current.IsUpgradeAvailable);
 		}
 
 		/// <summary>

@@ -62,8 +62,9 @@ namespace Solridex.InSync.Subsystems.Database
 		#region Startup
 
 		/// <summary>
-		/// Reads the file when there is one. A file that cannot be read is traced and the database
-		/// starts empty; it fills again with the next login.
+		/// Reads the file when there is one, under what this run has already written (a login at
+		/// start comes first), which stays as it is. A file that cannot be read is traced and left
+		/// out; the database fills again with the next login.
 		/// </summary>
 		public async Task InitializeAsync(string databaseFilePath)
 		{
@@ -78,12 +79,25 @@ namespace Solridex.InSync.Subsystems.Database
 
 				try
 				{
-					await LoadAsync();
+					var file = new DatabaseSubsystem { databaseFilePath = databaseFilePath };
+					await file.LoadAsync();
+					lock (lockObject)
+					{
+						foreach (var (written, read) in Tables().Zip(file.Tables(), (i, j) => (i, j)))
+						{
+							foreach (System.Collections.DictionaryEntry entry in read)
+							{
+								if (!written.Contains(entry.Key))
+								{
+									written[entry.Key] = entry.Value;
+								}
+							}
+						}
+					}
 				}
 				catch (Exception ex)
 				{
 					traceSource.TraceEvent(TraceEventType.Error, 0, "An error occurred while loading the database: {0}", ex);
-					Clear();
 				}
 			}
 			finally
@@ -318,16 +332,13 @@ namespace Solridex.InSync.Subsystems.Database
 			}
 		}
 
-		private void Clear()
+		/// <summary>
+		/// Every table of entities and links, in the same order for each instance.
+		/// </summary>
+		private System.Collections.IDictionary[] Tables()
 		{
-			lock (lockObject)
-			{
-				foreach (var entities in new System.Collections.IDictionary[] { logins, users, clients, clientSettings, labels, contactInfos, documentTypes, locations, headerConfigurations,
-					userForLogin, clientForUser, clientSettingsForClient, labelsForClient, contactInfoForUser, documentTypeForUser, locationForUser, headerConfigurationsForClient, locationsForClient })
-				{
-					entities.Clear();
-				}
-			}
+			return new System.Collections.IDictionary[] { logins, users, clients, clientSettings, labels, contactInfos, documentTypes, locations, headerConfigurations,
+				userForLogin, clientForUser, clientSettingsForClient, labelsForClient, contactInfoForUser, documentTypeForUser, locationForUser, headerConfigurationsForClient, locationsForClient };
 		}
 
 		#endregion
