@@ -99,7 +99,7 @@ namespace ShadowSyncServer
         /// The visits scheduled for the user, and where to search appointments.
         /// </summary>
         private Task<HttpResponseMessage> GetAppointmentsAsync(Call call) => WithUser(call, user =>
-            AtomAsync(Feed(call.Url, "Appointments", store.Visits.Where(i => i.ScheduleResource == user.User.Id).Select(VisitEntry),
+            AtomAsync(Feed(call.Url, "Appointments", store.Visits.Where(i => user.Resources.Contains(i.ScheduleResource)).Select(VisitEntry),
                 Related("Search", ClientPath + "/Artifacts/Search"))));
 
         private Task<HttpResponseMessage> GetDictationTemplatesAsync(Call call) => WithUser(call, user =>
@@ -441,7 +441,7 @@ namespace ShadowSyncServer
         private void Transcribe(DictationRecord record)
         {
             var info = record.Info;
-            var visit = store.Visits.FirstOrDefault(i => i.Id == info.PatientVisit);
+            var visit = store.Visits.FirstOrDefault(i => i.Id == (info.PatientVisit ?? info.Appointment));
             var documentType = store.DocumentTypes.FirstOrDefault(i => i.Id == info.DocumentType);
             var transcription = new Transcription
             {

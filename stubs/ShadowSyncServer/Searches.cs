@@ -56,7 +56,12 @@ namespace ShadowSyncServer
 
             var entries = (query.Sources ?? new List<string>())
                 .SelectMany(Artifacts)
-                .Where(artifact => conditions.All(i => Matches(i.Field.ApplyVisitor(visitor, artifact), i.Data)))
+                .Where(artifact => conditions.All(i =>
+                {
+                    // A header field the data holds no value for narrows nothing.
+                    var actual = i.Field.ApplyVisitor(visitor, artifact);
+                    return actual == null && i.Field.Source == "Header" || Matches(actual, i.Data);
+                }))
                 .Select(artifact =>
                 {
                     var row = new Row
@@ -79,10 +84,11 @@ namespace ShadowSyncServer
         }
 
         /// <summary>
-        /// Text matches from its start whatever the case, a date matches the day; other values must
-        /// be equal. A parameter without a value matches anything.
+        /// Text matches from its start whatever the case, a date matches the day, a user matches
+        /// the scheduling resources that are theirs; other values must be equal. A parameter
+        /// without a value matches anything.
         /// </summary>
-        private static bool Matches(IData actual, IData wanted)
+        private bool Matches(IData actual, IData wanted)
         {
             switch (wanted)
             {
@@ -92,6 +98,8 @@ namespace ShadowSyncServer
                     return text.Data == null || actual is TextData actualText && actualText.Data != null && actualText.Data.StartsWith(text.Data, StringComparison.OrdinalIgnoreCase);
                 case DateData date:
                     return date.Data == null || actual is DateData actualDate && actualDate.Data?.Date == date.Data.Value.Date;
+                case UriData link:
+                    return Equals(actual, wanted) || actual is UriData actualLink && store.FindUser(link.Data)?.Resources.Contains(actualLink.Data) == true;
                 default:
                     return Equals(actual, wanted);
             }
@@ -185,7 +193,22 @@ namespace ShadowSyncServer
 
             private static IData Link(Uri value) => value == null ? null : new UriData { Data = value };
 
-            public IData Visit(HeaderField field, Artifact artifact) => null;
+            /// <summary>
+            /// The clinician of an artifact is its visit's scheduling resource, its location the
+            /// visit's location.
+            /// </summary>
+            public IData Visit(HeaderField field, Artifact artifact)
+            {
+                switch (field.Property)
+                {
+                    case HeaderFieldProperty.Clinician:
+                        return Link(artifact.Visit?.ScheduleResource);
+                    case HeaderFieldProperty.Location:
+                        return Link(artifact.Visit?.Location);
+                    default:
+                        return null;
+                }
+            }
 
             public IData Visit(UnknownField field, Artifact artifact) => null;
 
