@@ -135,9 +135,10 @@ namespace Solridex.InSync
         }
 
         /// <summary>
-        /// The schedule of a day: for each appointment, its recordings on this workstation and a
-        /// blank primary dictation when none of them is primary; then the recordings of the day
-        /// that have no appointment.
+        /// The schedule of a day: for each appointment, its dictations on this workstation (being
+        /// recorded, uploading or sent) and a blank primary dictation when none of them is primary;
+        /// then the dictations of the day that have no appointment. The sent ones then take their
+        /// status from the server; a failed refresh only logs.
         /// </summary>
         private async Task<List<RecordedDictationViewModel>> GetScheduleDictationsAsync(UserSessionViewModel currentSession, DateTime scheduleDate, Operation operation, CancellationToken cancellationToken)
         {
@@ -148,6 +149,9 @@ namespace Solridex.InSync
                 var matchingScheduleAppointments = await this.SearchScheduleAppointmentsAsync(currentSession, scheduleDate, cancellationToken);
                 var hiddenAppointmentIDs = this.preferences.GetHiddenAppointments(user.Id) ?? new List<Uri>();
                 var localDictations = this.cacheManagement.FindRecordingDictations(user, true).ToList();
+                localDictations.AddRange(this.cacheManagement.FindUploadingDictations(user, null, true));
+                var archivedDictations = this.cacheManagement.FindArchivedDictations(null, null, user, null, true).ToList();
+                localDictations.AddRange(archivedDictations);
                 const string trackDictation = "Scheduled";
 
                 var scheduleDictations = new List<RecordedDictationViewModel>();
@@ -184,6 +188,24 @@ namespace Solridex.InSync
                     var recordedDictation = ViewModelFactory.CreateRecordedDictation(dictation, patient, null, orders, false, this.cacheManagement);
                     recordedDictation.TrackDictation = trackDictation;
                     scheduleDictations.Add(recordedDictation);
+                }
+
+                try
+                {
+                    var workflowSearchURL = this.databaseSubsystem.GetLogin(currentSession)?.WorkflowSearchURL;
+                    var scheduledArchivedDictations = archivedDictations.Where(d => scheduleDictations.Any(i => i.FileName == d.FilePath));
+                    foreach (var archivedDictation in await this.archiveManagement.UpdateArchivedDictationsAsync(currentSession.SessionToken, workflowSearchURL, scheduledArchivedDictations))
+                    {
+                        var scheduleDictation = scheduleDictations.FirstOrDefault(i => i.FileName == archivedDictation.FilePath);
+                        if (scheduleDictation != null)
+                        {
+                            scheduleDictation.DictationStatus = archivedDictation.DictationStatus.GetValue();
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    this.traceSource.TraceEvent(TraceEventType.Error, 0, "Error in {0}: {1}", nameof(GetScheduleDictationsAsync), ex);
                 }
 
                 return scheduleDictations;
