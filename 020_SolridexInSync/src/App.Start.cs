@@ -150,6 +150,15 @@ namespace Solridex.InSync
                     }
                 };
 
+                // "Show details" shows or hides the log's patient columns at once.
+                this.dictationLogViewModel.PropertyChanged += (sender, e) =>
+                {
+                    if (e.PropertyName == nameof(DictationLogViewModel.DisplayDetailedInformation))
+                    {
+                        this.BuildDictationLogGrid();
+                    }
+                };
+
                 this.optionsViewModel.InitializeDataFlow();
                 homeController.InitializeDataFlow();
 
