@@ -891,37 +891,20 @@ namespace Solridex.InSync
         }
 
         /// <summary>
-        /// Removes the recordings of the signed-in user that were never completed, after asking.
+        /// Removes the sent dictations of this workstation and the dictation log, after asking.
         /// </summary>
         async Task IHomeControllerSink.OnDeleteDictationsAsync(HomeControllerViewModel homeController)
         {
-            var session = homeController.UserSession;
-            if (session == null)
+            if (MessageBox.Show(this.GetActiveWindow(), "All sent dictations and the dictation log will be removed. Are you sure you want to do this?", "Remove Sent Dictations", MessageBoxButton.YesNo, MessageBoxImage.Warning) != MessageBoxResult.Yes)
             {
                 return;
             }
 
-            if (MessageBox.Show(this.GetActiveWindow(), "All dictations that have not been completed will be deleted. Are you sure you want to do this?", "Delete Dictations", MessageBoxButton.YesNo, MessageBoxImage.Warning) != MessageBoxResult.Yes)
-            {
-                return;
-            }
-
-            var operation = new Operation { Description = "Delete Dictations", ShouldWaitWhenBusy = true };
+            var operation = new Operation { Description = "Remove Sent Dictations", ShouldWaitWhenBusy = true };
             await this.operationSubsystem.ExecuteAsync(operation, async op =>
             {
-                var recordingController = this.recordingControllerViewModel;
-                await this.SuspendActiveDictationAsync(recordingController, op);
-                foreach (var dictation in this.cacheManagement.FindRecordingDictations(session.User, true).ToList())
-                {
-                    if (dictation.FilePath != null && File.Exists(dictation.FilePath))
-                    {
-                        File.Delete(dictation.FilePath);
-                    }
-                    this.cacheManagement.DeleteRecordingDictation(dictation);
-                }
-                await this.cacheManagement.SaveToDiskAsync(CacheTypes.RecordingDictations);
-                this.UpdateRecordingCounts();
-                await this.LoadScheduleAsync(recordingController, session, op);
+                await this.archiveManagement.PurgeArchiveAsync();
+                await this.LoadDictationLogAsync(homeController.DictationLog);
             });
         }
 
