@@ -603,9 +603,6 @@ namespace Solridex.InSync
             var recordingController = this.recordingControllerViewModel;
             recordingController.Initialize();
             recordingController.CurrentDictation = dictation;
-            recordingController.SelectedUser = dictation.User;
-            recordingController.SelectedDocumentType = dictation.DocumentType;
-            recordingController.SelectedLocation = dictation.Location;
 
             WaveFile recordedFile = null;
             var fileName = dictation.FileName;
@@ -621,6 +618,10 @@ namespace Solridex.InSync
             recordingController.HasData = recordedFile != null && !dictation.IsRecordingComplete && dictation.DictationLength > TimeSpan.Zero;
 
             await this.OnSessionChangeAsync(recordingController, dictation, null, operation);
+            // After the session change, which fills in the defaults.
+            recordingController.SelectedUser = dictation.User;
+            recordingController.SelectedDocumentType = dictation.DocumentType;
+            recordingController.SelectedLocation = dictation.Location;
         }
 
         async Task IJobSubsystemListener.OnDictationActivatedAsync(RecordedDictationViewModel dictation)

@@ -260,6 +260,11 @@ namespace Solridex.InSync
             recordingController.FastForward = OnDictation("Fast Forward", op => { this.audioPlayerSubsystem.FastForward(); return Task.CompletedTask; });
             recordingController.JumpToStart = OnDictation("Jump To Start", op => { this.audioPlayerSubsystem.JumpToStart(); return Task.CompletedTask; });
             recordingController.JumpToEnd = OnDictation("Jump To End", op => { this.audioPlayerSubsystem.JumpToEnd(); return Task.CompletedTask; });
+            // When a drag of the position slider ends, playback moves to where it was dragged.
+            var jumpToPosition = OnDictation("Jump To", op => { this.audioPlayerSubsystem.JumpTo(recordingController.RecordingPosition ?? TimeSpan.Zero); return Task.CompletedTask; });
+            source.Property(nameof(RecordingControllerViewModel.DragStarted), i => i.DragStarted).Attach(
+                dragStarted => { if (dragStarted == false) jumpToPosition.Execute(null); },
+                () => { });
             recordingController.Record = OnDictation("Record", op => this.audioPlayerSubsystem.RecordAsync(recordingController.CurrentRecordingMode, op));
             recordingController.TogglePlayback = OnDictation("Toggle Playback", op =>
             {
@@ -281,6 +286,21 @@ namespace Solridex.InSync
                     await this.audioPlayerSubsystem.RecordAsync(recordingController.CurrentRecordingMode, op);
                 }
             });
+            // While playing, play shows stop; while recording, record shows stop; otherwise record
+            // shows the recording mode.
+            FlowFactory.Join(
+                source.Property(nameof(RecordingControllerViewModel.CurrentPlaybackMode), i => i.CurrentPlaybackMode),
+                source.Property(nameof(RecordingControllerViewModel.CurrentRecordingMode), i => i.CurrentRecordingMode)).Attach(
+                modes =>
+                {
+                    recordingController.TogglePlaybackImageSource = modes.Item1 == PlaybackMode.Play ? ImagePaths.Stop : ImagePaths.Play;
+                    if (modes.Item1 == PlaybackMode.Record)
+                        recordingController.ToggleRecordImageSource = ImagePaths.Stop;
+                    else if (modes.Item1 != PlaybackMode.Play)
+                        recordingController.ToggleRecordImageSource = modes.Item2 == RecordingMode.Insert ? ImagePaths.RecordInsert
+                            : modes.Item2 == RecordingMode.Overwrite ? ImagePaths.RecordOverwrite : ImagePaths.RecordAppend;
+                },
+                () => { });
             // Append, then insert, then overwrite, then append again.
             recordingController.ToggleRecordMode = new ActionCommand(() =>
                 recordingController.CurrentRecordingMode = (RecordingMode)(((int)recordingController.CurrentRecordingMode + 1) % 3));
@@ -383,29 +403,36 @@ namespace Solridex.InSync
 
         private async Task OnSelectedDictationFieldsChangedAsync(RecordingControllerViewModel recordingController)
         {
-            var dictation = recordingController.CurrentDictation;
-            if (dictation == null || recordingController.CurrentSession == null ||
-                (recordingController.SelectedUser == dictation.User &&
-                 recordingController.SelectedDocumentType == dictation.DocumentType &&
-                 recordingController.SelectedLocation == dictation.Location))
+            if (recordingController.CurrentDictation == null || recordingController.CurrentSession == null)
             {
                 return;
             }
 
-            // The values before the change, so the header configuration they had can be compared.
-            var priorDictationValues = new RecordedDictationViewModel
-            {
-                User = dictation.User,
-                DocumentType = dictation.DocumentType,
-                Location = dictation.Location,
-                Appointment = dictation.Appointment,
-            };
-
             var operation = new Operation { Description = "Update Dictation", ShouldWaitWhenBusy = true };
             try
             {
+                // Compared once the running operation is done, as a dictation being loaded sets
+                // its fields and then the selections from them.
                 await this.operationSubsystem.ExecuteAsync(operation, async op =>
                 {
+                    var dictation = recordingController.CurrentDictation;
+                    if (dictation == null || recordingController.CurrentSession == null ||
+                        (recordingController.SelectedUser == dictation.User &&
+                         recordingController.SelectedDocumentType == dictation.DocumentType &&
+                         recordingController.SelectedLocation == dictation.Location))
+                    {
+                        return;
+                    }
+
+                    // The values before the change, so the header configuration they had can be compared.
+                    var priorDictationValues = new RecordedDictationViewModel
+                    {
+                        User = dictation.User,
+                        DocumentType = dictation.DocumentType,
+                        Location = dictation.Location,
+                        Appointment = dictation.Appointment,
+                    };
+
                     dictation.User = recordingController.SelectedUser;
                     dictation.DocumentType = recordingController.SelectedDocumentType;
                     dictation.Location = recordingController.SelectedLocation;
