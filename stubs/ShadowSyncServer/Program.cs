@@ -175,6 +175,8 @@ namespace ShadowSyncServer
             Map(HttpMethod.Get, transcription + "/Comment", GetTranscriptionCommentAsync);
             Map(HttpMethod.Get, transcription + @"/Formats/(?<f>\d+)", GetTranscriptionFormatAsync);
             Map(HttpMethod.Get, transcription + @"/Formats/(?<f>\d+)/File", GetTranscriptionFileAsync);
+            Map(HttpMethod.Get, transcription + "/Formats/Xps", GetTranscriptionXpsFormatAsync);
+            Map(HttpMethod.Get, transcription + "/Formats/Xps/File", GetTranscriptionXpsFileAsync);
 
             Map(HttpMethod.Post, "Devices", PostDeviceAsync, anonymous: true);
             Map(HttpMethod.Get, @"Devices/(?<d>\d+)", GetDeviceAsync);

@@ -260,7 +260,7 @@ namespace ShadowSyncServer
         private TranscriptionRecord FindTranscription(Call call) => store.Transcriptions.FirstOrDefault(i => i.Transcription.Id == call.Number("t"));
 
         /// <summary>
-        /// The transcription with links to its documents (one per format it has), associates,
+        /// The transcription with links to its documents (one per format it has, and XPS), associates,
         /// preliminary signatures, tags and comment.
         /// </summary>
         private Entry TranscriptionEntry(TranscriptionRecord record)
@@ -268,6 +268,7 @@ namespace ShadowSyncServer
             var path = "Transcriptions/" + record.Transcription.Id;
             var links = new List<Link> { new Link(store.Url(path), "alternate") };
             links.AddRange(record.Formats.Select((format, i) => Related(format.Title, path + "/Formats/" + (i + 1))));
+            links.Add(Related(XpsTitle, path + "/Formats/Xps"));
             links.Add(Related("Associates", path + "/Associates"));
             links.Add(Related("Preliminary Signatures", path + "/Signatures"));
             links.Add(Related("Tags", path + "/Tags"));

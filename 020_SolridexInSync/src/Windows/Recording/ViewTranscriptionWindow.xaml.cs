@@ -1,15 +1,24 @@
+using System;
 using System.ComponentModel;
+using System.IO;
+using System.IO.Packaging;
 using System.Windows;
+using System.Windows.Xps.Packaging;
 using Solridex.InSync.Windows.Recording.ViewModels;
 
 namespace Solridex.InSync.Windows.Recording
 {
     /// <summary>
-    /// Shows a transcription document: the browser shows the view model's TranscriptionStream
-    /// whenever it is set.
+    /// Shows a transcription document: the document viewer shows the view model's
+    /// TranscriptionStream, an XPS package, whenever it is set.
     /// </summary>
     public partial class ViewTranscriptionWindow : Window
     {
+        /// <summary>
+        /// The address the shown package is kept under, so the document's parts can be read from it.
+        /// </summary>
+        private static readonly Uri PackageUri = new Uri("memorystream://transcription.xps");
+
         public static readonly DependencyProperty ViewTranscriptionViewModelProperty =
             DependencyProperty.Register(nameof(ViewTranscriptionViewModel), typeof(ViewTranscriptionViewModel), typeof(ViewTranscriptionWindow));
 
@@ -52,9 +61,12 @@ namespace Solridex.InSync.Windows.Recording
 
         private void ShowDocument()
         {
-            if (ViewTranscriptionViewModel?.TranscriptionStream is System.IO.Stream stream)
+            if (ViewTranscriptionViewModel?.TranscriptionStream is Stream stream)
             {
-                webBrowser.NavigateToStream(stream);
+                PackageStore.RemovePackage(PackageUri);
+                var package = Package.Open(stream, FileMode.Open, FileAccess.Read);
+                PackageStore.AddPackage(PackageUri, package);
+                documentViewer.Document = new XpsDocument(package, CompressionOption.NotCompressed, PackageUri.AbsoluteUri).GetFixedDocumentSequence();
             }
         }
     }
