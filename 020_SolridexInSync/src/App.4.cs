@@ -416,7 +416,8 @@ namespace Solridex.InSync
             try
             {
                 OptionsViewModel options = this.optionsViewModel;
-                // Buttons are ignored until the Options view model exists.
+                // Buttons are ignored until the Options view model exists, because the procedures
+                // are read from it.
                 if (options == null)
                 {
                     return;
@@ -439,7 +440,7 @@ namespace Solridex.InSync
                 }
 
                 // Does not matter which mic...we are just getting the procedure to execute here.
-                var procedures = MicrophoneProcedures.Procedures;
+                var procedures = options.SpeechMikeSettings.Procedures.Concat(options.RecMicSettings.Procedures);
                 Trace.TraceInformation("buttonName: " + buttonName);
                 foreach (MicrophoneProcedure item in procedures)
                 {
@@ -477,6 +478,13 @@ namespace Solridex.InSync
                             // The field keeps only the latest source, and the release handler
                             // cancels only that one.
                             microphoneHoldingCancellationTokenSource = cts;
+                            // A release function other than the press function, such as hold
+                            // record's stop, runs once when the release handler cancels.
+                            if (recordingFunction != pressFunction?.RecordingFunction)
+                            {
+                                cts.Token.Register(() => ExecuteRecordingFunction(recordingFunction, recordingController, releaseFunction.RecordingFunctionParameter));
+                                return;
+                            }
                             // Repeats the release function every 500 ms for as long as the button
                             // is held. The first repeat runs 500 ms after the press, so a quick
                             // press and release runs nothing here. The loop ends only when

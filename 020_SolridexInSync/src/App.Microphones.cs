@@ -16,36 +16,11 @@ namespace Solridex.InSync
     public partial class App
     {
         /// <summary>
-        /// One procedure per microphone button, named after the button. Fast forward and rewind
-        /// repeat while the button is held.
+        /// The name of the procedure a microphone button runs; the procedures are the options'
+        /// microphone settings' Procedures.
         /// </summary>
         private static class MicrophoneProcedures
         {
-            public static readonly IEnumerable<MicrophoneProcedure> Procedures = new List<MicrophoneProcedure>
-            {
-                new MicrophoneProcedure(nameof(MicrophoneButton.NewDictation), new MicrophoneProcedureFunction(RecordingFunction.NewDictation)),
-                new MicrophoneProcedure(nameof(MicrophoneButton.Record), new MicrophoneProcedureFunction(RecordingFunction.Record)),
-                new MicrophoneProcedure(nameof(MicrophoneButton.Play), new MicrophoneProcedureFunction(RecordingFunction.Play)),
-                new MicrophoneProcedure(nameof(MicrophoneButton.JumpToStart), new MicrophoneProcedureFunction(RecordingFunction.JumpToStart)),
-                new MicrophoneProcedure(nameof(MicrophoneButton.Rewind), new MicrophoneProcedureFunction(RecordingFunction.Rewind), new MicrophoneProcedureFunction(RecordingFunction.Rewind)),
-                new MicrophoneProcedure(nameof(MicrophoneButton.FastFoward), new MicrophoneProcedureFunction(RecordingFunction.FastFoward), new MicrophoneProcedureFunction(RecordingFunction.FastFoward)),
-                new MicrophoneProcedure(nameof(MicrophoneButton.JumpToEnd), new MicrophoneProcedureFunction(RecordingFunction.JumpToEnd)),
-                new MicrophoneProcedure(nameof(MicrophoneButton.RecordMode), new MicrophoneProcedureFunction(RecordingFunction.RecordMode)),
-                new MicrophoneProcedure(nameof(MicrophoneButton.Hold), new MicrophoneProcedureFunction(RecordingFunction.Hold)),
-                new MicrophoneProcedure(nameof(MicrophoneButton.Complete), new MicrophoneProcedureFunction(RecordingFunction.Complete)),
-                new MicrophoneProcedure(nameof(MicrophoneButton.Stat), new MicrophoneProcedureFunction(RecordingFunction.ToggleStat)),
-                new MicrophoneProcedure(nameof(MicrophoneButton.RecordingWindow), new MicrophoneProcedureFunction(RecordingFunction.RecordingWindow)),
-                new MicrophoneProcedure(nameof(MicrophoneButton.Scan), new MicrophoneProcedureFunction(RecordingFunction.Scan)),
-                new MicrophoneProcedure(nameof(MicrophoneButton.HoldRecord), new MicrophoneProcedureFunction(RecordingFunction.Record)),
-                new MicrophoneProcedure(nameof(MicrophoneButton.ToggleRecord), new MicrophoneProcedureFunction(RecordingFunction.ToggleRecording)),
-                new MicrophoneProcedure(nameof(MicrophoneButton.TogglePlay), new MicrophoneProcedureFunction(RecordingFunction.TogglePlayback)),
-                new MicrophoneProcedure(nameof(MicrophoneButton.PlayOnly), new MicrophoneProcedureFunction(RecordingFunction.Play)),
-                new MicrophoneProcedure(nameof(MicrophoneButton.RecordOnly), new MicrophoneProcedureFunction(RecordingFunction.Record)),
-                new MicrophoneProcedure(nameof(MicrophoneButton.Stop), new MicrophoneProcedureFunction(RecordingFunction.Pause)),
-                new MicrophoneProcedure(nameof(MicrophoneButton.SlideUp), new MicrophoneProcedureFunction(RecordingFunction.Play)),
-                new MicrophoneProcedure(nameof(MicrophoneButton.SlideDown), new MicrophoneProcedureFunction(RecordingFunction.Record)),
-            };
-
             public static string GetSpeechMikePressProcedure(MicrophoneButton button) => button.ToString();
 
             public static string GetRecMicPressProcedure(MicrophoneButton button) => button.ToString();
