@@ -231,9 +231,9 @@ namespace Solridex.InSync.Subsystems.PACS
                         string file = null;
                         while (file == null)
                         {
-                            // The operation is completed only once the queue is empty; an
-                            // exception from the operation subsystem ends the loop through the
-                            // outer catch blocks.
+                            // The operation is completed once the queue is empty (or a queued
+                            // file waits, below); an exception from the operation subsystem ends
+                            // the loop through the outer catch blocks.
                             if (pacsXMLFiles.Count == 0)
                             {
                                 await operationSubsystem.CompleteOperationAsync(operation);
@@ -256,12 +256,19 @@ namespace Solridex.InSync.Subsystems.PACS
                         {
                             var message = await ParsePACSXMLFileAsync(file);
                             var shouldLoad = await ShouldLoadPacsMessageAsync(message, operation);
+                            // Under the Queue action a file that is not loaded stays in the folder
+                            // and at the head of the queue, and the operation ends so the open
+                            // dictation can be closed; its deactivation resumes the queue.
+                            if (!shouldLoad && (pacsSettings.DefaultPACSXmlAction ?? PACSActionTypes.Queue) == PACSActionTypes.Queue)
+                            {
+                                break;
+                            }
                             if (shouldLoad)
                             {
                                 await LoadPACSMessageAsync(message, operation);
                             }
-                            // The file is deleted whether or not the listeners chose to load it,
-                            // so every queued file is handled at most once.
+                            // Any other file is deleted whether or not the listeners chose to load
+                            // it, so it is handled at most once.
                             RemoveXMLFile(file);
                         }
                         catch (Exception ex)
@@ -274,6 +281,7 @@ namespace Solridex.InSync.Subsystems.PACS
                             OnPACSMessageFailed();
                         }
                     }
+                    await operationSubsystem.CompleteOperationAsync(operation);
                 }
                 catch (OperationTransitionException ex)
                 {
