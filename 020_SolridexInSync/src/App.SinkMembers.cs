@@ -932,9 +932,12 @@ namespace Solridex.InSync
             this.DisplayMessage("An error occurred while changing options.", "Options Error", MessageBoxImage.Error);
         }
 
+        /// <summary>
+        /// The text of the "Text" file-name option is the one typed in the box under the list, and
+        /// it is kept as typed.
+        /// </summary>
         void IHomeControllerSink.OnGetCustomFileNameOptionText(SecuritySettingsViewModel securitySettings)
         {
-            securitySettings.CustomFileNameTextOptionText = this.preferences.CustomUploadFileNameTextOptionText;
         }
 
         Task IHomeControllerSink.OnUploadFilesAsync()
