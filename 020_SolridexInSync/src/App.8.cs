@@ -472,5 +472,18 @@ namespace Solridex.InSync
             // as changed.
             myFavorites.HasChanged = false;
         }
+
+        /// <summary>
+        /// Ticks or clears every favourite of the list, and the favourites page is then changed.
+        /// </summary>
+        private void SelectAllFavorites<T>(MyFavoritesViewModel myFavorites, ObservableCollection<SelectableOptionViewModel<T>> favorites, bool isSelected)
+        {
+            foreach (var favorite in favorites)
+            {
+                favorite.IsSelected = isSelected;
+            }
+
+            myFavorites.HasChanged = true;
+        }
     }
 }

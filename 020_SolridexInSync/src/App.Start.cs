@@ -12,7 +12,9 @@ using Solridex.DataFlow;
 using Solridex.InSync.Common;
 using Solridex.InSync.Subsystems.AudioPlayer;
 using Solridex.InSync.Subsystems.Home;
+using Solridex.InSync.Subsystems.MicrophoneManagement;
 using Solridex.InSync.Subsystems.Operation;
+using Solridex.InSync.Subsystems.Preferences;
 using Solridex.InSync.ViewModels;
 using Solridex.InSync.Windows.Home.ViewModels;
 using Solridex.InSync.Windows.Recording;
@@ -191,11 +193,37 @@ namespace Solridex.InSync
             options.RecordingSettings.ResetAudioCues = new ActionCommand(() => this.OnResetAudioCues(options.RecordingSettings.RecordingPreferences));
             options.RecordingSettings.ResetHotKeys = new ActionCommand(() => this.OnResetHotKeys(options.RecordingSettings.RecordingPreferences));
 
-            options.PowerMicSettings = new PowerMicSettingsViewModel();
+            // Each PowerMic button offers every command. Reset puts back the same list after asking.
+            var powerMicCommands = new ObservableCollection<PowerMicButtonCommandViewModel>
+            {
+                ViewModelFactory.Create(MicrophoneButton.Complete),
+                ViewModelFactory.Create(MicrophoneButton.FastFoward),
+                ViewModelFactory.Create(MicrophoneButton.Hold),
+                ViewModelFactory.Create(MicrophoneButton.JumpToStart),
+                ViewModelFactory.Create(MicrophoneButton.JumpToEnd),
+                ViewModelFactory.Create(MicrophoneButton.NewDictation),
+                ViewModelFactory.Create(MicrophoneButton.TogglePlay),
+                ViewModelFactory.Create(MicrophoneButton.ToggleRecord),
+                ViewModelFactory.Create(MicrophoneButton.RecordMode),
+                ViewModelFactory.Create(MicrophoneButton.RecordingWindow),
+                ViewModelFactory.Create(MicrophoneButton.Rewind),
+                ViewModelFactory.Create(MicrophoneButton.Stat),
+                ViewModelFactory.Create(MicrophoneButton.HoldRecord),
+            };
+            options.PowerMicSettings = new PowerMicSettingsViewModel { PowerMicCommands = powerMicCommands };
+            options.PowerMicSettings.ResetSettings = new ActionCommand(() =>
+            {
+                if (MessageBox.Show(this.GetActiveWindow(), "The PowerMic settings will be reset. Are you sure you want to do this?", "Reset PowerMic Settings", MessageBoxButton.OKCancel, MessageBoxImage.Question, MessageBoxResult.OK) == MessageBoxResult.OK)
+                    options.PowerMicSettings.PowerMicCommands = powerMicCommands;
+            });
             options.RecMicSettings = new MicrophoneSettingsViewModel();
             options.SpeechMikeSettings = new MicrophoneSettingsViewModel();
 
             var pacsSettings = options.PACSSettings;
+            pacsSettings.PACSPortActionList = new ObservableCollection<SelectableOptionViewModel<PACSActionTypes>>(
+                PACSActionTypesExtensions.GetPortActionTypes().Select(i => new SelectableOptionViewModel<PACSActionTypes>(i, i.ToDisplayText())));
+            pacsSettings.PACSXmlActionList = new ObservableCollection<SelectableOptionViewModel<PACSActionTypes>>(
+                PACSActionTypesExtensions.GetXmlActionTypes().Select(i => new SelectableOptionViewModel<PACSActionTypes>(i, i.ToDisplayText())));
             pacsSettings.SelectPACSFolder = new ActionCommand(() => this.DoSelectPACSFolder(pacsSettings));
             pacsSettings.AddPACSField = new ActionCommand(async () => await this.AddPACSFieldMappingAsync(pacsSettings));
             pacsSettings.EditPACSField = new ActionCommand(async () => await this.EditPACSFieldMappingAsync(pacsSettings, pacsSettings.SelectedPACSField));
@@ -206,6 +234,17 @@ namespace Solridex.InSync
                     this.DeletePACSField(pacsSettings, field);
                 }
             });
+
+            // Select All and Deselect All tick or clear every favourite of their list, once it is loaded.
+            var myFavorites = options.MyFavorites;
+            var myFavoritesSource = new Source<MyFavoritesViewModel>();
+            var favoriteDocumentTypes = myFavoritesSource.PropertyNotNull(nameof(MyFavoritesViewModel.FavoriteDocumentTypes), i => i.FavoriteDocumentTypes);
+            var favoriteLocations = myFavoritesSource.PropertyNotNull(nameof(MyFavoritesViewModel.FavoriteLocations), i => i.FavoriteLocations);
+            myFavorites.SelectAllFavoriteDocumentTypes = CommandFactory.Create(favoriteDocumentTypes, list => this.SelectAllFavorites(myFavorites, list, true));
+            myFavorites.DeselectAllFavoriteDocumentTypes = CommandFactory.Create(favoriteDocumentTypes, list => this.SelectAllFavorites(myFavorites, list, false));
+            myFavorites.SelectAllFavoriteLocations = CommandFactory.Create(favoriteLocations, list => this.SelectAllFavorites(myFavorites, list, true));
+            myFavorites.DeselectAllFavoriteLocations = CommandFactory.Create(favoriteLocations, list => this.SelectAllFavorites(myFavorites, list, false));
+            myFavoritesSource.Fill(myFavorites);
 
             var myAccountInformation = options.MyAccountInformation;
             myAccountInformation.UpdateEmail = new ActionCommand(async () => await this.homeControllerViewModel.DoUpdateEmailAsync(myAccountInformation));
