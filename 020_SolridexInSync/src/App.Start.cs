@@ -538,8 +538,12 @@ namespace Solridex.InSync
         {
             this.homeViewModel.UserSession = userSession;
             this.dictationLogViewModel.UserSession = userSession;
+            this.optionsViewModel.WorkstationDefaults.UserSession = userSession;
+            this.optionsViewModel.SecuritySettings.UserSession = userSession;
             this.optionsViewModel.MyFavorites.UserSession = userSession;
             this.optionsViewModel.MyAccountInformation.UserSession = userSession;
+            // The favourites and both defaults of the new user are loaded from the preferences.
+            this.PopulateMyFavoritesFromPreferences(this.optionsViewModel.MyFavorites);
 
             var supportInformation = userSession?.User?.Client?.ClientSupportInformation;
             this.homeViewModel.SystemName = supportInformation?.SystemName;
