@@ -7,8 +7,8 @@ namespace Solridex.InSync
     static public class NavigationServiceExtensions
     {
         /// <summary>
-        /// Navigates to the content and completes once it has been navigated to. A failed
-        /// navigation faults the task; the token cancels the wait.
+        /// Navigates to the content and completes once it has been navigated to and loaded. A
+        /// failed navigation faults the task; the token cancels the wait.
         /// </summary>
         static public async Task NavigateAsync(this NavigationService navigationService, object content, CancellationToken cancellationToken)
         {
@@ -17,7 +17,7 @@ namespace Solridex.InSync
 
         /// <summary>
         /// Goes back to the previous entry of the journal and completes once it has been
-        /// navigated to.
+        /// navigated to and loaded.
         /// </summary>
         static public async Task GoBackAsync(this NavigationService navigationService, CancellationToken cancellationToken)
         {
@@ -27,7 +27,25 @@ namespace Solridex.InSync
         static private async Task NavigationAsync(NavigationService navigationService, System.Action navigate, CancellationToken cancellationToken)
         {
             var tcs = new TaskCompletionSource<bool>();
-            NavigatedEventHandler navigated = (sender, e) => tcs.TrySetResult(true);
+            NavigatedEventHandler navigated = (sender, e) =>
+            {
+                // The new content is loaded after Navigated, so the wait ends on its Loaded; the
+                // page's own code then finds its controls loaded.
+                if (e.Content is FrameworkElement element && !element.IsLoaded)
+                {
+                    RoutedEventHandler loaded = null;
+                    loaded = (s, a) =>
+                    {
+                        element.Loaded -= loaded;
+                        tcs.TrySetResult(true);
+                    };
+                    element.Loaded += loaded;
+                }
+                else
+                {
+                    tcs.TrySetResult(true);
+                }
+            };
             NavigationFailedEventHandler failed = (sender, e) =>
             {
                 e.Handled = true;
