@@ -45,7 +45,7 @@ namespace Solridex.InSync
             catch(Exception ex)
             {
                 traceSource.TraceEvent(TraceEventType.Error, 0, $"Exception in {nameof(LoginAsync)}: {ex}");
-                DisplayMessage("Unable to login.", "Remove Failed", MessageBoxImage.Error);
+                DisplayMessage("Unable to login.", "Login Failed", MessageBoxImage.Error);
             }
             finally
             {
@@ -68,8 +68,8 @@ namespace Solridex.InSync
                 if (credentialId == null)
                     throw new InvalidOperationException("Credential id is null");
 
-                // The username can only be removed when the password is remembered; the password
-                // option is always offered.
+                // Forgetting only the password is offered when one is remembered; the whole login
+                // can always be forgotten.
                 var removeCredentialsViewModel = CreateRemoveCredentialsViewModel(loginCredentialsViewModel.RememberPassword);
                 await AskToRemoveCredentialsAsync(removeCredentialsViewModel, loginWindow, appCancellationToken);
 
@@ -169,19 +169,19 @@ namespace Solridex.InSync
 
         #region Event handlers
         /// <summary>
-        /// Wires the three buttons of the remove dialog to one local function that records the
-        /// choice and closes the dialog.
+        /// Wires the three commands of the remove dialog to one local function that records the
+        /// choice and closes the dialog. Forgetting only the password is offered when one is
+        /// remembered.
         /// </summary>
         private RemoveCredentialsViewModel CreateRemoveCredentialsViewModel(bool rememberPassword)
         {
             var removeCredentialsViewModel = new RemoveCredentialsViewModel();
-            removeCredentialsViewModel.CanRemoveUserName = rememberPassword;
-            removeCredentialsViewModel.CanRemovePassword = true;
+            removeCredentialsViewModel.CanRemovePassword = rememberPassword;
             // Removing the username also removes the password, since the whole stored login goes
             // away.
-            removeCredentialsViewModel.RemoveUsernameClick = () => RemoveCredentials(true, true);
-            removeCredentialsViewModel.RemovePasswordClick = () => RemoveCredentials(false, true);
-            removeCredentialsViewModel.CancelClick += () => RemoveCredentials(false, false);
+            removeCredentialsViewModel.RemoveCredentialsCommand = new ActionCommand(() => RemoveCredentials(true, true));
+            removeCredentialsViewModel.RemovePasswordCommand = new ActionCommand(() => RemoveCredentials(false, true));
+            removeCredentialsViewModel.Cancel = new ActionCommand(() => RemoveCredentials(false, false));
             return removeCredentialsViewModel;
 
             void RemoveCredentials(bool shouldRemoveUserame, bool shouldRemovePassword)

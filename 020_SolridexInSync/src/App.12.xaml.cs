@@ -74,57 +74,14 @@ namespace Solridex.InSync
 				CanSaveCredentialsWithPassword = canSaveCredentialsWithPassword
 			};
 
-			saveCredentialsViewModel.SaveCredentialsCommand = new ActionCommand(() => {
-				saveCredentialsViewModel.ShouldRememberUsername = true;
-				saveCredentialsViewModel.ShouldRememberPassword = false;
-				saveCredentialsViewModel.IsDone = true;
-			});
+			saveCredentialsViewModel.SaveCredentialsCommand = new ActionCommand(() => this.SelectSaveOption(saveCredentialsViewModel, true, false));
 
-			saveCredentialsViewModel.SaveCredentialsWithPasswordCommand = new ActionCommand(() => {
-				saveCredentialsViewModel.ShouldRememberUsername = true;
-				saveCredentialsViewModel.ShouldRememberPassword = true;
-				saveCredentialsViewModel.IsDone = true;
-			});
+			saveCredentialsViewModel.SaveCredentialsWithPasswordCommand = new ActionCommand(() => this.SelectSaveOption(saveCredentialsViewModel, true, true));
 
-			saveCredentialsViewModel.Cancel = new ActionCommand(() => {
-				// Cancel closes the dialog with both remember flags false, so callers save
-				// nothing.
-				saveCredentialsViewModel.ShouldRememberUsername = false;
-				saveCredentialsViewModel.ShouldRememberPassword = false;
-				saveCredentialsViewModel.IsDone = true;
-			});
+			// Cancel closes the dialog with both remember flags false, so callers save nothing.
+			saveCredentialsViewModel.Cancel = new ActionCommand(() => this.SelectSaveOption(saveCredentialsViewModel, false, false));
 
 			return saveCredentialsViewModel;
-		}
-
-		public RemoveCredentialsViewModel CreateRemoveCredentialsViewModel(bool canRemovePassword)
-		{
-			var removeCredentialsViewModel = new RemoveCredentialsViewModel {
-				CanRemovePassword = canRemovePassword
-			};
-
-			removeCredentialsViewModel.RemoveCredentialsCommand = new ActionCommand(() => {
-				// Removing the whole login also removes its password.
-				removeCredentialsViewModel.ShouldRemoveUsername = true;
-				removeCredentialsViewModel.ShouldRemovePassword = true;
-				removeCredentialsViewModel.IsDone = true;
-			});
-
-			removeCredentialsViewModel.RemovePasswordCommand = new ActionCommand(() => {
-				removeCredentialsViewModel.ShouldRemoveUsername = false;
-				removeCredentialsViewModel.ShouldRemovePassword = true;
-				removeCredentialsViewModel.IsDone = true;
-			});
-
-			removeCredentialsViewModel.Cancel = new ActionCommand(() => {
-				// As in the save dialog, cancel closes with both flags false, which marks that
-				// nothing should be removed.
-				removeCredentialsViewModel.ShouldRemoveUsername = false;
-				removeCredentialsViewModel.ShouldRemovePassword = false;
-				removeCredentialsViewModel.IsDone = true;
-			});
-
-			return removeCredentialsViewModel;
 		}
 
 		private ChangePasswordViewModel CreateChangePasswordViewModel(string username, string clientCode, ClientPasswordComplexitySettingsViewModel passwordRequirements, CancellationToken cancellationToken)
@@ -146,87 +103,13 @@ namespace Solridex.InSync
 				// the task starts means the delegate never runs and no message is shown.
 				Task.Run(async delegate {
 
-					AuthenticationResultWithErrorData<Solridex.ShadowSync.Model.PasswordComplexitySettings> changePasswordResult = null;
-
-					viewModel.ErrorMessage = null;
-
-					viewModel.IsProcessing = true;
-
-					var client = viewModel.Client;
-
-					// A client code of "*" means no particular client, so the request sends a null
-					// client instead of the literal asterisk.
-					if (client == "*") {
-						client = null;
-					}
-
-					var loginCredentials = new LoginCredentialsViewModel {
-						UserName = viewModel.UserName,
-						ClientName = client,
-						Password = viewModel.Password
-					};
-
-					try {
-
-						changePasswordResult = await this.ProcessChangePasswordAsync(loginCredentials, viewModel.NewPassword, viewModel.VerifyPassword, viewModel.PasswordRequirements, cancellationToken);
-
-						// Every outcome except Success is also logged as an error along with its
-						// message.
-						switch (changePasswordResult) {
-
-							case AuthenticationResultWithErrorData<Solridex.ShadowSync.Model.PasswordComplexitySettings>.Success _:
-
-								viewModel.PasswordChangeSucceeded = true;
-
-								viewModel.IsDone = true;
-
-								break;
-
-							case AuthenticationResultWithErrorData<Solridex.ShadowSync.Model.PasswordComplexitySettings>.Failure failure:
-
-								viewModel.ErrorMessage = failure.ErrorMessage;
-
-								// The server may send updated password rules with the failure; they
-								// replace the displayed requirements only when present.
-								if (failure.ErrorData != null) {
-									viewModel.PasswordRequirements = ViewModelFactory.Create(failure.ErrorData);
-								}
-
-								traceSource.TraceEvent(TraceEventType.Error, 0, "Change Password Failed: " + failure.ErrorMessage);
-
-								break;
-
-							default:
-
-								viewModel.ErrorMessage = "The password was not changed.";
-
-								traceSource.TraceEvent(TraceEventType.Error, 0, "Change Password Failed");
-
-								break;
-
-						}
-
-					} catch (Exception exception) {
-
-						viewModel.ErrorMessage = "The password was not changed.";
-
-						traceSource.TraceEvent(TraceEventType.Error, 0, "Change Password Failed: " + exception.Message);
-
-					} finally {
-
-						// Runs on every path so the dialog never stays in the processing state.
-						viewModel.IsProcessing = false;
-
-					}
+					await this.DoChangePasswordAsync(viewModel, cancellationToken);
 
 				}, cancellationToken);
 			});
 
 			// Cancelling reports that the password was not changed.
-			viewModel.Cancel = new ActionCommand(() => {
-				viewModel.PasswordChangeSucceeded = false;
-				viewModel.IsDone = true;
-			});
+			viewModel.Cancel = new ActionCommand(() => this.DoCancel(viewModel));
 
 			// The view model is attached to the source only after its commands are assigned, so
 			// the canChangePassword condition watches the finished view model.

@@ -372,8 +372,10 @@ namespace Solridex.InSync
 
 			void OnCancelSelectCredentials()
 			{
-				// This cancels only the linked login source, not the application token it was
-				// created from.
+				// DidCancel is set first, so the login tells this cancel from a failure. This
+				// cancels only the linked login source, not the application token it was created
+				// from.
+				webLoginViewModel.DidCancel = true;
 				loginCancellationTokenSource.Cancel();
 			}
 		}
@@ -459,92 +461,29 @@ namespace Solridex.InSync
 			selectCredentialsViewModel.LoginWithSelectedCredentialsCommand = CommandFactory.Create(isNotLoggingIn, selectedLoginCredentials, OnLoginWithRowCredentials);
 			selectCredentialsViewModel.RemoveLoginCredentialsCommand = CommandFactory.Create(isNotLoggingIn, OnRemoveLoginCredentials);
 			source.Fill(selectCredentialsViewModel);
+			// LoginAsync and RemoveCredentialsAsync (App.12.cs) work on the login window's view
+			// models and token.
+			this.selectCredentialsViewModel = selectCredentialsViewModel;
+			this.loginViewModel = loginViewModel;
+			this.appCancellationToken = appCancellationToken;
 			return selectCredentialsViewModel;
 
 			// A new login, with no remembered credentials.
 			async void OnManualLogin(bool isNotLoggingIn)
 			{
-				await LoginWithCredentialsAsync(null);
+				await LoginAsync(null);
 			}
 
 			// The row command passes the row's credentials as its parameter first; the selected
 			// credentials command passes the selected credentials second.
 			async void OnLoginWithRowCredentials<TFirst, TSecond>(TFirst first, TSecond second)
 			{
-				await LoginWithCredentialsAsync(second as LoginCredentialsViewModel ?? first as LoginCredentialsViewModel);
+				await LoginAsync(second as LoginCredentialsViewModel ?? first as LoginCredentialsViewModel);
 			}
 
 			async void OnRemoveLoginCredentials(object parameter, bool isNotLoggingIn)
 			{
 				await RemoveCredentialsAsync(parameter as LoginCredentialsViewModel);
-			}
-
-			// Remembered credentials with both the user name and the password log in on their
-			// own; otherwise, or when that fails, the user logs in by hand. Failures are reported
-			// and never rethrown.
-			async Task LoginWithCredentialsAsync(LoginCredentialsViewModel loginCredentialsViewModel)
-			{
-				traceSource.TraceEvent(TraceEventType.Start, 0, nameof(LoginWithCredentialsAsync));
-				try
-				{
-					LoginResultViewModel loginResult =
-						loginCredentialsViewModel?.RememberUserName == true && loginCredentialsViewModel.RememberPassword
-							? await ProcessAutomaticLoginAsync(loginCredentialsViewModel, appCancellationToken)
-							: null;
-
-					if (loginResult == null)
-						loginResult = await ProcessManualLoginAsync(selectCredentialsViewModel, loginCredentialsViewModel, appCancellationToken);
-
-					loginViewModel.LoginResult = loginResult;
-				}
-				catch (Exception ex)
-				{
-					traceSource.TraceEvent(TraceEventType.Error, 0, $"Exception in {nameof(LoginWithCredentialsAsync)}: {ex}");
-					DisplayMessage("Unable to login.", "Login Failed", MessageBoxImage.Error);
-				}
-				finally
-				{
-					traceSource.TraceEvent(TraceEventType.Stop, 0);
-				}
-			}
-
-			// Asks whether to forget the whole login or only its password, then updates both the
-			// list and the stored preferences.
-			async Task RemoveCredentialsAsync(LoginCredentialsViewModel loginCredentialsViewModel)
-			{
-				traceSource.TraceEvent(TraceEventType.Start, 0, nameof(RemoveCredentialsAsync));
-				try
-				{
-					Uri credentialId = loginCredentialsViewModel?.UserId;
-					if (credentialId == null)
-						throw new InvalidOperationException("Credential id is null");
-
-					var removeCredentialsViewModel = CreateRemoveCredentialsViewModel(loginCredentialsViewModel.RememberPassword);
-					await AskToRemoveCredentialsAsync(removeCredentialsViewModel, loginWindow, appCancellationToken);
-
-					if (removeCredentialsViewModel.ShouldRemoveUsername)
-					{
-						if (!selectCredentialsViewModel.LoginCredentials.Remove(loginCredentialsViewModel))
-							throw new InvalidOperationException("Credential could not be removed from list");
-
-						preferences.RemoveRememberedLogin(credentialId);
-					}
-					else if (removeCredentialsViewModel.ShouldRemovePassword)
-					{
-						loginCredentialsViewModel.RememberPassword = false;
-						var login = ModelFactory.Create(loginCredentialsViewModel, authenticationEncryption);
-						preferences.UpdateRememberedLogin(login);
-					}
-				}
-				catch (Exception ex)
-				{
-					traceSource.TraceEvent(TraceEventType.Error, 0, $"Exception in {nameof(RemoveCredentialsAsync)}: {ex}");
-					DisplayMessage("Unable to remove login credentials.", "Remove Failed", MessageBoxImage.Error);
-				}
-				finally
-				{
-					traceSource.TraceEvent(TraceEventType.Stop, 0);
-				}
 			}
 		}
 	}

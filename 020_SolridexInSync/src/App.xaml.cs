@@ -116,6 +116,9 @@ namespace Solridex.InSync
 
         private const string APPLICATION_NAME = "InSync";
         private LoginWindow loginWindow;
+        private SelectCredentialsViewModel selectCredentialsViewModel;
+        private LoginViewModel loginViewModel;
+        private CancellationToken appCancellationToken;
         private ChangePasswordWindow changePasswordWindow;
         private const string Default_Error_Message = "Error occurred during login. Please try to login again.";
         private CancellationTokenSource scheduleCancellationTokenSource;
