@@ -1077,12 +1077,12 @@ namespace Solridex.InSync
 
         /// <summary>
         /// The servers to choose from, in sort order: those not hidden, and the one with the given
-        /// Id even when it is hidden.
+        /// Id even when it is hidden. An empty Id lists the hidden servers too.
         /// </summary>
         public static ObservableCollection<ServerViewModel> Create(IEnumerable<Server> servers, string currentServerId)
         {
             return new ObservableCollection<ServerViewModel>(servers
-                .Where(i => !(i.IsHidden ?? true) || (currentServerId != null && i.Id == currentServerId))
+                .Where(i => currentServerId == string.Empty || !(i.IsHidden ?? true) || (currentServerId != null && i.Id == currentServerId))
                 .Select(Create)
                 .OrderBy(i => i.SortPriority));
         }
