@@ -19,6 +19,7 @@ using Solridex.ShadowSync.OAuth2.Validation.CodeFlow;
 using Solridex.ShadowSync.OAuth2.Validation.RefreshToken;
 using Solridex.ShadowSync.OAuth2.Validation.UserSession;
 using Solridex.Core.Json;
+using Microsoft.IdentityModel.Tokens;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -152,7 +153,7 @@ namespace ShadowSyncServer
 
         /// <summary>
         /// The legacy login: a form with client, username, password (and new_password to replace
-        /// an expired one). 200 gives the user's entry and a session key in the Solridex-Session
+        /// the password, expired or not). 200 gives the user's entry and a session key in the Solridex-Session
         /// header; 400 bad credentials, 401 an application that may not sign in (the reason as
         /// text), 403 a user who may not dictate, 409 an expired password (the password rules),
         /// 423 a locked account (the minutes left as text, 0 for no end).
@@ -167,7 +168,7 @@ namespace ShadowSyncServer
             }
 
             var result = SignIn(form["client"], form["username"], form["password"], out var user);
-            if (result == SignInResult.PasswordExpired && form["new_password"] != null && CheckPassword(user, form["new_password"]) == null)
+            if ((result == SignInResult.Success || result == SignInResult.PasswordExpired) && form["new_password"] != null && CheckPassword(user, form["new_password"]) == null)
             {
                 user.Password = form["new_password"];
                 user.PasswordExpired = false;
@@ -258,11 +259,15 @@ namespace ShadowSyncServer
                 }
             }
 
+            // The client sends the hint as base64url(user name)|base64url(client); the box shows the
+            // user name.
+            var loginHint = Single(parameters, "login_hint");
+            var userName = loginHint != null ? Base64UrlEncoder.Decode(loginHint.Split('|')[0]) : Single(parameters, "username");
             var html =
                 "<!DOCTYPE html><html><head><title>Sign in</title></head><body>" +
                 (message == null ? "" : "<p>" + WebUtility.HtmlEncode(message) + "</p>") +
                 "<form method=\"post\" action=\"" + WebUtility.HtmlEncode(call.Request.RequestUri.ToString()) + "\">" +
-                "<label>User name <input name=\"username\" value=\"" + WebUtility.HtmlEncode(Single(parameters, "login_hint") ?? Single(parameters, "username")) + "\"></label>" +
+                "<label>User name <input name=\"username\" value=\"" + WebUtility.HtmlEncode(userName) + "\"></label>" +
                 "<label>Password <input type=\"password\" name=\"password\"></label>" +
                 "<button type=\"submit\">Sign in</button></form></body></html>";
             response.Content = new StringContent(html, System.Text.Encoding.UTF8, "text/html");
