@@ -261,6 +261,9 @@ namespace Solridex.InSync
                 myAccountInformationViewModel.NewEmail = null;
                 myAccountInformationViewModel.VerifyEmail = null;
                 myAccountInformationViewModel.EmailUpdateSucceeded = true;
+
+                // The page shows the new address and its status.
+                await this.PopulateMyAccountInformationAsync(myAccountInformationViewModel);
             }
             catch (Exception x)
             {
@@ -300,6 +303,9 @@ namespace Solridex.InSync
                 if (result == true)
                 {
                     DisplayEmailVerificationSentMessage(myAccountInformationViewModel);
+
+                    // The page shows the new status.
+                    await this.PopulateMyAccountInformationAsync(myAccountInformationViewModel);
                 }
             }
             catch (Exception x)

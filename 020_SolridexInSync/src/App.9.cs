@@ -82,6 +82,8 @@ namespace Solridex.InSync
 				if (!databaseSubsystem.TryGetLogin(userEntity.Id, out var login))
 					throw new InvalidOperationException("Failed to populate account information.");
 
+				// A fill for another user than the page showed is the first after a sign-in.
+				var isNewUser = myAccountInformation.Id != contactInfo.Id;
 				myAccountInformation.Id = contactInfo.Id;
 				myAccountInformation.Email = contactInfo.Email;
 				myAccountInformation.EmailVerificationStatus = await serviceProxy.GetEmailVerificationAsync(userSession.SessionToken, login.EmailVerificationURL, CancellationToken.None);
@@ -95,6 +97,18 @@ namespace Solridex.InSync
 				else
 				{
 					myAccountInformation.IsEmailNotVerified = false;
+				}
+
+				// After a sign-in, a missing e-mail is asked for and an unverified one is pointed
+				// out; the update window closes once the update is done.
+				if (isNewUser && string.IsNullOrEmpty(myAccountInformation.Email))
+				{
+					myAccountInformation.IsDone = false;
+					await new Windows.Home.UpdateEmailWindow { MyAccountInformationViewModel = myAccountInformation, Owner = homeWindow }.ShowDialogAsync(myAccountInformation, CancellationToken.None);
+				}
+				else if (isNewUser && myAccountInformation.IsEmailNotVerified == true)
+				{
+					await homeControllerViewModel.DoUnverifiedEmailNotificationAsync(myAccountInformation);
 				}
 			}
 
