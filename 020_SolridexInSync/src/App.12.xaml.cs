@@ -412,18 +412,7 @@ namespace Solridex.InSync
 
 			// Reset puts the device back to its default configuration, and each button then shows
 			// the command that configuration gives it, or none.
-			microphoneConfigurationViewModel.Reset = new ActionCommand(async () => {
-				try {
-					await microphone.ResetAsync();
-					foreach (var button in microphoneConfigurationViewModel.Buttons) {
-						var action = button.DeviceButtonFunction.ToMicrophoneButton(microphone, this.preferences.PowerMicSettings, this.preferences.MicrophoneSettings);
-						button.SelectedButton = action == null ? null : button.AvailableButtons.FirstOrDefault(i => i.Value == action.Value);
-					}
-				} catch (Exception ex) {
-					this.traceSource.TraceEvent(TraceEventType.Error, 0, $"Exception in Reset: {ex}");
-					this.DisplayMessage("Reset Failed. Please try again.", "Reset Failed", MessageBoxImage.Error);
-				}
-			});
+			microphoneConfigurationViewModel.Reset = new ActionCommand(async () => await this.OnResetAsync(microphone, microphoneConfigurationViewModel));
 
 			return microphoneConfigurationViewModel;
 		}

@@ -12,7 +12,7 @@ namespace Solridex.InSync {
         /// selection; false or null tries to make sure a location is chosen, falling back to the
         /// default value when none can be found.
         /// </summary>
-        private async void showLocationChooserAsync(InSync.ViewModels.TranscriptionViewModel promptViewModel, bool? value) {
+        private async void showLocationChooserAsync(Windows.DeviceDictation.ViewModels.PromptForLocationViewModel promptViewModel, bool? value) {
             if (value == true) {
                 promptViewModel.SelectedLocation = null;
             }

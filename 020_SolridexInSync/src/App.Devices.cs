@@ -5,7 +5,6 @@ namespace Solridex.InSync {
     using Solridex.InSync.ViewModels;
     using Solridex.InSync.Windows.Home.ViewModels;
     using Solridex.InSync.Wpf.Controls;
-    using Solridex.InSync.Wpf.UIPatterns;
     using System;
     using System.Diagnostics;
     using System.Linq;
@@ -16,7 +15,6 @@ namespace Solridex.InSync {
     using System.Windows.Controls;
     using Solridex.InSync.Subsystems.MicrophoneManagement;
     using System.Windows.Controls.Primitives;
-    using Solridex.InSight.Utility;
     using Solridex.InSync.Subsystems.Preferences;
 
     partial class App {
@@ -33,7 +31,7 @@ namespace Solridex.InSync {
                 // microphone's mappings after the reset.
                 await microphone.ResetAsync();
                 foreach (MicrophoneButtonConfigurationViewModel microphoneButton in microphoneConfigurationViewModel.Buttons) {
-                    MicrophoneButton? action = microphoneButton.DeviceButtonFunction.ToMicrophoneButton(microphone);
+                    MicrophoneButton? action = microphoneButton.DeviceButtonFunction.ToMicrophoneButton(microphone, this.preferences.PowerMicSettings, this.preferences.MicrophoneSettings);
                     // A button that maps to nothing, or whose value is not among its available
                     // commands, ends up with no selection (null).
                     MicrophoneButtonCommandViewModel buttonFunction = action != null ? microphoneButton.AvailableButtons.FirstOrDefault(i => i.Value == action.Value) : null;
