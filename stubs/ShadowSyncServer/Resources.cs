@@ -320,6 +320,7 @@ namespace ShadowSyncServer
         {
             var path = "Devices/" + record.Number;
             record.Device.IsConfigured = record.Folders.Count > 0;
+            record.Device.RootFolder = record.Folders.FirstOrDefault();
             return Entry(store.Url(path), record.Device.Identifier, Model(record.Device, "Device"),
                 new Link(store.Url(path), "edit"),
                 Related("Folders", path + "/Folders"),
@@ -335,13 +336,14 @@ namespace ShadowSyncServer
         }
 
         /// <summary>
-        /// Finds the device by type and identifier, or registers it (201), and opens a session for
-        /// it, whose key comes in the Solridex-Session header.
+        /// Finds the device by type and identifier (by identifier alone when no type is given), or
+        /// registers it (201), and opens a session for it, whose key comes in the Solridex-Session
+        /// header.
         /// </summary>
         private async Task<HttpResponseMessage> PostDeviceAsync(Call call)
         {
             var device = await ReadContentAsync<Device>(call.Request);
-            var record = store.Devices.FirstOrDefault(i => i.Device.TypeId == device.TypeId && i.Device.Identifier == device.Identifier);
+            var record = store.Devices.FirstOrDefault(i => (device.TypeId == null || i.Device.TypeId == device.TypeId) && i.Device.Identifier == device.Identifier);
             var statusCode = HttpStatusCode.OK;
             if (record == null)
             {
