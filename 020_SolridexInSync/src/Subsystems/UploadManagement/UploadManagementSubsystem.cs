@@ -425,11 +425,12 @@ namespace Solridex.InSync.Subsystems.UploadManagement
                                 }
 
                                 Boolean uploadSucceeded = false;
+                                UploadPackageResult uploadPackageResult = null;
                                 try
                                 {
                                     try
                                     {
-                                        UploadPackageResult uploadPackageResult = await this.UploadPackageAsync(currentUpload, cancellationToken);
+                                        uploadPackageResult = await this.UploadPackageAsync(currentUpload, cancellationToken);
                                         if (uploadPackageResult.DisplayDictationLog)
                                         {
                                             displayDictationLog = true;
@@ -453,7 +454,7 @@ namespace Solridex.InSync.Subsystems.UploadManagement
 
                                 if (uploadSucceeded)
                                 {
-                                    uploadedDictations.Add(currentPackagePath);
+                                    uploadedDictations.Add(uploadPackageResult.ArchivePath);
                                     await this.OnUploadCompletedAsync(currentUpload.TrackDictation);
                                 }
                                 else
@@ -613,6 +614,7 @@ namespace Solridex.InSync.Subsystems.UploadManagement
                 {
                     throw new InvalidOperationException("Archive Package Failed");
                 }
+                uploadPackageResult.ArchivePath = archiveDictationPath;
                 await this.OnUploadFileStatusChangedAsync(currentUpload.FilePath, archiveDictationInfo.FilePath);
                 this.sink.PreferencesSubsystem.LastUploadDate = DateTime.Now;
                 // The cache entry is deleted only after archiving succeeded, so any earlier
