@@ -449,7 +449,14 @@ namespace Solridex.InSync
                 basicDictationInfo.FilePath = filePath;
                 // The package's patient URI is stored as the patient ID here.
                 basicDictationInfo.PatientID = package.PatientUri;
-                cache.SaveRecordingDictation(basicDictationInfo);
+                if (cacheType == CacheTypes.UploadingDictations)
+                {
+                    cache.SaveUploadingDictation(basicDictationInfo);
+                }
+                else
+                {
+                    cache.SaveRecordingDictation(basicDictationInfo);
+                }
             }
 
             await cache.SaveToDiskAsync(cacheType);
