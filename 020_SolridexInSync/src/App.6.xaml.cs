@@ -403,7 +403,7 @@ namespace Solridex.InSync
 		/// <param name="device">The device view model.</param>
 		void Solridex.InSync.Subsystems.DeviceManagement.IDeviceManagementSink.OnDeviceConfigurationFailed(Solridex.InSync.ViewModels.DeviceViewModel device)
 		{
-			traceSource.TraceEvent(TraceEventType.Start, 0, "OnDeviceConfigurationFailed, deviceID: {0}", device.Id);
+			traceSource.TraceEvent(TraceEventType.Start, 0, "OnDeviceConfigurationFailed, deviceID: {0}", device?.Id);
 
 			try {
 				// The failure is recorded in analytics before the notification is shown, so it is
