@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
@@ -18,6 +19,8 @@ namespace Solridex.InSync.Wpf.Controls
 			DependencyProperty.Register("CanGoBack", typeof(bool), typeof(Wizard), new PropertyMetadata(false));
 
 		private readonly Stack<Page> previousPages = new Stack<Page>();
+
+		private bool isEnded;
 
 		public Wizard()
 		{
@@ -60,6 +63,7 @@ namespace Solridex.InSync.Wpf.Controls
 		/// </summary>
 		public async void Cancel()
 		{
+			isEnded = true;
 			try
 			{
 				await Sink.OnCancelledAsync(this);
@@ -75,6 +79,7 @@ namespace Solridex.InSync.Wpf.Controls
 		/// </summary>
 		public async void Failed()
 		{
+			isEnded = true;
 			try
 			{
 				await Sink.OnFailedAsync(this);
@@ -82,6 +87,21 @@ namespace Solridex.InSync.Wpf.Controls
 			finally
 			{
 				Close();
+			}
+		}
+
+		/// <summary>
+		/// Closed another way (the title-bar X) while the page still offers Cancel: the sink is told,
+		/// as Cancel does. A finished page offers Close instead, and Cancel and Failed tell it
+		/// themselves.
+		/// </summary>
+		protected override async void OnClosed(EventArgs e)
+		{
+			base.OnClosed(e);
+			if (!isEnded && cancelButton.Visibility == Visibility.Visible)
+			{
+				isEnded = true;
+				await Sink.OnCancelledAsync(this);
 			}
 		}
 
