@@ -579,6 +579,13 @@ namespace Solridex.InSync
             this.optionsViewModel.SecuritySettings.UserSession = userSession;
             this.optionsViewModel.MyFavorites.UserSession = userSession;
             this.optionsViewModel.MyAccountInformation.UserSession = userSession;
+            // My Account is filled for the new user, which checks the e-mail after a sign-in.
+            if (userSession != null)
+            {
+                this.PopulateMyAccountInformationAsync(this.optionsViewModel.MyAccountInformation).ContinueWith(
+                    t => this.traceSource.TraceEvent(TraceEventType.Error, 0, "An error occurred while checking the e-mail: {0}", t.Exception),
+                    TaskContinuationOptions.OnlyOnFaulted);
+            }
             // The favourites and both defaults of the new user are loaded from the preferences.
             this.PopulateMyFavoritesFromPreferences(this.optionsViewModel.MyFavorites);
 
