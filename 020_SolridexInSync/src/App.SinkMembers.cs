@@ -919,11 +919,14 @@ namespace Solridex.InSync
         }
 
         /// <summary>
-        /// The text of the "Text" file-name option is the one typed in the box under the list, and
-        /// it is kept as typed.
+        /// Prompts for the text of the "Text" file-name option and sets it on the security settings;
+        /// a blank answer leaves the option where it is.
         /// </summary>
         void IHomeControllerSink.OnGetCustomFileNameOptionText(SecuritySettingsViewModel securitySettings)
         {
+            var prompt = new PromptForInputViewModel { Title = "File Name Text", HeaderText = "Enter the text to include in the file name:" };
+            new PromptForInputWindow { PromptForInputViewModel = prompt, Owner = this.GetActiveWindow() }.ShowDialog();
+            securitySettings.CustomFileNameTextOptionText = prompt.Input;
         }
 
         Task IHomeControllerSink.OnUploadFilesAsync()

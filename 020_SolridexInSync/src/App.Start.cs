@@ -487,6 +487,10 @@ namespace Solridex.InSync
                     dictation.Location = recordingController.SelectedLocation;
                     this.OnRecordingDataChanged(recordingController, dictation, op);
                     await this.OnSessionChangeAsync(recordingController, dictation, priorDictationValues, op);
+                    // After the session change, which may replace the document type or location with a default.
+                    recordingController.SelectedUser = dictation.User;
+                    recordingController.SelectedDocumentType = dictation.DocumentType;
+                    recordingController.SelectedLocation = dictation.Location;
                 });
             }
             catch (Exception e)

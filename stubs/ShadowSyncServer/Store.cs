@@ -124,7 +124,7 @@ namespace ShadowSyncServer
         public static async Task<Store> LoadAsync(string path, Uri baseAddress)
         {
             var store = new Store { Base = baseAddress };
-            var root = XDocument.Parse(File.ReadAllText(path).Replace("{base}", baseAddress.ToString())).Root;
+            var root = XDocument.Parse(File.ReadAllText(path).Replace("{base}", baseAddress.ToString()).Replace("{today}", DateTime.Today.ToString("yyyy-MM-dd"))).Root;
 
             foreach (var element in root.Elements())
             {

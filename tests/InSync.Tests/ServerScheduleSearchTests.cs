@@ -21,7 +21,7 @@ namespace Solridex.InSync.Tests
 	/// </summary>
 	public class ServerScheduleSearchTests : IClassFixture<ServerFixture020>
 	{
-		static readonly DateTime ScheduleDate = new DateTime(2026, 1, 15);
+		static readonly DateTime ScheduleDate = DateTime.Today;
 
 		readonly ServerFixture020 fixture;
 
