@@ -620,10 +620,7 @@ namespace Solridex.InSync
             recordingController.HasData = recordedFile != null && !dictation.IsRecordingComplete && dictation.DictationLength > TimeSpan.Zero;
 
             await this.OnSessionChangeAsync(recordingController, dictation, null, operation);
-            // After the session change, which fills in the defaults.
-            recordingController.SelectedUser = dictation.User;
-            recordingController.SelectedDocumentType = dictation.DocumentType;
-            recordingController.SelectedLocation = dictation.Location;
+            App.ShowDictationSelections(recordingController, dictation);
         }
 
         async Task IJobSubsystemListener.OnDictationActivatedAsync(RecordedDictationViewModel dictation)

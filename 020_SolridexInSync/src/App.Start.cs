@@ -487,10 +487,7 @@ namespace Solridex.InSync
                     dictation.Location = recordingController.SelectedLocation;
                     this.OnRecordingDataChanged(recordingController, dictation, op);
                     await this.OnSessionChangeAsync(recordingController, dictation, priorDictationValues, op);
-                    // After the session change, which may replace the document type or location with a default.
-                    recordingController.SelectedUser = dictation.User;
-                    recordingController.SelectedDocumentType = dictation.DocumentType;
-                    recordingController.SelectedLocation = dictation.Location;
+                    App.ShowDictationSelections(recordingController, dictation);
                 });
             }
             catch (Exception e)
@@ -499,6 +496,16 @@ namespace Solridex.InSync
                 this.analyticsSubsystem.TrackException(e);
                 this.DisplayMessage("An error occurred while updating the dictation.", "Update Error", MessageBoxImage.Error);
             }
+        }
+
+        /// <summary>
+        /// Called after OnSessionChangeAsync, which may replace the document type or location with a default.
+        /// </summary>
+        private static void ShowDictationSelections(RecordingControllerViewModel recordingController, RecordedDictationViewModel dictation)
+        {
+            recordingController.SelectedUser = dictation.User;
+            recordingController.SelectedDocumentType = dictation.DocumentType;
+            recordingController.SelectedLocation = dictation.Location;
         }
 
         /// <summary>
