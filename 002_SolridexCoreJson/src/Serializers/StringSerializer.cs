@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Threading.Tasks;
 using Solridex.Core.Json;
 
@@ -22,11 +23,11 @@ namespace Solridex.Core.Json.Serializers
                     return reader.Value as string;
 
                 case JsonToken.Number:
-                    // Numbers go through double, so the text is the double's ToString in the
-                    // current culture; for example, an integer 10 becomes "10".
+                    // Numbers go through double, so the text is the double's round-trip ToString
+                    // in the invariant culture; for example, an integer 10 becomes "10".
                     var number = await NullableDoubleSerializer.Instance.DeserializeAsync(
                         reader);
-                    return number.ToString();
+                    return number?.ToString("R", CultureInfo.InvariantCulture) ?? "";
 
                 case JsonToken.Boolean:
                     var boolean = await NullableBooleanSerializer.Instance.DeserializeAsync(
