@@ -19,8 +19,8 @@ namespace Solridex.InSync.Recording
             // For 16-bit mono, position 5 with block align 2 gives remainder 1, so the method
             // returns 6, which lies on a block boundary.
             Math.DivRem(unalignedPosition, blockAlign, out remainder);
-            // The remainder is added, not subtracted, so the result can pass the end of the data.
-            return unalignedPosition + remainder;
+            // The position rounds up to the next block boundary.
+            return remainder == 0 ? unalignedPosition : unalignedPosition + blockAlign - remainder;
         }
     }
 }
