@@ -101,10 +101,9 @@ namespace Solridex.OAuth2.Jwk
 				}
 			}
 			{
-				// The "as" cast writes key_ops only when the value is actually a List<string>; any
-				// other IReadOnlyList is left out of the output, though the reader always stores a
-				// List.
-				var value = element.KeyOperations as List<string>;
+				// The "as" cast writes key_ops whenever the value is a read-only collection of
+				// strings, such as a List or an array.
+				var value = element.KeyOperations as IReadOnlyCollection<string>;
 				if (value != null)
 				{
 					jsonWriter.WritePropertyName(@"key_ops");
@@ -128,8 +127,8 @@ namespace Solridex.OAuth2.Jwk
 				}
 			}
 			{
-				// Follows the same List<string> rule as key_ops.
-				var value = element.CertificateChain as List<string>;
+				// Follows the same read-only collection rule as key_ops.
+				var value = element.CertificateChain as IReadOnlyCollection<string>;
 				if (value != null)
 				{
 					jsonWriter.WritePropertyName(@"x5c");
