@@ -97,15 +97,15 @@ namespace Solridex.ShadowSync.OAuth2.Channels
                 if (request.Query != null)
                 {
                     // Encode each parameter name and value.
-                    // IMPORTANT: Use URL path encoding, NOT URL encoding!
+                    // IMPORTANT: Use data escaping (spaces as %20), NOT URL encoding!
                     foreach (var p in request.Query.Flatten())
                     {
                         // Pairs with a null name or value are dropped entirely rather than sent as
                         // an empty value.
                         if (p.Key != null && p.Value != null)
                         {
-                            string decodedKey = HttpUtility.UrlPathEncode(p.Key);
-                            string decodedValue = HttpUtility.UrlPathEncode(p.Value);
+                            string decodedKey = Uri.EscapeDataString(p.Key);
+                            string decodedValue = Uri.EscapeDataString(p.Value);
 
                             // Separator only between pairs, so one pair gives "a=b" and two give
                             // "a=b&c=d".
