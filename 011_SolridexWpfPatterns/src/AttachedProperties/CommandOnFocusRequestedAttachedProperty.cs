@@ -81,6 +81,15 @@ namespace Solridex.WpfPatterns.AttachedProperties
 
         private static void control_GotFocus(object sender, RoutedEventArgs e)
         {
+            // The control itself taking focus without a mouse press, such as by tabbing, runs the command here.
+            if (e.OriginalSource == sender && sender is Control
+                && Mouse.LeftButton != MouseButtonState.Pressed
+                && Mouse.RightButton != MouseButtonState.Pressed)
+            {
+                GetCommand((Control)sender)?.Execute(null);
+                return;
+            }
+
             OnFocusRequested(sender);
         }
 
