@@ -95,7 +95,10 @@ namespace Solridex.WpfPatterns.AttachedProperties
             var command = GetCommand(control);
 
             // execute the command on the control, without a command parameter
-            command.Execute(null, control);
+            if (command != null)
+            {
+                command.Execute(null, control);
+            }
         }
     }
 }
