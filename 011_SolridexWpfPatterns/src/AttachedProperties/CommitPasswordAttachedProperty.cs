@@ -163,7 +163,10 @@ namespace Solridex.WpfPatterns.AttachedProperties
                 var command = GetCommand(passwordBox);
 
                 // execute the command, passing the previous value as the command parameter
-                command.Execute(previousValue, passwordBox);
+                if (command != null)
+                {
+                    command.Execute(previousValue, passwordBox);
+                }
             }
         }
     }
