@@ -59,7 +59,7 @@ namespace Solridex.WpfPatterns.AttachedProperties
         public static readonly DependencyProperty TextProperty =
             DependencyProperty.RegisterAttached("Text", typeof(string),
             typeof(CommitText), new FrameworkPropertyMetadata(null,
-                FrameworkPropertyMetadataOptions.None, OnViewModelTextChanged));
+                FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnViewModelTextChanged));
 
         public static void SetText(TextBox element, string value)
         {
@@ -124,7 +124,7 @@ namespace Solridex.WpfPatterns.AttachedProperties
 
             // Updating the committed copy before running the command means a repeated call with
             // unchanged text returns false.
-            CommitText.SetText(textBox, textBox.Text);
+            textBox.SetCurrentValue(TextProperty, textBox.Text);
 
             var command = CommitText.GetCommand(textBox);
 
