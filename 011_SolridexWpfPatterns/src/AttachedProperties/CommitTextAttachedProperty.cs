@@ -163,7 +163,10 @@ namespace Solridex.WpfPatterns.AttachedProperties
                 var bindingExpression = textBox.GetBindingExpression(TextBox.TextProperty);
                 // The binding source is updated before the command runs, so the command sees the
                 // new value while its parameter carries the old one.
-                bindingExpression.UpdateSource();
+                if (bindingExpression != null)
+                {
+                    bindingExpression.UpdateSource();
+                }
 
                 var command = GetCommand(textBox);
 
