@@ -84,10 +84,15 @@ namespace Solridex.WpfPatterns.AttachedProperties
             {
             var style = dataGrid.RowStyle;
             // With no row style, a new one is created so the setters have a place to go; an
-            // existing style gets the setters added to it.
+            // existing style is kept as the base of a new style that gets the setters.
             if (style == null)
             {
                 style = new Style(typeof(DataGridRow));
+                dataGrid.RowStyle = style;
+            }
+            else
+            {
+                style = new Style(style.TargetType, style);
                 dataGrid.RowStyle = style;
             }
             var setterCollection = style.Setters;
@@ -135,6 +140,11 @@ namespace Solridex.WpfPatterns.AttachedProperties
                 if (style == null)
                 {
                     style = new Style(typeof(DataGridCell));
+                    dataGrid.CellStyle = style;
+                }
+                else
+                {
+                    style = new Style(style.TargetType, style);
                     dataGrid.CellStyle = style;
                 }
 
