@@ -21,9 +21,6 @@ namespace Solridex.InSync.Packages
         { }
     }
 
-    /// <summary>
-    /// Only Extension is written and read by the serializer. ContentType is never filled from XML.
-    /// </summary>
     internal class ContentTypeDefault : ContentTypeItem
     {
         public string Extension { get; set; }

@@ -64,6 +64,10 @@ namespace Solridex.InSync.Packages
             {
                 xmlWriter.WriteAttributeString("Extension", null, element.Extension);
             }
+            if (element.ContentType != null)
+            {
+                xmlWriter.WriteAttributeString("ContentType", null, element.ContentType);
+            }
             xmlWriter.WriteEndElement();
         }
 
@@ -86,6 +90,9 @@ namespace Solridex.InSync.Packages
                             {
                                 case "Extension":
                                     data.Extension = xmlReader.ReadContentAsString();
+                                    break;
+                                case "ContentType":
+                                    data.ContentType = xmlReader.ReadContentAsString();
                                     break;
                                 default:
                                     break;
