@@ -62,7 +62,7 @@ namespace Solridex.InSync.Packages
         /// </summary>
         private void ClosePackage()
         {
-            if (!packageClosed)
+            if (!packageClosed && package != null)
             {
                 packageClosed = true;
 
