@@ -89,9 +89,9 @@ namespace Solridex.InSync.Packages
           else if (xmlReader.NamespaceURI == "" && xmlReader.LocalName == "Target")
           {
             Uri result;
-            // Only absolute targets are kept. A relative target, even a valid one, reads back as
+            // Absolute and relative targets are kept. A target that is not a valid URI reads back as
             // null.
-            if (Uri.TryCreate(xmlReader.ReadContentAsString(), UriKind.Absolute, out result))
+            if (Uri.TryCreate(xmlReader.ReadContentAsString(), UriKind.RelativeOrAbsolute, out result))
               data.Target = result;
             else
               data.Target = null;
