@@ -482,9 +482,8 @@ namespace Solridex.InSync.ServiceProxy
                             case HttpStatusCode.OK:
                                 return;
                             default:
-                                // This exception is caught below and only traced, so the method
-                                // finishes normally whatever the status; callers get no sign that
-                                // the update failed.
+                                // This exception is caught below, traced and rethrown, so callers
+                                // see that the update failed.
                                 throw new InvalidOperationException(string.Format("Unexpected status code: {0}", response.StatusCode));
                         }
                     }
@@ -500,7 +499,7 @@ namespace Solridex.InSync.ServiceProxy
                 // Unlike the other methods, the message is formatted before it is passed to
                 // TraceEvent.
                 traceSource.TraceEvent(TraceEventType.Error, 0, string.Format("Error in {0}: {1}", "UpdateContactInfoAsync", exception));
-                return;
+                throw;
             }
             finally
             {
