@@ -469,7 +469,10 @@ namespace Solridex.Atom.Serializer
         async Task<Entry> ReadEntryAsync(XmlReader xmlReader)
         {
             Entry entry = new Entry();
+            bool isEmpty = xmlReader.IsEmptyElement;
             xmlReader.ReadStartElement();
+            if (isEmpty)
+                return entry;
             while (true)
             {
                 switch (xmlReader.NodeType)
@@ -518,6 +521,8 @@ namespace Solridex.Atom.Serializer
                     default:
                         // Text and whitespace between children are stepped over without being
                         // kept.
+                        if (xmlReader.EOF)
+                            throw new InvalidOperationException("Unable to read from XmlReader");
                         await xmlReader.SkipAsync();
                         break;
                 }
@@ -546,7 +551,10 @@ namespace Solridex.Atom.Serializer
         async Task<Feed> ReadFeedAsync(XmlReader xmlReader)
         {
             Feed feed = new Feed();
+            bool isEmpty = xmlReader.IsEmptyElement;
             xmlReader.ReadStartElement();
+            if (isEmpty)
+                return feed;
             while (true)
             {
                 switch (xmlReader.NodeType)
@@ -594,6 +602,8 @@ namespace Solridex.Atom.Serializer
                         xmlReader.ReadEndElement();
                         return feed;
                     default:
+                        if (xmlReader.EOF)
+                            throw new InvalidOperationException("Unable to read from XmlReader");
                         await xmlReader.SkipAsync();
                         break;
                 }
