@@ -265,7 +265,11 @@ namespace Solridex.InSync.Wpf.Controls
 
 		internal void MoveToLastPage()
 		{
-			CurrentPage = TotalPages;
+			// False when there are no pages, so CurrentPage never becomes 0.
+			if (TotalPages > 0)
+			{
+				CurrentPage = TotalPages;
+			}
 		}
 
 		#endregion
