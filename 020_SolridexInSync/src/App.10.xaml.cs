@@ -451,9 +451,9 @@ namespace Solridex.InSync
 				if (rect == null || !recordingCompactWindow.TryPlaceWindowAtRect(rect))
 				{
 					//default the compact window to the bottom right of the screen
-					System.Drawing.Rectangle screenBounds = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea;
-					recordingCompactWindow.Left = screenBounds.Width - recordingCompactWindow.Width;
-					recordingCompactWindow.Top = screenBounds.Height - recordingCompactWindow.Height;
+					Rect screenBounds = SystemParameters.WorkArea;
+					recordingCompactWindow.Left = screenBounds.Right - recordingCompactWindow.Width;
+					recordingCompactWindow.Top = screenBounds.Bottom - recordingCompactWindow.Height;
 				}
 
 				// The closing flag is cleared before the window opens; the Closing handler depends
