@@ -240,7 +240,7 @@ namespace Solridex.InSync
 			myFavoritesViewModel.DeselectAllFavoriteLocations = CommandFactory.Create(favoriteLocationsFlow, options.ExecuteDeselectAllFavoriteLocations);
 			myFavoritesViewModelFlow.Fill(myFavoritesViewModel);
 			// PowerMic
-			var powerMicButtonCommandViewModels = new ObservableCollection<PowerMicButtonCommandViewModel>()
+			Func<ObservableCollection<PowerMicButtonCommandViewModel>> powerMicButtonCommandViewModels = () => new ObservableCollection<PowerMicButtonCommandViewModel>()
 			{
 				ViewModelFactory.Create(MicrophoneButton.Complete), // Complete
 				ViewModelFactory.Create(MicrophoneButton.FastFoward), // FastForward
@@ -256,15 +256,15 @@ namespace Solridex.InSync
 				ViewModelFactory.Create(MicrophoneButton.Stat), // Stat
 				ViewModelFactory.Create(MicrophoneButton.HoldRecord), // Hold Record
 			};
-			// Reset puts back this same collection built once above, not a new set of defaults, so
-			// edits made to the items inside it stay after a reset.
+			// Reset builds a new set of defaults from the factory above, so edits made to the
+			// previous items do not stay after a reset.
 			Action resetPowerMicSettings = () =>
 			{
-				options.PowerMicSettings.PowerMicCommands = powerMicButtonCommandViewModels;
+				options.PowerMicSettings.PowerMicCommands = powerMicButtonCommandViewModels();
 			};
 			options.PowerMicSettings = new PowerMicSettingsViewModel() 
 			{
-				PowerMicCommands = powerMicButtonCommandViewModels,
+				PowerMicCommands = powerMicButtonCommandViewModels(),
 				ResetSettings = new ActionCommand(async () => 
 				{
 					// The prompt reuses the RecMic reset text even though it is the PowerMic page
@@ -274,8 +274,7 @@ namespace Solridex.InSync
 						resetPowerMicSettings();
 				})
 			};
-			// The initializer already assigned the same collection, so this call leaves
-			// PowerMicCommands unchanged.
+			// This call replaces the initializer's collection with a fresh default set.
 			resetPowerMicSettings();
 			// RecMic
 			var recMicSettings = new MicrophoneSettingsViewModel();
@@ -377,9 +376,9 @@ namespace Solridex.InSync
 			var myAccountInformationViewModelEmailValid = myAccountInformationViewModelFlow.Property(nameof(MyAccountInformationViewModel.EmailValid), i => i.EmailValid);
 			var myAccountInformationViewModelNewEmail = myAccountInformationViewModelFlow.Property(nameof(MyAccountInformationViewModel.NewEmail), i => i.NewEmail);
 			var myAccountInformationViewModelVerifyEmail = myAccountInformationViewModelFlow.Property(nameof(MyAccountInformationViewModel.VerifyEmail), i => i.VerifyEmail);
-			// This flow reads IsEmailNotVerified but feeds IsEmailVerified below, so its value is
-			// the negation of the property it is copied into.
-			var myAccountInformationViewModelIsEmailVerified = myAccountInformationViewModelFlow.Property(nameof(MyAccountInformationViewModel.IsEmailNotVerified), i => i.IsEmailNotVerified);
+			// This flow reads IsEmailNotVerified and negates it, so its value matches the
+			// IsEmailVerified property it is copied into below.
+			var myAccountInformationViewModelIsEmailVerified = myAccountInformationViewModelFlow.Property(nameof(MyAccountInformationViewModel.IsEmailNotVerified), i => !i.IsEmailNotVerified);
 			var flowIsEmailVerifiedEmailPromptForUpdate = FlowFactory.Join(myAccountInformationViewModelIsEmailVerified, myAccountInformationViewModelHasChanged, myAccountInformationViewModelEmail);
 			var flowIsEmailVerifiedEmailPromptForUpdateIsProcessingHasChanged = FlowFactory.Join(myAccountInformationViewModelHasChanged, myAccountInformationViewModelIsProcessing);
 			var contactInfoOptions = options.OptionsList.FirstOrDefault(c => c.Value == OptionTypes.MyAccountInformation);
