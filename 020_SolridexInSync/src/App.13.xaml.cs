@@ -109,7 +109,7 @@ namespace Solridex.InSync
             {
                 if (match.Success)
                 {
-                    var paddedValue = Regex.Match(promptText, @"([^0a-zA-Z]\d+)", RegexOptions.Compiled).Value.PadLeft(length, '0');
+                    var paddedValue = match.Value.TrimStart('0').PadLeft(length, '0');
                     promptText = promptText.Replace(match.Value, paddedValue);
                 }
             }
