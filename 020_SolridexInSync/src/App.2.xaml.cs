@@ -317,6 +317,7 @@ namespace Solridex.InSync
                 viewModel.SelectedResult = null;
                 viewModel.IsDone = true;
             });
+            System.ComponentModel.PropertyChangedEventHandler propertyChangedHandler = null;
             viewModel.SearchCommand = AsyncCommand.Create(
                 viewModelSource.PropertyHasValue("IsSearching", i => i.IsSearching),
                 async (i) =>
@@ -328,6 +329,15 @@ namespace Solridex.InSync
                         viewModel, proxy, searchConfiguration, null, isPreselectionFunction, promptType, promptText,
                         recordingController, currentDictation, labels,
                         sessionToken, artifactSearchURL, operation, cancellationToken);
+
+                    if (propertyChangedHandler != null)
+                    {
+                        foreach (var searchRow in viewModel.Results)
+                        {
+                            searchRow.PropertyChanged -= propertyChangedHandler;
+                            searchRow.PropertyChanged += propertyChangedHandler;
+                        }
+                    }
 
                     if (viewModel.Results.Count != 0)
                         await window.SetFocusToSearchResultsAsync(viewModel);
@@ -355,7 +365,7 @@ namespace Solridex.InSync
                 });
                 // Checking one row forces all other rows with a different
                 // ID combination to become unchecked
-                var propertyChangedHandler = new System.ComponentModel.PropertyChangedEventHandler(
+                propertyChangedHandler = new System.ComponentModel.PropertyChangedEventHandler(
                     (propChangeSender, propChangeArgs) =>
                     {
                         if (!(propChangeSender is ArtifactSearchRowViewModel row)) return;
