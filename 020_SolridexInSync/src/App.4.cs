@@ -440,7 +440,8 @@ namespace Solridex.InSync
                 }
 
                 // Does not matter which mic...we are just getting the procedure to execute here.
-                var procedures = options.SpeechMikeSettings.Procedures.Concat(options.RecMicSettings.Procedures);
+                var procedures = (options.SpeechMikeSettings?.Procedures ?? Enumerable.Empty<MicrophoneProcedure>())
+                    .Concat(options.RecMicSettings?.Procedures ?? Enumerable.Empty<MicrophoneProcedure>());
                 Trace.TraceInformation("buttonName: " + buttonName);
                 foreach (MicrophoneProcedure item in procedures)
                 {
@@ -477,6 +478,7 @@ namespace Solridex.InSync
                             var cts = new CancellationTokenSource();
                             // The field keeps only the latest source, and the release handler
                             // cancels only that one.
+                            microphoneHoldingCancellationTokenSource?.Cancel();
                             microphoneHoldingCancellationTokenSource = cts;
                             // A release function other than the press function, such as hold
                             // record's stop, runs once when the release handler cancels.
