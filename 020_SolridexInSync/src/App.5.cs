@@ -176,7 +176,7 @@ namespace Solridex.InSync
 
 
 				var searchResult = await this.serviceProxy.PostArtifactSearchAsync(searchQuery,
-					entityLogin.ArtifactSearchURL, sessionToken, cancellationToken);
+					entityLogin.AppointmentsSearchURL, sessionToken, cancellationToken);
 
 				// After a cancelled search no view models are built and no cache is written.
 				cancellationToken.ThrowIfCancellationRequested();
