@@ -196,13 +196,9 @@ namespace Solridex.InSync
                 // counts are refreshed only in that case. Replacing an existing package leaves the
                 // count unchanged.
                 var updateRecordingFolder = false;
-                if (File.Exists(recordedFilePath))
+                if (!File.Exists(recordedFilePath))
                 {
-                    // From here until the checksum move finishes, no package exists at this path.
-                    File.Delete(recordedFilePath);
-                }
-                else
-                {
+                    // The existing package stays in place until the new one has been written.
                     updateRecordingFolder = true;
                 }
 
@@ -448,9 +444,10 @@ namespace Solridex.InSync
                 hash = REFACTOR.ComputeFileHash(tempPackageName, hashAlgorithm);
             }
             
-            // clean up the old file name
+            // keep the old package aside until the updated one has been moved in
+            string previousPackageName = tempPackageName + ".previous";
             if (File.Exists(recordedFilePath))
-                File.Delete(recordedFilePath);
+                File.Move(recordedFilePath, previousPackageName);
 
             // move the updated package with checksum to the new package path
             try
@@ -466,11 +463,16 @@ namespace Solridex.InSync
                     File.Delete(recordedFilePath);
                 if (File.Exists(tempPackageName))
                     File.Delete(tempPackageName);
+                if (File.Exists(previousPackageName))
+                    File.Move(previousPackageName, recordedFilePath);
 
-                // Both the destination and the temp file have been removed before rethrowing, so a
-                // failed save leaves no package at recordedFilePath.
+                // The destination and the temp file have been removed before rethrowing, so a
+                // failed save leaves only the old package, if there was one, at recordedFilePath.
                 throw;
             }
+
+            if (File.Exists(previousPackageName))
+                File.Delete(previousPackageName);
 
         }
 
