@@ -381,8 +381,7 @@ namespace Solridex.InSync
 				CancelEventHandler recordingWindowClosingEventHandler = (sender, e) =>
 				{
 					// With the compact recording window preference on, closing skips the save
-					// prompt and the wait, and the dictation log timer is not stopped or unhooked
-					// here.
+					// prompt and the wait; the Closed handler stops the dictation log timer.
 					if(preferences.UseCompactRecordingWindow == true)
 					{
 						e.Cancel = false;
@@ -412,6 +411,8 @@ namespace Solridex.InSync
 				{
 					try
 					{
+						dictationLogTimer.Stop();
+						dictationLogTimer.Tick -= dictationLogTimerTickHandler;
 						var r = new Rect(homeWindow.Left, homeWindow.Top, homeWindow.Width, homeWindow.Height);
 						preferences.HomeScreenDimensions = r;
 
