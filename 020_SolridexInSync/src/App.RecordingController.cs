@@ -503,12 +503,12 @@ namespace Solridex.InSync
             else
             {
                 var currentScheduleDate = recordingController.CurrentScheduleDate;
-                // Combines the viewed schedule day with the current time of day, using a zero
-                // offset. For example, viewing 5 March at 14:07:30 local time gives 5 March
-                // 14:07:30 +00:00.
-                recordingStartDateTime = new DateTimeOffset(currentScheduleDate.Year,
+                // Combines the viewed schedule day with the current time of day, using the local
+                // offset for that day. For example, viewing 5 March at 14:07:30 local time gives
+                // 5 March 14:07:30 with the local offset.
+                recordingStartDateTime = new DateTimeOffset(new DateTime(currentScheduleDate.Year,
                     currentScheduleDate.Month, currentScheduleDate.Day, now.Hour, now.Minute,
-                    now.Second, TimeSpan.Zero);
+                    now.Second, DateTimeKind.Local));
             }
 
             var fileName = GetDictationFileName(RecordingFolderPath, preferences.UseEncryption);
