@@ -118,9 +118,9 @@ namespace Solridex.InSync {
                 // these archived dictations will update scheduleDictation.DictationStatus
                 try {
                     var archivedDictationFiles = scheduleDictations.Where(d => d.Type == RecordedDictationType.Archived).Select(d => d.FilePath);
-                    // Infos whose file already belongs to an archived entry in the list are left
-                    // out of the server update.
-                    List<InSyncDictationInfo> dictationInfos = localDictations.Where(info => !archivedDictationFiles.Contains(info.fileName)).ToList();
+                    // Only infos whose file belongs to an archived entry in the list are sent
+                    // for the server update.
+                    List<InSyncDictationInfo> dictationInfos = localDictations.Where(info => archivedDictationFiles.Contains(info.fileName)).ToList();
                     List<InSyncDictationInfo> archivedDictations = await this.archiveManagement.UpdateArchivedDictationsAsync(currentSession.SessionToken, searchBaseAddress, dictationInfos);
                     var scheduleArchiveDictations = scheduleDictations.Where(d => d.Type == RecordedDictationType.Archived);
                     foreach (InSyncDictationInfo archivedDictation in archivedDictations) {
