@@ -501,7 +501,7 @@ namespace Solridex.InSync
                 }
             }
             catch (OperationCanceledException) { }
-            catch (Exception) { }
+            catch (Exception) { searchViewModel.SearchMessage = "An error occurred while searching."; }
             finally
             {
                 // Indicate that the search is over.
