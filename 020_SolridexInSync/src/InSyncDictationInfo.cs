@@ -145,6 +145,7 @@ namespace Solridex.InSync
             this.AccountNumber = obj.AccountNumber;
             this.PatientCode = obj.PatientCode;
             this.PatientFullName = obj.PatientFullName;
+            this.TrackDictation = obj.TrackDictation;
             this.IsRecordingComplete = obj.IsRecordingComplete;
         }
 
