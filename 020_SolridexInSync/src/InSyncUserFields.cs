@@ -63,7 +63,10 @@ namespace Solridex.InSync
                                     this.UserField5 = reader.ReadString();
                                     break;
                                 default:
-                                    reader.Skip();
+                                    int depth = reader.Depth;
+                                    while (reader.Read() && reader.Depth > depth)
+                                    {
+                                    }
                                     break;
                             }
                         }
