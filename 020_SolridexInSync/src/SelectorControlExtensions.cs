@@ -38,6 +38,10 @@ namespace Solridex.InSync
                 {
                     dataGrid.ScrollIntoView(item);
                 }
+                else if (dataGrid.Items.Count > 0)
+                {
+                    dataGrid.ScrollIntoView(dataGrid.Items[0]);
+                }
                 dataGrid.UpdateLayout();
             }
 
