@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using System.Threading.Tasks;
 using Solridex.Core;
@@ -13,21 +14,24 @@ namespace Solridex.InSync
         public async Task<DateTimeOffset?> DeserializeAsync(XmlReader xmlReader)
         {
             // Empty or unparseable text gives null instead of an exception.
-            return DateTimeOffset.TryParse(await xmlReader.ReadElementContentAsStringAsync(), out var value)
+            // Older content in the current culture's format is still accepted.
+            var text = await xmlReader.ReadElementContentAsStringAsync();
+            return DateTimeOffset.TryParseExact(text, "o", CultureInfo.InvariantCulture, DateTimeStyles.None, out var value)
+                || DateTimeOffset.TryParse(text, out value)
                 ? (DateTimeOffset?)value
                 : null;
         }
 
         /// <summary>
         /// The caller writes the start element; this only writes content and the end. Null leaves
-        /// the element empty, which reads back as null. ToString and TryParse both use the current
-        /// culture.
+        /// the element empty, which reads back as null. Values are written in the culture-invariant
+        /// round-trip format.
         /// </summary>
         public async Task SerializeAsync(DateTimeOffset? element, XmlWriter xmlWriter)
         {
             if (element != null)
             {
-                xmlWriter.WriteString(element.Value.ToString());
+                xmlWriter.WriteString(element.Value.ToString("o", CultureInfo.InvariantCulture));
             }
 
             await xmlWriter.WriteEndElementAsync();
