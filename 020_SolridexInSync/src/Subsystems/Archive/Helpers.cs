@@ -123,10 +123,8 @@ namespace Solridex.InSync.Subsystems.Archive
                 }
                 break;
               case FileNamingOptions.AuthorName:
-                // The check is on dictationInfo.User, but the value comes from the user argument,
-                // so a null user with a set dictationInfo.User throws here and ends up in the
-                // fallback.
-                if (dictationInfo.User != null)
+                // The value comes from the user argument; a null user adds nothing to the name.
+                if (user != null)
                 {
                   text = user.UserName;
                 }
