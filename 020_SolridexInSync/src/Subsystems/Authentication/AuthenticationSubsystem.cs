@@ -168,7 +168,7 @@ namespace Solridex.InSync.Subsystems.Authentication
 
                     // If: User chose to remember their password, ignore session timeout.
                     // Else: Trigger session logout.
-                    if (this.AuthenticatedCredentials.RememberPassword == true || sessionTimeout == TimeSpan.Zero || LastActivity.Add(sessionTimeout) >= DateTimeOffset.Now)
+                    if (this.AuthenticatedCredentials?.RememberPassword == true || sessionTimeout == TimeSpan.Zero || LastActivity.Add(sessionTimeout) >= DateTimeOffset.Now)
                     {
                         // If: It's been a while since we validated the user's session.
                         // Else: No action necessary, just return. 
