@@ -1180,7 +1180,7 @@ namespace Solridex.InSync.Subsystems.DeviceManagement
 
             try
             {
-                foreach (var deviceViewModel in Devices)
+                foreach (var deviceViewModel in Devices.ToList())
                 {
                     await InitiateDeviceDownloadsAsync(deviceViewModel);
                 }
