@@ -192,10 +192,12 @@ namespace Solridex.InSync.Subsystems.FootPedals
 
 		void IDeviceManagerSink.DeviceEnumerationError(Exception exc)
 		{
+			observers.ToList().ForEach(i => i.DeviceEnumerationError(exc));
 		}
 
 		void IDeviceManagerSink.DeviceError(Device device, Exception exc)
 		{
+			observers.ToList().ForEach(i => i.DeviceError(device, exc));
 		}
 
 		void IDeviceManagerSink.PressedButton(Device device, string button)
