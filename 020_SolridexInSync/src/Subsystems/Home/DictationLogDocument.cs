@@ -117,10 +117,12 @@ namespace Solridex.InSync.Subsystems.Home
                 firstTable.Columns.Add(new TableColumn() { Width = new GridLength(receiptCodeColumnWidth) });
                 firstTable.Columns.Add(new TableColumn() { Width = new GridLength(dictationStatusColumnWidth) });
                 firstTable.Columns.Add(new TableColumn() { Width = new GridLength(transcriptionIdColumnWidth) });
-                firstTable.Columns.Add(new TableColumn() { Width = new GridLength(patientIDColumnWidth) });
-                firstTable.Columns.Add(new TableColumn() { Width = new GridLength(patientNameColumnWidth) });
-                secondTable.Columns.Add(new TableColumn() { Width = new GridLength(accountNumberColumnWidth) });
-                secondTable.Columns.Add(new TableColumn() { Width = new GridLength(orderNumberColumnWidth) });
+                if (displayDetail == true) {
+                    firstTable.Columns.Add(new TableColumn() { Width = new GridLength(patientIDColumnWidth) });
+                    firstTable.Columns.Add(new TableColumn() { Width = new GridLength(patientNameColumnWidth) });
+                    firstTable.Columns.Add(new TableColumn() { Width = new GridLength(accountNumberColumnWidth) });
+                    firstTable.Columns.Add(new TableColumn() { Width = new GridLength(orderNumberColumnWidth) });
+                }
                 document.Blocks.Add(firstTable);
             }
             
