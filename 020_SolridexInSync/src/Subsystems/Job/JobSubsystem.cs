@@ -52,12 +52,14 @@ namespace Solridex.InSync.Subsystems.Job
         public async Task ActivateDictationAsync(RecordedDictationViewModel dictation, Operation.Operation operation, CancellationToken cancellationToken)
         {
             traceSource.TraceEvent(TraceEventType.Start, 0, "ActivateDictationAsync");
+            var assigned = false;
             try
             {
                 // If any listener faults, Task.WhenAll faults too, and control goes to the catch
                 // below before currentDictation changes.
                 await this.OnDictationActivatingAsync(dictation, operation, cancellationToken);
                 this.currentDictation = dictation;
+                assigned = true;
                 await this.OnDictationActivatedAsync(dictation);
             }
             catch(Exception ex)
@@ -65,13 +67,16 @@ namespace Solridex.InSync.Subsystems.Job
                 traceSource.TraceEvent(TraceEventType.Error, 0, $"Exception during activation in {nameof(ActivateDictationAsync)}: {ex}");
                 // A failure during this cleanup is logged and swallowed so that the activation
                 // failure is still the one thrown.
-                try
+                if (assigned)
                 {
-                    await this.DeactivateDictationAsync(operation);
-                }
-                catch(Exception cleanupEx)
-                {
-                    traceSource.TraceEvent(TraceEventType.Error, 0, $"Exception during deactivate in {nameof(ActivateDictationAsync)}: {cleanupEx}");
+                    try
+                    {
+                        await this.DeactivateDictationAsync(operation);
+                    }
+                    catch(Exception cleanupEx)
+                    {
+                        traceSource.TraceEvent(TraceEventType.Error, 0, $"Exception during deactivate in {nameof(ActivateDictationAsync)}: {cleanupEx}");
+                    }
                 }
                 throw new InvalidOperationException("Unable to activate dictation");
             }
