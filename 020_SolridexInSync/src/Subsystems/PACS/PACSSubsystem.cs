@@ -113,7 +113,7 @@ namespace Solridex.InSync.Subsystems.PACS
 
                 // The whole folder is rescanned instead of queuing e.FullPath, which also picks up
                 // files that arrived while no watcher was running.
-                UpdateXMLFileList(pacsSettings.PACSFolder);
+                appDispatcher.Invoke(() => UpdateXMLFileList(pacsSettings.PACSFolder));
                 var processFunctionAsync = new Func<Task>(async () =>
                 {
                     try
@@ -647,9 +647,9 @@ namespace Solridex.InSync.Subsystems.PACS
                     catch (IOException)
                     {
                         readAttempts++;
-                        // Thread.Sleep blocks the calling thread, which is the dispatcher thread
-                        // when this runs from a dispatcher-scheduled callback.
-                        Thread.Sleep(500);
+                        // The delay is awaited so the calling thread, which is the dispatcher
+                        // thread when this runs from a dispatcher-scheduled callback, is not blocked.
+                        await Task.Delay(500);
                     }
                 }
                 throw new InvalidOperationException(string.Format("Could not access File: {0}", fileName));
