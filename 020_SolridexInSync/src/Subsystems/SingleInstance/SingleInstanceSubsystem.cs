@@ -108,38 +108,43 @@ namespace Solridex.InSync.Subsystems.SingleInstance
 
         /// <summary>
         /// Because this is an iterator, the mutex is taken only when enumeration starts, and the
-        /// memory is cleared and the mutex released only if enumeration runs to the end.
+        /// memory is cleared only if enumeration runs to the end; the mutex is released when
+        /// enumeration ends or the enumerator is disposed.
         /// </summary>
         public IEnumerable<string> GetUploadfiles()
         {
             sharedMutex.WaitOne();
-
-            using (var stream = sharedMemory.CreateViewStream())
-            using (var reader = new BinaryReader(stream))
+            try
             {
-                // Reading runs to the end of the view; the zero bytes the clearing below leaves
-                // after the last name read as empty names. The end is checked on the stream, as
-                // PeekChar decodes the length prefix of a long name as text and can throw.
-                while (stream.Position < stream.Length)
+                using (var stream = sharedMemory.CreateViewStream())
+                using (var reader = new BinaryReader(stream))
                 {
-                    var fileName = reader.ReadString();
-                    // Empty strings are skipped rather than treated as the end.
-                    if (String.IsNullOrEmpty(fileName)) { continue; }
+                    // Reading runs to the end of the view; the zero bytes the clearing below leaves
+                    // after the last name read as empty names. The end is checked on the stream, as
+                    // PeekChar decodes the length prefix of a long name as text and can throw.
+                    while (stream.Position < stream.Length)
+                    {
+                        var fileName = reader.ReadString();
+                        // Empty strings are skipped rather than treated as the end.
+                        if (String.IsNullOrEmpty(fileName)) { continue; }
 
-                    yield return fileName;
+                        yield return fileName;
+                    }
+                }
+
+                using (var stream = sharedMemory.CreateViewStream())
+                using (var writer = new BinaryWriter(stream))
+                {
+                    // Overwriting the whole view with zeros empties the queue so the same names are
+                    // not delivered twice.
+                    var emptyBuffer = new byte[stream.Length];
+                    writer.Write(emptyBuffer, 0, (int)stream.Length);
                 }
             }
-
-            using (var stream = sharedMemory.CreateViewStream())
-            using (var writer = new BinaryWriter(stream))
+            finally
             {
-                // Overwriting the whole view with zeros empties the queue so the same names are
-                // not delivered twice.
-                var emptyBuffer = new byte[stream.Length];
-                writer.Write(emptyBuffer, 0, (int)stream.Length);
+                sharedMutex.ReleaseMutex();
             }
-
-            sharedMutex.ReleaseMutex();
         }
 
         /// <summary>
@@ -149,34 +154,38 @@ namespace Solridex.InSync.Subsystems.SingleInstance
         public void AddUploadFile(string fileName)
         {
             sharedMutex.WaitOne();
-
-            // Existing names are read first because the writer below starts at offset zero and
-            // would otherwise overwrite them.
-            List<string> fileNames = new List<string>();
-            using (var stream = sharedMemory.CreateViewStream())
-            using (var reader = new BinaryReader(stream))
+            try
             {
-                while (stream.Position < stream.Length)
+                // Existing names are read first because the writer below starts at offset zero and
+                // would otherwise overwrite them.
+                List<string> fileNames = new List<string>();
+                using (var stream = sharedMemory.CreateViewStream())
+                using (var reader = new BinaryReader(stream))
                 {
-                    var existingfileName = reader.ReadString();
-                    if (String.IsNullOrEmpty(existingfileName)) { continue; }
+                    while (stream.Position < stream.Length)
+                    {
+                        var existingfileName = reader.ReadString();
+                        if (String.IsNullOrEmpty(existingfileName)) { continue; }
 
-                    fileNames.Add(existingfileName);
+                        fileNames.Add(existingfileName);
+                    }
+                }
+
+                using (var stream = sharedMemory.CreateViewStream())
+                using (var writer = new BinaryWriter(stream))
+                {
+                    foreach (var existingfileName in fileNames)
+                    {
+                        writer.Write(existingfileName);
+                    }
+                    // The new name goes last, so names are delivered in the order they were added.
+                    writer.Write(fileName);
                 }
             }
-
-            using (var stream = sharedMemory.CreateViewStream())
-            using (var writer = new BinaryWriter(stream))
+            finally
             {
-                foreach (var existingfileName in fileNames)
-                {
-                    writer.Write(existingfileName);
-                }
-                // The new name goes last, so names are delivered in the order they were added.
-                writer.Write(fileName);
+                sharedMutex.ReleaseMutex();
             }
-
-            sharedMutex.ReleaseMutex();
         }
 
         #endregion
