@@ -401,10 +401,9 @@ namespace Solridex.InSync.Subsystems.SystemTrayManagement
 				}
 				else if (e.ClickedItem == this.helpMenuItem)
 				{
-					// This opens HelpDeskURL although the item's enabled state is decided by
-					// InSyncHelpURL.
-					string helpDeskURL = this.sink.SessionSubsystem.GetCurrentSession().User.Client.ClientSupportInformation.HelpDeskURL;
-					this.sink.OnOpenWeb(helpDeskURL);
+					// Opens InSyncHelpURL, the same field that decides the item's enabled state.
+					string helpURL = this.sink.SessionSubsystem.GetCurrentSession().User.Client.ClientSupportInformation.InSyncHelpURL;
+					this.sink.OnOpenWeb(helpURL);
 				}
 				else if (e.ClickedItem == this.downloadDictationsMenuItem)
 				{
