@@ -415,13 +415,28 @@ namespace Solridex.InSync.Subsystems.UploadManagement
                                     continue;
                                 }
 
-                                InSyncDictationInfo currentUpload = this.sink.CacheManagementSubsystem.GetUploadingDictation(currentPackagePath);
-                                // A cache entry that is not valid for upload is rebuilt by reading
-                                // the package file itself, which needs the decryption set up from
-                                // DeviceUploadEncryptionSink.
-                                if (!currentUpload.IsUploadValid())
+                                InSyncDictationInfo currentUpload;
+                                try
                                 {
-                                    currentUpload = await this.GetCurrentUploadFromPackageAsync(currentPackagePath);
+                                    currentUpload = this.sink.CacheManagementSubsystem.GetUploadingDictation(currentPackagePath);
+                                    // A cache entry that is not valid for upload is rebuilt by reading
+                                    // the package file itself, which needs the decryption set up from
+                                    // DeviceUploadEncryptionSink.
+                                    if (!currentUpload.IsUploadValid())
+                                    {
+                                        currentUpload = await this.GetCurrentUploadFromPackageAsync(currentPackagePath);
+                                    }
+                                }
+                                catch (Exception ex)
+                                {
+                                    this.traceSource.TraceEvent(TraceEventType.Error, 0, "Error in {0}: {1}", nameof(UploadDictationsAsync), ex);
+                                    failedDictations.Add(currentPackagePath);
+
+                                    this.uploadingDictations.Remove(currentPackagePath);
+                                    currentPackagePath = this.uploadingDictations.FirstOrDefault();
+
+                                    await this.OnUploadProgressChangedAsync();
+                                    continue;
                                 }
 
                                 Boolean uploadSucceeded = false;
