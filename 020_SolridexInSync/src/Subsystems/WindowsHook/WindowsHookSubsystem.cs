@@ -823,7 +823,7 @@ namespace Solridex.InSync.Subsystems.WindowsHook {
             this.traceSource.TraceEvent(TraceEventType.Start, 0, "StopPACSSocket");
             try {
                 if(this.PACSListenerSocket != null) {
-                    foreach(Socket clientSocket in this.PACSClientSockets) {
+                    foreach(Socket clientSocket in this.PACSClientSockets.ToList()) {
                         this.ClosePACSClientSocket(clientSocket);
                     }
                     // The list is set to null before the listener closes, and closing the listener
@@ -892,7 +892,7 @@ namespace Solridex.InSync.Subsystems.WindowsHook {
 
                 if(clientState.ClientSocket.Connected) {
                     // Zero bytes means the peer closed the connection. No new receive is posted,
-                    // and the socket stays in PACSClientSockets until StopPACSSocket.
+                    // and the socket is removed from PACSClientSockets and closed.
                     var numberOfBytesRecieved = clientState.ClientSocket.EndReceive(asyncResult);
                     if(numberOfBytesRecieved > 0) {
                         // ASCII decoding turns any byte above 0x7F into '?'. Text split across
@@ -908,6 +908,9 @@ namespace Solridex.InSync.Subsystems.WindowsHook {
                         } else {
                             clientState.ClientSocket.BeginReceive(clientState.ClientData, 0, clientState.ClientData.Length, SocketFlags.None, new AsyncCallback(OnClientDataRecieved), clientState);
                         }
+                    } else {
+                        this.PACSClientSockets?.Remove(clientState.ClientSocket);
+                        this.ClosePACSClientSocket(clientState.ClientSocket);
                     }
                 }
 
