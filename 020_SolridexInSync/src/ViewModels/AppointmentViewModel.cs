@@ -1,5 +1,6 @@
 using Solridex.InSync.Common;
 using System;
+using System.Globalization;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
@@ -225,9 +226,8 @@ namespace Solridex.InSync.ViewModels
             // The element names AppointmentUri and Physician differ from the property names.
             // Stored XML depends on them, so renaming them breaks reading existing files.
             if (AppointmentURL != null) { writer.WriteElementString("AppointmentUri", AppointmentURL.ToString()); }
-            // The date is written with the current culture's default format, for example
-            // "3/14/2024 9:30:00 AM -05:00" under en-US.
-            if (AppointmentDate != null) { writer.WriteElementString("AppointmentDate", AppointmentDate.ToString()); }
+            // The date is written in the round-trip "o" format with the invariant culture.
+            if (AppointmentDate != null) { writer.WriteElementString("AppointmentDate", AppointmentDate.Value.ToString("o", CultureInfo.InvariantCulture)); }
             // bool.ToString gives "True" or "False", and bool.TryParse accepts either regardless
             // of case.
             if (HasDictation != null) { writer.WriteElementString("HasDictation", HasDictation.ToString()); }
@@ -287,10 +287,10 @@ namespace Solridex.InSync.ViewModels
                                 case "AppointmentDate":
                                     DateTimeOffset d;
                                     // A date that does not parse is dropped silently, leaving the
-                                    // previous value. TryParse uses the current culture, the same
-                                    // culture WriteXml formats with, so a file written under one
-                                    // culture may not read back under another.
-                                    if (DateTimeOffset.TryParse(reader.ReadString(), out d)) { AppointmentDate = d; }
+                                    // previous value. The round-trip format is tried first; text
+                                    // in any other format is parsed with the current culture.
+                                    string dateText = reader.ReadString();
+                                    if (DateTimeOffset.TryParseExact(dateText, "o", CultureInfo.InvariantCulture, DateTimeStyles.None, out d) || DateTimeOffset.TryParse(dateText, out d)) { AppointmentDate = d; }
                                     break;
                                 case "Location":
                                     Location = new LocationViewModel();
@@ -360,6 +360,7 @@ namespace Solridex.InSync.ViewModels
             AppointmentDate = clone.AppointmentDate;
             Description = clone.Description;
             HasDictation = clone.HasDictation;
+            AccountNumber = clone.AccountNumber;
 
             if (clone.UserFields != null)
             {
