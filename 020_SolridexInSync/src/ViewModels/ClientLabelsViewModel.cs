@@ -347,6 +347,7 @@ namespace Solridex.InSync.ViewModels
 			if (OrderNumber != null) writer.WriteElementString("OrderNumber", OrderNumber);
 			if (PatientId != null) writer.WriteElementString("PatientId", PatientId);
 			if (PatientName != null) writer.WriteElementString("PatientName", PatientName);
+			if (AccountNumber != null) writer.WriteElementString("AccountNumber", AccountNumber);
 			if (PreliminaryFolder != null) writer.WriteElementString("PreliminaryFolder", PreliminaryFolder);
 			if (UserField1 != null) writer.WriteElementString("UserField1", UserField1);
 			if (UserField2 != null) writer.WriteElementString("UserField2", UserField2);
@@ -401,6 +402,10 @@ namespace Solridex.InSync.ViewModels
 
 								case "PatientName":
 									PatientName = reader.ReadString();
+									break;
+
+								case "AccountNumber":
+									AccountNumber = reader.ReadString();
 									break;
 
 								case "PreliminaryFolder":
@@ -464,6 +469,7 @@ namespace Solridex.InSync.ViewModels
             OrderNumber = other.OrderNumber;
             PatientId = other.PatientId;
             PatientName = other.PatientName;
+            AccountNumber = other.AccountNumber;
             PreliminaryFolder = other.PreliminaryFolder;
             UserField1 = other.UserField1;
             UserField2 = other.UserField2;
