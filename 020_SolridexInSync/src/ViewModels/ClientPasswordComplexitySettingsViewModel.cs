@@ -209,7 +209,8 @@ namespace Solridex.InSync.ViewModels
 
         public void ReadXml(System.Xml.XmlReader reader)
         {
-            while (reader.Read())
+            reader.Read();
+            while (!reader.EOF)
             {
                 switch (reader.NodeType)
                 {
@@ -217,7 +218,7 @@ namespace Solridex.InSync.ViewModels
                         {
                             // An empty element leaves the property as it was, so a null value
                             // stays null rather than being read as 0 or false.
-                            if (reader.IsEmptyElement) break;
+                            if (reader.IsEmptyElement) { reader.Read(); break; }
                             var name = reader.LocalName;
 
                             switch (name)
@@ -229,7 +230,7 @@ namespace Solridex.InSync.ViewModels
                                     break;
 
                                 case "IsCaseSensitive":
-                                    IsCaseSensitive = reader.ReadElementContentAsBoolean();
+                                    IsCaseSensitive = bool.Parse(reader.ReadElementContentAsString());
                                     break;
 
                                 case "MinimumLength":
@@ -241,19 +242,19 @@ namespace Solridex.InSync.ViewModels
                                     break;
 
                                 case "RequireLowerCase":
-                                    RequireLowerCase = reader.ReadElementContentAsBoolean();
+                                    RequireLowerCase = bool.Parse(reader.ReadElementContentAsString());
                                     break;
 
                                 case "RequireNumerical":
-                                    RequireNumerical = reader.ReadElementContentAsBoolean();
+                                    RequireNumerical = bool.Parse(reader.ReadElementContentAsString());
                                     break;
 
                                 case "RequireSpecial":
-                                    RequireSpecial = reader.ReadElementContentAsBoolean();
+                                    RequireSpecial = bool.Parse(reader.ReadElementContentAsString());
                                     break;
 
                                 case "RequireUpperCase":
-                                    RequireUpperCase = reader.ReadElementContentAsBoolean();
+                                    RequireUpperCase = bool.Parse(reader.ReadElementContentAsString());
                                     break;
 
                                 case "UsernamePatternLength":
@@ -266,12 +267,16 @@ namespace Solridex.InSync.ViewModels
                                     using (reader.ReadSubtree())
                                     {
                                     }
+                                    reader.Read();
                                     break;
                             }
                             break;
                         }
                     case System.Xml.XmlNodeType.EndElement:
                         return;
+                    default:
+                        reader.Read();
+                        break;
                 }
             }
 
