@@ -132,7 +132,9 @@ namespace Solridex.InSync.ViewModels
     public void SaveSettings(ClientViewModel CurrentClient) {
       DeviceFolderViewModel WorkTypeFolder = Folders.FirstOrDefault();
       Queue<DeviceFolderViewModel> FolderQueue = new Queue<DeviceFolderViewModel>();
-      FolderQueue.Enqueue(WorkTypeFolder);
+      if (WorkTypeFolder != null) {
+        FolderQueue.Enqueue(WorkTypeFolder);
+      }
       // Only the first user found in breadth-first order is kept, so a folder nearer the root
       // wins. If no folder has a user, LegacyUser is set to null.
       string UserName = null;
