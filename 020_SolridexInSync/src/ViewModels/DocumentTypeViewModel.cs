@@ -309,6 +309,8 @@ namespace Solridex.InSync.ViewModels
             {
                 this.Location = null;
             }
+            this.PromptType = documentTypeViewModelCloneObject.PromptType;
+            this.IsUserDefault = documentTypeViewModelCloneObject.IsUserDefault;
         }
 
         /// <summary>
