@@ -555,6 +555,7 @@ namespace Solridex.InSync.ViewModels
 				,UserField4 = UserField4
 				,UserField5 = UserField5
 				,FileName = FileName
+				,TrackDictation = TrackDictation
 				,DateDictated = DateDictated
 				,DictationLength = DictationLength
 				,SourceMachine = SourceMachine
