@@ -74,7 +74,7 @@ namespace Solridex.InSync.Windows.DeviceConfiguration.ViewModels
 					// A parent with no subfolders counts as a single device folder.
 					if (this.SubFolders == null || this.SubFolders.Count() == 0)
 					{
-						this.DeviceFolders = new ObservableCollection<DeviceFolderViewModel>() { this.ParentFolder };
+						this.DeviceFolders = this.ParentFolder == null ? null : new ObservableCollection<DeviceFolderViewModel>() { this.ParentFolder };
 					}
 					else
 					{
