@@ -67,7 +67,10 @@ namespace Solridex.InSync.Windows.DeviceConfiguration.ViewModels
 						// collects document types for the session user's client that already have
 						// a location. Clients are compared by Id only.
 						var folderQueue = new Queue<DeviceFolderViewModel>();
-						folderQueue.Enqueue(this.ConfigureDeviceViewModel.Device.Folders.FirstOrDefault());
+						if (this.ConfigureDeviceViewModel.Device.Folders.Any())
+						{
+							folderQueue.Enqueue(this.ConfigureDeviceViewModel.Device.Folders.FirstOrDefault());
+						}
 
 						while (folderQueue.Count != 0)
 						{
@@ -122,7 +125,7 @@ namespace Solridex.InSync.Windows.DeviceConfiguration.ViewModels
 						else
 						{
 							this.SelectedLocationType = Uris.Specific;
-							this.SelectedLocation = this.SelectedFolderOption.Location;
+							this.SelectedLocation = selectedLocation;
 						}
 					}
 					else
