@@ -51,6 +51,8 @@ namespace Solridex.InSync.Windows.DeviceConfiguration.ViewModels
 					{
 						this.SelectedFolderOption = null;
 					}
+
+					this.CanProceed = this.SelectedFolderOption != null && this.SelectedUser != null;
 				}
 				else if (propertyName == "AlwaysPrompt")
 				{
