@@ -91,6 +91,7 @@ namespace Solridex.InSync.Windows.Recording.Controls
                     && !viewTemplateViewModel.IsLoaded.GetValueOrDefault()
             )
             {
+                viewTemplateViewModel.IsError = false;
                 viewTemplateViewModel.IsLoading = true;
                 this.webBrowser.Visibility = Visibility.Visible;                
                 // Null post data makes this a GET. The header string is passed as WebBrowser's
