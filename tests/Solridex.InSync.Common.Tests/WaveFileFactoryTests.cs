@@ -17,10 +17,10 @@ namespace Solridex.InSync.Common.Tests
 
         private static readonly byte[] added = { 101, 102, 103, 104 };
 
-        private static MemoryStream MakeWave(byte[] data)
+        private static MemoryStream MakeWave(byte[] data, WaveFormat waveFormat = null)
         {
             var stream = new MemoryStream();
-            using (var writer = new WaveFileWriter(new IgnoreDisposeStream(stream), format))
+            using (var writer = new WaveFileWriter(new IgnoreDisposeStream(stream), waveFormat ?? format))
             {
                 writer.Write(data, 0, data.Length);
             }
@@ -62,6 +62,18 @@ namespace Solridex.InSync.Common.Tests
             await WaveFileFactory.InsertWaveAsync(MakeWave(current), MakeWave(added), 5, format, result);
 
             Assert.Equal(current.Take(6).Concat(added).Concat(current.Skip(6)), ReadData(result));
+        }
+
+        [Fact]
+        public async Task InsertWaveAsync_InsertsOnAStereoSampleBoundary()
+        {
+            var stereo = new WaveFormat(11025, 16, 2);
+            var result = new MemoryStream();
+
+            // Byte 5 lies inside the second 4-byte stereo sample, so the audio goes in at byte 8.
+            await WaveFileFactory.InsertWaveAsync(MakeWave(current, stereo), MakeWave(added, stereo), 5, stereo, result);
+
+            Assert.Equal(current.Take(8).Concat(added).Concat(current.Skip(8)), ReadData(result));
         }
 
         [Theory]
