@@ -60,6 +60,17 @@ namespace Solridex.Core.Tests
         }
 
         [Fact]
+        public async Task Deserialize_ReadsAFeedWithAnEmptyEntry()
+        {
+            var read = Task.Run(() => ((IXmlSerializer<Feed>)new AtomXmlSerializer())
+                .DeserializeAsync("<feed xmlns=\"http://www.w3.org/2005/Atom\"><entry/><id>http://a.example/feed</id></feed>"));
+
+            Assert.Same(read, await Task.WhenAny(read, Task.Delay(5000)));
+            Assert.Single((await read).Entries);
+            Assert.Equal(new Uri("http://a.example/feed"), (await read).Id);
+        }
+
+        [Fact]
         public async Task Deserialize_ThrowsOnMalformedXml()
         {
             await Assert.ThrowsAnyAsync<XmlException>(() => ((IXmlSerializer<Feed>)new AtomXmlSerializer())
