@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using Solridex.InSync.Subsystems.SingleInstance;
 using Xunit;
 
@@ -32,6 +33,29 @@ namespace Solridex.InSync.Tests
 			}
 			finally
 			{
+				first.Dispose();
+			}
+		}
+
+		[Fact]
+		public void ReadingOnlyTheFirstFileLetsTheSecondCopyAddMore()
+		{
+			string mutexName = "t3-" + Guid.NewGuid().ToString("N"), memoryName = "t3-" + Guid.NewGuid().ToString("N");
+			var first = new SingleInstanceSubsystem();
+			first.Initialize(mutexName, memoryName);
+			var second = new SingleInstanceSubsystem();
+			second.Initialize(mutexName, memoryName);
+			try
+			{
+				second.AddUploadFile(@"C:\Diktate\a.wav");
+				second.AddUploadFile(@"C:\Diktate\b.wav");
+
+				Assert.Equal(@"C:\Diktate\a.wav", first.GetUploadfiles().First());
+				Assert.True(Task.Run(() => second.AddUploadFile(@"C:\Diktate\c.wav")).Wait(5000));
+			}
+			finally
+			{
+				second.Dispose();
 				first.Dispose();
 			}
 		}
