@@ -3,6 +3,7 @@ namespace Solridex.InSync.ViewModels
 	using Solridex.InSync.Common;
 	using System;
 	using System.ComponentModel;
+	using System.Globalization;
 	using System.Xml;
 	using System.Xml.Schema;
 	using System.Xml.Serialization;
@@ -179,11 +180,10 @@ namespace Solridex.InSync.ViewModels
 				writer.WriteEndElement();
 			}
 
-			// Written in the current culture. If the culture differs when reading, TryParse can
-			// fail, which leaves Birthdate unchanged.
+			// Written in the round-trip "o" format with the invariant culture.
 			if (Birthdate != null)
 			{
-				writer.WriteElementString("Birthdate", Birthdate.ToString());
+				writer.WriteElementString("Birthdate", Birthdate.Value.ToString("o", CultureInfo.InvariantCulture));
 			}
 
 			if (Gender != null)
@@ -231,7 +231,9 @@ namespace Solridex.InSync.ViewModels
 									break;
 
 								case "Birthdate":
-									if (DateTimeOffset.TryParse(reader.ReadString(), out var date))
+									// Text in any other format is parsed with the current culture.
+									string dateText = reader.ReadString();
+									if (DateTimeOffset.TryParseExact(dateText, "o", CultureInfo.InvariantCulture, DateTimeStyles.None, out var date) || DateTimeOffset.TryParse(dateText, out date))
 									{
 										Birthdate = date;
 									}
