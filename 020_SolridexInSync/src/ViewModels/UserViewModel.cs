@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Globalization;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
@@ -463,12 +464,13 @@ namespace Solridex.InSync.ViewModels
                                         Client.ReadXml(reader);
                                         break;
 
-                                    // The text comes from DateTime.ToString in WriteXml and is
-                                    // parsed with the current culture. Text that does not parse
-                                    // keeps the previous value rather than clearing it.
+                                    // The round-trip format is tried first; text in any other
+                                    // format is parsed with the current culture. Text that does
+                                    // not parse keeps the previous value rather than clearing it.
                                     case "LastOnHoldNotification":
                                         DateTime onHoldNotification;
-                                        if (DateTime.TryParse(reader.ReadString(), out onHoldNotification))
+                                        string onHoldText = reader.ReadString();
+                                        if (DateTime.TryParseExact(onHoldText, "o", CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out onHoldNotification) || DateTime.TryParse(onHoldText, out onHoldNotification))
                                         {
                                             LastOnHoldNotification = onHoldNotification;
                                         }
@@ -570,9 +572,8 @@ namespace Solridex.InSync.ViewModels
 
             if (LastOnHoldNotification.HasValue)
             {
-                // Uses the current culture's default date format, which ReadXml parses back with
-                // DateTime.TryParse.
-                writer.WriteElementString("LastOnHoldNotification", LastOnHoldNotification.ToString());
+                // Written in the round-trip "o" format with the invariant culture.
+                writer.WriteElementString("LastOnHoldNotification", LastOnHoldNotification.Value.ToString("o", CultureInfo.InvariantCulture));
             }
 
             if (Client != null)
