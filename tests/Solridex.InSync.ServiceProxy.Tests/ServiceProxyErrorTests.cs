@@ -67,6 +67,7 @@ namespace Solridex.InSync.ServiceProxy.Tests
 
 				Assert.Null(await proxy.GetTranscriptionAsync(session, fixture.Url("Transcriptions/999"), CancellationToken.None));
 				Assert.Equal(ContainerStatus.NotFound, (await proxy.PostTicketAttachmentAsync(session, fixture.Url("Tickets/999/Attachments"), "trace.log", CancellationToken.None)).Status);
+				await Assert.ThrowsAnyAsync<Exception>(() => proxy.UpdateContactInfoAsync(session, fixture.Url("Users/999/ContactInfo"), new Solridex.ShadowSync.Model.ClientUserContactInfo { Email = "nobody@northwind.example" }, CancellationToken.None));
 			}
 		}
 
