@@ -1,4 +1,4 @@
-// Schedule and tray helpers of another version, split from App.16.xaml.cs. They stand on a
+// Schedule and tray helpers of another version, split from App.RecordingCompactWindow.cs. They stand on a
 // dictation model this version lacks (categories, sync status, tray task pairs) and nothing
 // calls them, so this file is kept out of the build.
 using System;

@@ -475,7 +475,7 @@ namespace Solridex.InSync
 			selectCredentialsViewModel.LoginWithSelectedCredentialsCommand = CommandFactory.Create(isNotLoggingIn, selectedLoginCredentials, OnLoginWithRowCredentials);
 			selectCredentialsViewModel.RemoveLoginCredentialsCommand = CommandFactory.Create(isNotLoggingIn, OnRemoveLoginCredentials);
 			source.Fill(selectCredentialsViewModel);
-			// LoginAsync and RemoveCredentialsAsync (App.12.cs) work on the login window's view
+			// LoginAsync and RemoveCredentialsAsync (App.Credentials.cs) work on the login window's view
 			// models and token.
 			this.selectCredentialsViewModel = selectCredentialsViewModel;
 			this.loginViewModel = loginViewModel;
