@@ -343,7 +343,7 @@ namespace Solridex.InSync
 			public readonly IFlow<TemplateViewModel> CurrentTemplate;
 			public readonly IFlow<TemplateViewModel> SelectedTemplate;
 			public readonly IFlow<TranscriptionViewModel> CurrentTranscription;
-			public readonly IFlow<bool?> DragStopped;
+			public readonly IFlow<bool?> DragStarted;
 			public readonly IFlow<bool> FieldsEntered;
 			public readonly IFlow<bool> HasAudioError;
 			public readonly IFlow<bool> HasChanged;

@@ -70,7 +70,7 @@ namespace Solridex.InSync
                 IsUpdating = source.Property("IsUpdating", i => i.IsUpdating);
                 HasChanged = source.Property("HasChanged", i => i.HasChanged);
                 PromptText = source.Property("PromptText", i => i.PromptText);
-                DragStopped = source.Property("DragStarted", i => i.DragStarted);
+                DragStarted = source.Property("DragStarted", i => i.DragStarted);
                 RequestedScheduleDate = source.Property("RequestedScheduleDate", i => i.RequestedScheduleDate);
                 CurrentScheduleDate = source.Property("CurrentScheduleDate", i => i.CurrentScheduleDate);
                 HasAudioError = source.Property("HasAudioError", i => i.HasAudioError);
