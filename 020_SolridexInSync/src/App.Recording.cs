@@ -175,7 +175,7 @@ namespace Solridex.InSync
                         // has a dictation, None when it has none.
                         var dictationStatus = (appointment.HasDictation ?? false) ? DictationStatuses.Server : DictationStatuses.None;
                         var fileName = GetDictationFileName(this.RecordingFolderPath, this.preferences.UseEncryption);
-                        var primaryDictation = ViewModelFactory.CreateRecordedDictation2(fileName, dictationStatus, user, patient, appointment, appointment.AppointmentDate, true, isHidden);
+                        var primaryDictation = ViewModelFactory.CreateNewRecordedDictation(fileName, dictationStatus, user, patient, appointment, appointment.AppointmentDate, true, isHidden);
                         primaryDictation.TrackDictation = trackDictation;
                         scheduleDictations.Add(primaryDictation);
                     }

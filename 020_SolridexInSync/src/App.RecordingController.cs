@@ -512,7 +512,7 @@ namespace Solridex.InSync
             }
 
             var fileName = GetDictationFileName(RecordingFolderPath, preferences.UseEncryption);
-            var dictation = ViewModelFactory.CreateRecordedDictation2(fileName, Common.DictationStatuses.None, user, null, null,
+            var dictation = ViewModelFactory.CreateNewRecordedDictation(fileName, Common.DictationStatuses.None, user, null, null,
                 recordingStartDateTime, false, false);
             await AddDictationToScheduleAsync(recordingController, dictation, operation,
                 cancellationTokenWrapper.CancellationToken);

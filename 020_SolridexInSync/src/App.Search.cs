@@ -87,7 +87,7 @@ namespace Solridex.InSync {
                         bool isHidden = hiddenAppointmentIDs.Any(id => id == appointmentViewModel.Id);
                         string dictationFileName = GetDictationFileName(RecordingFolderPath, preferences.UseEncryption);
                         DictationStatuses dictationStatus = appointmentViewModel.HasDictation == true ? DictationStatuses.Uploaded : DictationStatuses.NoDictation;
-                        var recordedDictationViewModel2 = ViewModelFactory.CreateRecordedDictation2(dictationFileName, dictationStatus, null, patientViewModel, appointmentViewModel, null, true, isHidden);
+                        var recordedDictationViewModel2 = ViewModelFactory.CreateNewRecordedDictation(dictationFileName, dictationStatus, null, patientViewModel, appointmentViewModel, null, true, isHidden);
                         recordedDictationViewModel2.TrackDictation = trackDictation;
                         scheduleDictations.Add(recordedDictationViewModel2);
                     }

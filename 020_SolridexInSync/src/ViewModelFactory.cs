@@ -923,7 +923,7 @@ namespace Solridex.InSync
         /// Creates a placeholder for a new recording. It is timestamped now on this machine, has
         /// zero length, is marked empty and incomplete, and is not stat.
         /// </summary>
-        public static RecordedDictationViewModel CreateRecordedDictation2(
+        public static RecordedDictationViewModel CreateNewRecordedDictation(
                 string dictationFileName,
                 DictationStatuses dictationStatus,
                 UserViewModel user,
