@@ -87,9 +87,9 @@ namespace Solridex.InSync {
                         bool isHidden = hiddenAppointmentIDs.Any(id => id == appointmentViewModel.Id);
                         string dictationFileName = GetDictationFileName(RecordingFolderPath, preferences.UseEncryption);
                         DictationStatuses dictationStatus = appointmentViewModel.HasDictation == true ? DictationStatuses.Uploaded : DictationStatuses.NoDictation;
-                        var recordedDictationViewModel2 = ViewModelFactory.CreateNewRecordedDictation(dictationFileName, dictationStatus, null, patientViewModel, appointmentViewModel, null, true, isHidden);
-                        recordedDictationViewModel2.TrackDictation = trackDictation;
-                        scheduleDictations.Add(recordedDictationViewModel2);
+                        var placeholderDictation = ViewModelFactory.CreateNewRecordedDictation(dictationFileName, dictationStatus, null, patientViewModel, appointmentViewModel, null, true, isHidden);
+                        placeholderDictation.TrackDictation = trackDictation;
+                        scheduleDictations.Add(placeholderDictation);
                     }
                 }
                 // Compares only year, month and day, with no time-zone change. A null value never
