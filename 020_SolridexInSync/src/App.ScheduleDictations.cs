@@ -234,8 +234,7 @@ namespace Solridex.InSync
 				appointment?.Location, 
 				defaultLocation
 			};
-			var matchingLocation = matchingLocationList.Where(isValid).FirstOrDefault();
-			return matchingLocation;
+			return matchingLocationList.Where(isValid).FirstOrDefault();
 		}
 
 
@@ -251,8 +250,7 @@ namespace Solridex.InSync
 			// The current document type wins over the default. Returns null when neither
 			// qualifies.
 			var matchingDocumentTypeList = new List<DocumentTypeViewModel> { currentDocumentType, defaultDocumentType };
-			var matchingDocumentType = matchingDocumentTypeList.Where(isValid).FirstOrDefault();
-			return matchingDocumentType;
+			return matchingDocumentTypeList.Where(isValid).FirstOrDefault();
 		}
 
 
@@ -429,8 +427,7 @@ namespace Solridex.InSync
 				$"{Guid.NewGuid()}{dictationFileExtension}");
 			// Only the file name passes through the cleanser. The folder is combined with it
 			// afterwards.
-			var fullPath = Path.Combine(recordingFolderPath, filename);
-			return fullPath;
+			return Path.Combine(recordingFolderPath, filename);
 		}
 	}
 }
