@@ -421,7 +421,7 @@ namespace Solridex.InSync
 			// The name is built as "<machine>_yyyyMMdd_HHmmss_fffffff_<guid><ext>" in local time.
 			// The seven fraction digits give 100 ns resolution, and the GUID keeps two names made
 			// in the same tick on the same machine apart.
-			var filename = FilePathCleanser.AssertNuanceSafe($"" +
+			var filename = FilePathCleanser.AssertNuanceSafe(
 				$"{Environment.MachineName}_" +
 				$"{DateTimeOffset.Now:yyyyMMdd_HHmmss_fffffff}_" +
 				$"{Guid.NewGuid()}{dictationFileExtension}");
