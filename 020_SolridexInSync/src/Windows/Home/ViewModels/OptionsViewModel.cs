@@ -97,24 +97,24 @@ namespace Solridex.InSync.Windows.Home.ViewModels
 
 			// Maps one child page property to that page's HasChanged flow. Assigning a new page
 			// instance raises PropertyChanged, which lets the flow follow the replacement.
-			Func<string, Func<OptionsViewModel, IViewModelHasChanged>, IFlow<bool>> propflow =
-				(name, vmprop) => selfSource.PropertyNotNull(name, vmprop)
+			Func<string, Func<OptionsViewModel, IViewModelHasChanged>, IFlow<bool>> pageHasChanged =
+				(name, selectPage) => selfSource.PropertyNotNull(name, selectPage)
 					.Property(nameof(IViewModelHasChanged.HasChanged), i => i.HasChanged);
 
 			// HasChanged is true when any listed page reports a change. The empty second callback
 			// keeps the last value, and HasChanged stays null until the combined flow first
 			// yields.
 			FlowFactory.AnyTrue(
-					propflow(nameof(RecordingSettings), i => i.RecordingSettings),
-					propflow(nameof(WorkstationSettings), i => i.WorkstationSettings),
-					propflow(nameof(WorkstationDefaults), i => i.WorkstationDefaults),
-					propflow(nameof(PACSSettings), i => i.PACSSettings),
-					propflow(nameof(SecuritySettings), i => i.SecuritySettings),
-					propflow(nameof(MyFavorites), i => i.MyFavorites),
-					propflow(nameof(MyAccountInformation), i => i.MyAccountInformation),
-					propflow(nameof(PowerMicSettings), i => i.PowerMicSettings),
-					propflow(nameof(RecMicSettings), i => i.RecMicSettings),
-					propflow(nameof(SpeechMikeSettings), i => i.SpeechMikeSettings)
+					pageHasChanged(nameof(RecordingSettings), i => i.RecordingSettings),
+					pageHasChanged(nameof(WorkstationSettings), i => i.WorkstationSettings),
+					pageHasChanged(nameof(WorkstationDefaults), i => i.WorkstationDefaults),
+					pageHasChanged(nameof(PACSSettings), i => i.PACSSettings),
+					pageHasChanged(nameof(SecuritySettings), i => i.SecuritySettings),
+					pageHasChanged(nameof(MyFavorites), i => i.MyFavorites),
+					pageHasChanged(nameof(MyAccountInformation), i => i.MyAccountInformation),
+					pageHasChanged(nameof(PowerMicSettings), i => i.PowerMicSettings),
+					pageHasChanged(nameof(RecMicSettings), i => i.RecMicSettings),
+					pageHasChanged(nameof(SpeechMikeSettings), i => i.SpeechMikeSettings)
 				)
 				.Attach(
 					i => HasChanged = i,
