@@ -467,7 +467,7 @@ namespace Solridex.InSync
                 // Type 5 gets the "upload preparation" wording instead of "download." This type
                 // check is repeated in each download notification below, and the wording must stay
                 // consistent across them.
-                if (deviceViewModel != null && deviceViewModel.TypeId == 5)
+                if (deviceViewModel != null && deviceViewModel.TypeId == DeviceApiTypes.InSyncWorkstation)
                 {
                     title = "Upload preparation failed";
                     toolTipText = "InSync could not prepare your files for upload because another operation is in progress. Please try again later.";
@@ -500,7 +500,7 @@ namespace Solridex.InSync
             {
                 string title;
                 string toolTipText;
-                if (downloadProgressViewModel.Device != null && downloadProgressViewModel.Device.TypeId == 5)
+                if (downloadProgressViewModel.Device != null && downloadProgressViewModel.Device.TypeId == DeviceApiTypes.InSyncWorkstation)
                 {
                     title = "Preparing files for upload";
                     toolTipText = "InSync is preparing your files for upload.";
@@ -539,7 +539,7 @@ namespace Solridex.InSync
                 // keeps its notification for 30 seconds, because it tells the user the device can
                 // be disconnected.
                 TimeSpan hideAfterDuration = TimeSpan.FromSeconds(10);
-                if (downloadProgressViewModel.Device != null && downloadProgressViewModel.Device.TypeId == 5)
+                if (downloadProgressViewModel.Device != null && downloadProgressViewModel.Device.TypeId == DeviceApiTypes.InSyncWorkstation)
                 {
                     title = "Upload preparation complete";
                     // HasInactiveClient is a nullable flag, so a null value counts as "no inactive
@@ -588,7 +588,7 @@ namespace Solridex.InSync
             {
                 string title;
                 string toolTipText;
-                if (downloadProgressViewModel.Device != null && downloadProgressViewModel.Device.TypeId == 5)
+                if (downloadProgressViewModel.Device != null && downloadProgressViewModel.Device.TypeId == DeviceApiTypes.InSyncWorkstation)
                 {
                     title = "Upload preparation canceled";
                     toolTipText = "InSync has canceled preparing your files for upload.";
@@ -623,7 +623,7 @@ namespace Solridex.InSync
 
                 string title;
                 string toolTipText;
-                if (downloadProgressViewModel.Device != null && downloadProgressViewModel.Device.TypeId == 5)
+                if (downloadProgressViewModel.Device != null && downloadProgressViewModel.Device.TypeId == DeviceApiTypes.InSyncWorkstation)
                 {
                     title = "Upload preparation failed";
                     toolTipText = "An error occurred while preparing your files for upload.";
