@@ -178,16 +178,16 @@ namespace Solridex.InSync
                 // unlisted type, including null, is counted as removable media.
                 switch (deviceViewModel.TypeId.GetValueOrDefault())
                 {
-                    case 4:
+                    case DeviceApiTypes.Grundig:
                         e = AnalyticsLabels.Grundig;
                         break;
-                    case 3:
+                    case DeviceApiTypes.Olympus:
                         e = AnalyticsLabels.Olympus;
                         break;
-                    case 2:
+                    case DeviceApiTypes.Philips:
                         e = AnalyticsLabels.Philips;
                         break;
-                    case 6:
+                    case DeviceApiTypes.OlympusLegacy:
                         e = AnalyticsLabels.OlympusLegacy;
                         break;
                     default:
@@ -352,15 +352,15 @@ namespace Solridex.InSync
                 // device type.
                 switch (device.TypeId.GetValueOrDefault())
                 {
-                    case 2:
+                    case DeviceApiTypes.Philips:
                         break;
-                    case 3:
+                    case DeviceApiTypes.Olympus:
                         break;
-                    case 4:
+                    case DeviceApiTypes.Grundig:
                         break;
-                    case 5:
+                    case DeviceApiTypes.InSyncWorkstation:
                         break;
-                    case 6:
+                    case DeviceApiTypes.OlympusLegacy:
                         break;
                 }
                 // The device is removed from ConnectedDevices before the ignore check. Ignored
