@@ -418,14 +418,14 @@ namespace Solridex.InSync
             byte[] hash;
 
             // write the package information to a temp file
-            using (var crypto = REFACTOR.CreateCryptoProvider(deviceUploadEncryptionSink, recordedFilePath))
+            using (var crypto = PackageFiles.CreateCryptoProvider(deviceUploadEncryptionSink, recordedFilePath))
             {
         
 
                 // The package is first written to a temp file with the same extension as the
                 // destination. dictationInfo.Orders must not be null, because Select throws
                 // ArgumentNullException.
-                await REFACTOR.SaveDeviceUploadPackageAsync(new DeviceUploadPackage
+                await PackageFiles.SaveDeviceUploadPackageAsync(new DeviceUploadPackage
                 {
                     DeviceIdentifier = preferences.WorkstationIdentifier,
 
@@ -441,7 +441,7 @@ namespace Solridex.InSync
 
                 // The hash of the temp file is passed to the move so the copy can be checked
                 // against it.
-                hash = REFACTOR.ComputeFileHash(tempPackageName, hashAlgorithm);
+                hash = PackageFiles.ComputeFileHash(tempPackageName, hashAlgorithm);
             }
             
             // keep the old package aside until the updated one has been moved in
@@ -454,7 +454,7 @@ namespace Solridex.InSync
             {
                 // On success the temp file is consumed by the move. It is only deleted here on
                 // failure.
-                await REFACTOR.MoveFileWithChecksumAsync(tempPackageName, recordedFilePath, hashAlgorithm, hash);
+                await PackageFiles.MoveFileWithChecksumAsync(tempPackageName, recordedFilePath, hashAlgorithm, hash);
             }
             catch
             {

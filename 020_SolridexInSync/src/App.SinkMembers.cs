@@ -612,7 +612,7 @@ namespace Solridex.InSync
             {
                 using (var crypto = this.deviceUploadEncryptionSink.CreateCryptoProvider(fileName))
                 {
-                    await REFACTOR.LoadDictationStreamAsync(fileName, crypto, async stream => recordedFile = new WaveFile(await stream.ToMemoryStreamAsync()));
+                    await PackageFiles.LoadDictationStreamAsync(fileName, crypto, async stream => recordedFile = new WaveFile(await stream.ToMemoryStreamAsync()));
                 }
             }
             cancellationToken.ThrowIfCancellationRequested();
@@ -842,7 +842,7 @@ namespace Solridex.InSync
                 {
                     using (var crypto = this.deviceUploadEncryptionSink.CreateCryptoProvider(dictation.FilePath))
                     {
-                        await REFACTOR.LoadDictationStreamAsync(dictation.FilePath, crypto, async stream =>
+                        await PackageFiles.LoadDictationStreamAsync(dictation.FilePath, crypto, async stream =>
                         {
                             using (var fileStream = new FileStream(saveFileDialog.FileName, FileMode.Create, FileAccess.Write))
                             {

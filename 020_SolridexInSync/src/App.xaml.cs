@@ -445,7 +445,7 @@ namespace Solridex.InSync
                 }
                 this.systemTrayManagement.Initialize();
                 if (!this.cacheManagement.CacheExists(CacheTypes.RecordingDictations))
-                    await REFACTOR.AddPackagesToCacheAsync(this.cacheManagement, this.RecordingFolderPath, this.deviceUploadEncryptionSink, CacheTypes.RecordingDictations);
+                    await PackageFiles.AddPackagesToCacheAsync(this.cacheManagement, this.RecordingFolderPath, this.deviceUploadEncryptionSink, CacheTypes.RecordingDictations);
                 this.jobSubsystem.Initialize();
                 await this.uploadManagement.InitializeAsync();
                 this.deviceManagement.Initialize();

@@ -20,36 +20,36 @@ namespace Solridex.InSync
             return Path.ChangeExtension(FilePathCleanser.AssertNuanceSafe(Path.GetRandomFileName()), extension);
         }
 
-        // The package helpers below are the ones in REFACTOR, under the name the archive code calls.
+        // The package helpers below are the ones in PackageFiles, under the name the archive code calls.
 
         static public CryptoProvider CreateCryptoProvider(IEncryptionSinkWithoutSalt sink, string fileNameForSalting)
         {
-            return REFACTOR.CreateCryptoProvider(sink, fileNameForSalting);
+            return PackageFiles.CreateCryptoProvider(sink, fileNameForSalting);
         }
 
         static public Task<DeviceUploadPackage> LoadDeviceUploadPackageAsync(string packageFilePath, CryptoProvider crypto)
         {
-            return REFACTOR.LoadDeviceUploadPackageAsync(packageFilePath, crypto);
+            return PackageFiles.LoadDeviceUploadPackageAsync(packageFilePath, crypto);
         }
 
         static public Task LoadDictationStreamAsync(string packageFilePath, CryptoProvider crypto, Func<Stream, Task> action)
         {
-            return REFACTOR.LoadDictationStreamAsync(packageFilePath, crypto, action);
+            return PackageFiles.LoadDictationStreamAsync(packageFilePath, crypto, action);
         }
 
         static public void ValidateUploadPackage(DeviceUploadPackage savePackage)
         {
-            REFACTOR.ValidateUploadPackage(savePackage);
+            PackageFiles.ValidateUploadPackage(savePackage);
         }
 
         static public Task SaveDeviceUploadPackageAsync(DeviceUploadPackage model, Stream dictationStream, string packageFilePath, CryptoProvider crypto)
         {
-            return REFACTOR.SaveDeviceUploadPackageAsync(model, dictationStream, packageFilePath, crypto);
+            return PackageFiles.SaveDeviceUploadPackageAsync(model, dictationStream, packageFilePath, crypto);
         }
 
         static public Task SaveDictationAsync(Stream dictationStream, string saveFilePath, CryptoProvider crypto)
         {
-            return REFACTOR.SaveDictationAsync(dictationStream, saveFilePath, crypto);
+            return PackageFiles.SaveDictationAsync(dictationStream, saveFilePath, crypto);
         }
     }
 }

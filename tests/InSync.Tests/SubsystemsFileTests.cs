@@ -7,7 +7,7 @@ using Xunit;
 namespace Solridex.InSync.Tests
 {
 	/// <summary>
-	/// The REFACTOR file helpers the archive and upload code move packages with, and the hash App
+	/// The PackageFiles file helpers the archive and upload code move packages with, and the hash App
 	/// creates for them.
 	/// </summary>
 	public class SubsystemsFileTests : IDisposable

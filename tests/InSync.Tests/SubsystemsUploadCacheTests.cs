@@ -30,7 +30,7 @@ namespace Solridex.InSync.Tests
 			using (var crypto = encryption.CreateCryptoProvider(package))
 			{
 				var model = new DeviceUploadPackage { DeviceIdentifier = "WS-TEST", DictationAudioType = "audio/wav", DictationInfo = new DictationInfo { ReceiptCode = "36100" } };
-				await REFACTOR.SaveDeviceUploadPackageAsync(model, new MemoryStream(new byte[] { 82, 73, 70, 70 }), package, crypto);
+				await PackageFiles.SaveDeviceUploadPackageAsync(model, new MemoryStream(new byte[] { 82, 73, 70, 70 }), package, crypto);
 			}
 			var cache = new CacheManagementSubsystem(sink);
 			await cache.InitializeAsync();

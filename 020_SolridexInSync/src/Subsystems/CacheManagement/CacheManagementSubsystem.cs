@@ -164,7 +164,7 @@ namespace Solridex.InSync.Subsystems.CacheManagement
                     cacheData.Position = 0;
                     using (var crypto = encryptionSinkWithoutSalt.CreateCryptoProvider(filePath))
                     {
-                        await REFACTOR.SaveCachePackageAsync(new CachePackage { LastUpdate = DateTimeOffset.Now, CacheData = cacheData }, filePath, crypto);
+                        await PackageFiles.SaveCachePackageAsync(new CachePackage { LastUpdate = DateTimeOffset.Now, CacheData = cacheData }, filePath, crypto);
                     }
                 }
 
@@ -199,7 +199,7 @@ namespace Solridex.InSync.Subsystems.CacheManagement
             CachePackage package;
             using (var crypto = encryptionSinkWithoutSalt.CreateCryptoProvider(filePath))
             {
-                package = await REFACTOR.LoadCachePackageAsync(filePath, crypto);
+                package = await PackageFiles.LoadCachePackageAsync(filePath, crypto);
             }
 
             if (package.CacheData == null)

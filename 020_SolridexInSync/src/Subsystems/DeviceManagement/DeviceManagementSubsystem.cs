@@ -1974,7 +1974,7 @@ namespace Solridex.InSync.Subsystems.DeviceManagement
                 }
 
                 byte[] hash;
-                using (var crypto = REFACTOR.CreateCryptoProvider(sink.DeviceUploadEncryptionSink, downloadFilePath))
+                using (var crypto = PackageFiles.CreateCryptoProvider(sink.DeviceUploadEncryptionSink, downloadFilePath))
                 {
                     var dictationStream = dictation.GetStream();
                     try
@@ -1987,12 +1987,12 @@ namespace Solridex.InSync.Subsystems.DeviceManagement
                             DictationAudioType = dictation.MediaType,
                             DictationInfo = dictationInfo
                         };
-                        REFACTOR.ValidateUploadPackage(deviceUploadPackage);
-                        await REFACTOR.SaveDeviceUploadPackageAsync(deviceUploadPackage,
+                        PackageFiles.ValidateUploadPackage(deviceUploadPackage);
+                        await PackageFiles.SaveDeviceUploadPackageAsync(deviceUploadPackage,
                             dictationStream, tempPackageFilePath, crypto);
                         // The hash is taken from the temp file while it is still in place, so the
                         // move can confirm the copy at the destination matches.
-                        hash = REFACTOR.ComputeFileHash(tempPackageFilePath, sink.HashAlgorithm);
+                        hash = PackageFiles.ComputeFileHash(tempPackageFilePath, sink.HashAlgorithm);
                     }
                     finally
                     {
@@ -2005,7 +2005,7 @@ namespace Solridex.InSync.Subsystems.DeviceManagement
 
                 try
                 {
-                    await REFACTOR.MoveFileWithChecksumAsync(tempPackageFilePath, downloadFilePath,
+                    await PackageFiles.MoveFileWithChecksumAsync(tempPackageFilePath, downloadFilePath,
                         sink.HashAlgorithm, hash);
                 }
                 catch

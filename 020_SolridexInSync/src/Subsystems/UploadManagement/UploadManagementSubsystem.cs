@@ -63,7 +63,7 @@ namespace Solridex.InSync.Subsystems.UploadManagement
                 // Initialize Upload Cache
                 if (!this.sink.CacheManagementSubsystem.CacheExists(CacheTypes.UploadingDictations))
                 {
-                    await REFACTOR.AddPackagesToCacheAsync(this.sink.CacheManagementSubsystem, this.sink.UploadFolderPath, this.sink.DeviceUploadEncryptionSink, CacheTypes.UploadingDictations);
+                    await PackageFiles.AddPackagesToCacheAsync(this.sink.CacheManagementSubsystem, this.sink.UploadFolderPath, this.sink.DeviceUploadEncryptionSink, CacheTypes.UploadingDictations);
                 }
 
                 // Listen for Windows events
@@ -218,7 +218,7 @@ namespace Solridex.InSync.Subsystems.UploadManagement
                 {
                     // Counts package files still in the upload folder, which includes failed ones
                     // and those in progress; a missing folder counts as zero.
-                    return Directory.GetFiles(directory, "*").Where(i => REFACTOR.HasValidFileExtensionForPackage(i)).Count();
+                    return Directory.GetFiles(directory, "*").Where(i => PackageFiles.HasValidFileExtensionForPackage(i)).Count();
                 }
 
                 return 0;
@@ -347,7 +347,7 @@ namespace Solridex.InSync.Subsystems.UploadManagement
                         .Where(s =>
                         {
                             // Make sure file has correct file extension and is not in uploadingDictations queue
-                            if (!REFACTOR.HasValidFileExtensionForPackage(s))
+                            if (!PackageFiles.HasValidFileExtensionForPackage(s))
                             {
                                 return false;
                             }
@@ -596,9 +596,9 @@ namespace Solridex.InSync.Subsystems.UploadManagement
                     }
                 }
 
-                using (CryptoProvider crypto = REFACTOR.CreateCryptoProvider(this.sink.DeviceUploadEncryptionSink, currentUpload.FilePath))
+                using (CryptoProvider crypto = PackageFiles.CreateCryptoProvider(this.sink.DeviceUploadEncryptionSink, currentUpload.FilePath))
                 {
-                    await REFACTOR.LoadDictationStreamAsync(
+                    await PackageFiles.LoadDictationStreamAsync(
                         currentUpload.FilePath,
                         crypto,
                         async (stream) =>
@@ -702,15 +702,15 @@ namespace Solridex.InSync.Subsystems.UploadManagement
         private async Task<InSyncDictationInfo> GetCurrentUploadFromPackageAsync(String currentPackagePath)
         {
             // Make a temporary copy to avoid file access collisions
-            String tempPackageName = await REFACTOR.MakeTemporaryCopyAsync(currentPackagePath, this.sink.TempFolderPath, this.sink.HashAlgorithm);
+            String tempPackageName = await PackageFiles.MakeTemporaryCopyAsync(currentPackagePath, this.sink.TempFolderPath, this.sink.HashAlgorithm);
             try
             {
                 DeviceUploadPackage package;
                 // The crypto provider is created for the original path but reads the temporary
                 // copy.
-                using (CryptoProvider crypto = REFACTOR.CreateCryptoProvider(this.sink.DeviceUploadEncryptionSink, currentPackagePath))
+                using (CryptoProvider crypto = PackageFiles.CreateCryptoProvider(this.sink.DeviceUploadEncryptionSink, currentPackagePath))
                 {
-                    package = await REFACTOR.LoadDeviceUploadPackageAsync(tempPackageName, crypto);
+                    package = await PackageFiles.LoadDeviceUploadPackageAsync(tempPackageName, crypto);
                 }
 
                 InSyncDictationInfo currentUpload = ModelFactory.Create(package.DictationInfo);

@@ -15,7 +15,7 @@ namespace Solridex.InSync
     /// File helpers for packages and dictations. The file extension alone decides whether content
     /// is encrypted.
     /// </summary>
-    internal static class REFACTOR
+    internal static class PackageFiles
     {
         public const string UnencryptedPackageExtension = ".zip";
         public const string EncryptedPackageExtension = ".enc";
