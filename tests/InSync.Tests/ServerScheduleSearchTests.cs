@@ -11,7 +11,7 @@ using Solridex.Model.HeaderConfiguration;
 using Solridex.Model.HeaderConfiguration.Fields;
 using Solridex.Model.HeaderConfiguration.Searching;
 using Xunit;
-using static Solridex.InSync.Tests.ServerFixture020;
+using static Solridex.InSync.Tests.ServerFixture;
 
 namespace Solridex.InSync.Tests
 {
@@ -19,13 +19,13 @@ namespace Solridex.InSync.Tests
 	/// The schedule, the artifact searches and the visits' dictation counts against the stand-in,
 	/// signed in as jdoe, with the queries App builds.
 	/// </summary>
-	public class ServerScheduleSearchTests : IClassFixture<ServerFixture020>
+	public class ServerScheduleSearchTests : IClassFixture<ServerFixture>
 	{
 		static readonly DateTime ScheduleDate = DateTime.Today;
 
-		readonly ServerFixture020 fixture;
+		readonly ServerFixture fixture;
 
-		public ServerScheduleSearchTests(ServerFixture020 fixture)
+		public ServerScheduleSearchTests(ServerFixture fixture)
 		{
 			this.fixture = fixture;
 		}

@@ -13,21 +13,21 @@ using Solridex.InSync.Subsystems.Tickets;
 using Solridex.InSync.ViewModels;
 using Solridex.InSync.Windows.Tickets.ViewModels;
 using Xunit;
-using static Solridex.InSync.Tests.ServerFixture020;
+using static Solridex.InSync.Tests.ServerFixture;
 
 namespace Solridex.InSync.Tests
 {
 	/// <summary>
 	/// TicketSubsystem sending a dictation to support through the stand-in, signed in as jdoe.
 	/// </summary>
-	public class ServerTicketTests : IClassFixture<ServerFixture020>, IDisposable
+	public class ServerTicketTests : IClassFixture<ServerFixture>, IDisposable
 	{
 		static readonly byte[] Audio = { 1, 2, 3, 4, 5 };
 
-		readonly ServerFixture020 fixture;
+		readonly ServerFixture fixture;
 		readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "t2tic_" + Guid.NewGuid().ToString("N"))).FullName;
 
-		public ServerTicketTests(ServerFixture020 fixture)
+		public ServerTicketTests(ServerFixture fixture)
 		{
 			this.fixture = fixture;
 		}

@@ -21,12 +21,12 @@ namespace Solridex.InSync.Tests
 	/// PreferencesSubsystem, which Mono can't load, so the version records it routes on are
 	/// checked through its steps.
 	/// </summary>
-	public class ServerVersionTests : IClassFixture<ServerFixture020>, IDisposable
+	public class ServerVersionTests : IClassFixture<ServerFixture>, IDisposable
 	{
-		readonly ServerFixture020 fixture;
+		readonly ServerFixture fixture;
 		readonly string folder = Path.Combine(Path.GetTempPath(), "t2ver_" + Guid.NewGuid().ToString("N"));
 
-		public ServerVersionTests(ServerFixture020 fixture)
+		public ServerVersionTests(ServerFixture fixture)
 		{
 			this.fixture = fixture;
 		}

@@ -12,7 +12,7 @@ namespace Solridex.InSync.Tests
 	/// The ShadowSync stand-in, started in this process on a free loopback port with the data file
 	/// it comes with (a minimal copy of the service-proxy tests' fixture).
 	/// </summary>
-	public class ServerFixture020 : IDisposable
+	public class ServerFixture : IDisposable
 	{
 		public const string ClientId = "YOUR_OAUTH_CLIENT_ID";
 		public const string AppVersion = "6.0.0";
@@ -22,7 +22,7 @@ namespace Solridex.InSync.Tests
 
 		private readonly Server server;
 
-		public ServerFixture020()
+		public ServerFixture()
 		{
 			BaseUri = new Uri($"http://127.0.0.1:{FreePort()}/ShadowSync/");
 			server = Server.StartAsync(BaseUri.ToString(), DataPath).GetAwaiter().GetResult();
