@@ -284,7 +284,7 @@ namespace Solridex.InSync
 			var speechMikeMicrophoneConfigurationViewModels = new List<MicrophoneConfigurationViewModel>();
 			// Only microphones connected at this moment get a configuration page; a device plugged
 			// in later is not added here.
-			foreach (var microphone in microphoneMangementSubsystem.ConnectedMicrophones)
+			foreach (var microphone in microphoneManagementSubsystem.ConnectedMicrophones)
 			{
 				if (microphone is IConfigurableMicrophone configurableMicrophone)
 				{

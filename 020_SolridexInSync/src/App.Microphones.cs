@@ -63,7 +63,7 @@ namespace Solridex.InSync
 
         private Task OnMicrophoneConnectedAsync(MicrophoneSettingsViewModel microphoneSettings)
         {
-            return this.ConfigureMicrophoneSettingsAsync(microphoneSettings, this.microphoneMangementSubsystem.ConnectedMicrophones);
+            return this.ConfigureMicrophoneSettingsAsync(microphoneSettings, this.microphoneManagementSubsystem.ConnectedMicrophones);
         }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace Solridex.InSync
         /// </summary>
         private void OnMicrophoneDisconnected(MicrophoneSettingsViewModel microphoneSettings)
         {
-            var connectedMicrophones = this.microphoneMangementSubsystem.ConnectedMicrophones;
+            var connectedMicrophones = this.microphoneManagementSubsystem.ConnectedMicrophones;
             var microphones = microphoneSettings.Microphones;
             if (microphones == null)
             {

@@ -264,7 +264,7 @@ namespace Solridex.InSync
                 options.PowerMicSettings.HasChanged       = false;
 
                 // Shortcut to the connected microphones
-                var connectedMicrophones = microphoneMangementSubsystem.ConnectedMicrophones; 
+                var connectedMicrophones = microphoneManagementSubsystem.ConnectedMicrophones; 
 
                 // Configure recmic and speechmike microphones
                 ConfigureMicrophoneSettings(options.RecMicSettings, connectedMicrophones);

@@ -103,7 +103,7 @@ namespace Solridex.InSync
         private PACSSubsystem pacsSubsystem;
         private Solridex.InSync.Subsystems.SingleInstance.SingleInstanceSubsystem singleInstanceSubsystem;
         private Solridex.InSync.Subsystems.Tickets.TicketSubsystem ticketSubsystem;
-        private MicrophoneManagementSubsystem microphoneMangementSubsystem;
+        private MicrophoneManagementSubsystem microphoneManagementSubsystem;
         private AudioPlayerSubsystem audioPlayerSubsystem;
         private AudioCuesSubsystem audioCuesSubsystem;
         private FootPedalSubsystem footPedalSubsystem;
@@ -378,7 +378,7 @@ namespace Solridex.InSync
                 this.preferences = new Solridex.InSync.Subsystems.Preferences.PreferencesSubsystem(this);
                 this.pacsSubsystem = new Solridex.InSync.Subsystems.PACS.PACSSubsystem();
                 this.ticketSubsystem = new Solridex.InSync.Subsystems.Tickets.TicketSubsystem(this);
-                this.microphoneMangementSubsystem = new Solridex.InSync.Subsystems.MicrophoneManagement.MicrophoneManagementSubsystem();
+                this.microphoneManagementSubsystem = new Solridex.InSync.Subsystems.MicrophoneManagement.MicrophoneManagementSubsystem();
                 this.audioPlayerSubsystem = new Solridex.InSync.Subsystems.AudioPlayer.AudioPlayerSubsystem();
                 this.audioCuesSubsystem = new Solridex.InSync.Subsystems.AudioCues.AudioCuesSubsystem();
                 this.footPedalSubsystem = new Solridex.InSync.Subsystems.FootPedals.FootPedalSubsystem();
@@ -396,7 +396,7 @@ namespace Solridex.InSync
 
                 this.uploadManagement.AddListener(this);
                 this.audioPlayerSubsystem.AddListener(this);
-                this.microphoneMangementSubsystem.AddListener(this);
+                this.microphoneManagementSubsystem.AddListener(this);
                 this.sessionSubsystem.AddListener(this);
                 this.operationSubsystem.AddListener(this);
 
@@ -452,7 +452,7 @@ namespace Solridex.InSync
                 this.ticketSubsystem.Initialize();
                 this.audioPlayerSubsystem.Initialize(this.Dispatcher, this.preferences, this.operationSubsystem);
                 this.audioCuesSubsystem.Initialize(this.audioPlayerSubsystem, this.preferences);
-                await this.microphoneMangementSubsystem.InitializeAsync(this.audioPlayerSubsystem, this.preferences, this.Dispatcher);
+                await this.microphoneManagementSubsystem.InitializeAsync(this.audioPlayerSubsystem, this.preferences, this.Dispatcher);
                 await this.pacsSubsystem.InitializeAsync(this.preferences, this.WindowsHookSubsystem, this.analyticsSubsystem, this.operationSubsystem, this.Dispatcher);
                 this.footPedalSubsystem.Initialize(this.MainWindow);
                 this.footPedalSubsystem.AddListener(this);
@@ -602,7 +602,7 @@ namespace Solridex.InSync
                         this.preferences.RemoveListener(this.WindowsHookSubsystem);
                         this.pacsSubsystem.RemoveListener(this);
                         this.audioPlayerSubsystem.RemoveListener(this);
-                        this.microphoneMangementSubsystem.RemoveListener(this);
+                        this.microphoneManagementSubsystem.RemoveListener(this);
                         this.uploadManagement.RemoveListener(this);
                         this.sessionSubsystem.RemoveListener(this);
                         this.operationSubsystem.RemoveListener(this);
@@ -611,7 +611,7 @@ namespace Solridex.InSync
                         this.deviceManagement.Dispose();
                         this.uploadManagement.Dispose();
                         this.archiveManagement.Dispose();
-                        this.microphoneMangementSubsystem.Dispose();
+                        this.microphoneManagementSubsystem.Dispose();
                         this.systemTrayManagement.Dispose();
                         this.sessionSubsystem.Dispose();
                         this.WindowsHookSubsystem.Dispose();
