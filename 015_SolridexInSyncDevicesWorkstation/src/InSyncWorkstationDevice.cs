@@ -30,7 +30,7 @@ namespace Solridex.InSync.Devices.Workstation
             {
                 Id = id;
                 Name = "InSync Workstation";
-                TypeId = 5;
+                TypeId = DeviceApiTypes.InSyncWorkstation;
 
                 rootFolder = new InSyncWorkstationRootFolder(this);
             }
