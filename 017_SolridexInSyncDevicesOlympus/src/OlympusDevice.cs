@@ -8,6 +8,7 @@ using System.Runtime.InteropServices;
 using Solridex.InSync.Devices.Olympus.Folders;
 using System.Collections.Generic;
 using System.Linq;
+using Solridex.InSync.Common;
 
 namespace Solridex.InSync.Devices.Olympus
 {
@@ -93,7 +94,7 @@ namespace Solridex.InSync.Devices.Olympus
                     // "Olympus.7.DS.123.<version>".
                     Id = string.Format("{0}.{1}.{2}.{3}.{4}", apiKeyPre, id, name, serialNumber, version);
                 }
-                TypeId = 3;
+                TypeId = DeviceApiTypes.Olympus;
                 var driveLetters = new List<string>();
                 // Only ready volumes are tagged with the API key and Id; a failure on any volume
                 // aborts construction.
