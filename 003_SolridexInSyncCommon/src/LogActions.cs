@@ -202,11 +202,9 @@ namespace Solridex.InSync.Common
             // therefore be written fully in upper case, or it can never match.
             switch (name.ToUpperInvariant())
             {
-                // These first cases return number literals instead of the constants. Each literal
-                // has to stay equal to its constant, or GetValue and GetName stop being inverses.
-                case "RECEIVED": { return 1; }
-                case "CHECKEDOUT": { return 2; }
-                case "CHECKEDIN": { return 3; }
+                case "RECEIVED": { return Received; }
+                case "CHECKEDOUT": { return CheckedOut; }
+                case "CHECKEDIN": { return CheckedIn; }
                 case "FAXRESENT": { return FaxResent; }
                 case "FAXCLEARED": { return FaxCleared; }
                 case "RECOUNTLINES": { return RecountLines; }
@@ -251,14 +249,11 @@ namespace Solridex.InSync.Common
                 case "NMSCONNECTORLOGIN": { return NMSConnectorLogin; }
 
 
-                // The cases from 4 to 9 also use literals: ReceivedCopy 4, Promoted 5, Delivered
-                // 6, Returned 8 and CompletedFromREVIEW1 9. They carry the same rule as the first
-                // three cases.
-                case "RECEIVEDCOPY": { return 4; }
-                case "PROMOTED": { return 5; }
-                case "DELIVERED": { return 6; }
-                case "RETURNED": { return 8; }
-                case "COMPLETEDFROMREVIEW1": { return 9; }
+                case "RECEIVEDCOPY": { return ReceivedCopy; }
+                case "PROMOTED": { return Promoted; }
+                case "DELIVERED": { return Delivered; }
+                case "RETURNED": { return Returned; }
+                case "COMPLETEDFROMREVIEW1": { return CompletedFromREVIEW1; }
                 case "MARKED": { return Marked; }
                 case "APPROVEDINPRELIM": { return ApprovedInPRELIM; }
                 case "COMPLETEDFROMFINAL1": { return CompletedFromFINAL1; }
@@ -380,169 +375,169 @@ namespace Solridex.InSync.Common
         /// </summary>
         public static string GetName(int value)
         {
-            // These cases are in numeric order, and the numbers that are skipped show where the
+            // These cases are in order of value, and the values that are skipped show where the
             // table has no entry. Values 0, 7, 137, negative numbers and anything above 158 all
             // reach the default case.
             switch (value)
             {
-                case 1: { return "Received"; }
-                case 2: { return "CheckedOut"; }
-                case 3: { return "CheckedIn"; }
-                case 4: { return "ReceivedCopy"; }
-                case 5: { return "Promoted"; }
-                case 6: { return "Delivered"; }
+                case Received: { return "Received"; }
+                case CheckedOut: { return "CheckedOut"; }
+                case CheckedIn: { return "CheckedIn"; }
+                case ReceivedCopy: { return "ReceivedCopy"; }
+                case Promoted: { return "Promoted"; }
+                case Delivered: { return "Delivered"; }
                 // There is no case for 7, and no constant or name uses it.
-                case 8: { return "Returned"; }
-                case 9: { return "CompletedFromREVIEW1"; }
-                case 10: { return "Marked"; }
-                case 11: { return "ApprovedInPRELIM"; }
-                case 12: { return "CompletedFromFINAL1"; }
-                case 13: { return "Additional"; }
-                case 14: { return "Resubmitted"; }
-                case 15: { return "Assigned"; }
-                case 16: { return "Unassigned"; }
-                case 17: { return "Invalidated"; }
-                case 18: { return "Appended"; }
-                case 19: { return "Unappended"; }
-                case 20: { return "Edited"; }
-                case 21: { return "ManagerDelivered"; }
-                case 22: { return "ManagerChgDetails"; }
-                case 23: { return "ManagerInvalidate"; }
-                case 24: { return "ManagerReturned"; }
-                case 25: { return "ManagerChgStatus"; }
-                case 26: { return "CompletedFromPRELIM"; }
-                case 27: { return "BatchPriorityChg"; }
-                case 28: { return "BatchPoolChg"; }
-                case 29: { return "BatchCheckIn"; }
-                case 30: { return "BatchQALevelChg"; }
-                case 31: { return "BatchInvalidate"; }
-                case 32: { return "RePooled"; }
-                case 33: { return "CheckInUpdated"; }
-                case 34: { return "Viewed"; }
-                case 35: { return "MovedtoInvalid"; }
-                case 36: { return "MovedtoREVIEW1"; }
-                case 37: { return "MovedtoPRELIM"; }
-                case 38: { return "MovedtoFINAL1"; }
-                case 39: { return "ManagerCheckedIn"; }
-                case 40: { return "ManagerCheckedOut"; }
-                case 41: { return "MovedtoCompleted"; }
-                case 42: { return "AwaitingAppend"; }
-                case 43: { return "Exported"; }
-                case 44: { return "MarkedasExported"; }
-                case 45: { return "UnmarkedasExported"; }
-                case 46: { return "UnsuccessfulEdit"; }
-                case 47: { return "Created"; }
-                case 48: { return "HeaderUpdated"; }
-                case 49: { return "CommentChanged"; }
-                case 50: { return "ChangedUser"; }
-                case 51: { return "Printed"; }
-                case 52: { return "CreatedbyTemplate"; }
-                case 53: { return "CompletedFromPRELIMwithTemplate"; }
-                case 54: { return "CompletedFromREFERRAL"; }
-                case 55: { return "InScribeLogin"; }
-                case 56: { return "FaxCreated"; }
-                case 57: { return "InSyncLogin"; }
-                case 58: { return "InSyncLiteLogin"; }
-                case 59: { return "InScribeLiteLogin"; }
-                case 60: { return "InQuiryLogin"; }
-                case 61: { return "InCommandLogin"; }
-                case 62: { return "FaxCreateFailed"; }
-                case 63: { return "FaxSendSucceeded"; }
-                case 64: { return "FaxSendFailed"; }
-                case 65: { return "MissingTranText"; }
-                case 66: { return "Restored"; }
-                case 67: { return "CompletedFromREVIEW2"; }
-                case 68: { return "CompletedFromFINAL2"; }
-                case 69: { return "FaxonDemandReq"; }
-                case 70: { return "DiscountsSuspended"; }
-                case 71: { return "DiscountsReinstated"; }
-                case 72: { return "ClientRateSuspended"; }
-                case 73: { return "ClientRateUnsuspended"; }
-                case 74: { return "WriteFailure"; }
-                case 75: { return "ResubmittedforCorrection"; }
-                case 76: { return "ExportCheckedOut"; }
-                case 77: { return "ExportInvalidated"; }
-                case 78: { return "Unarchived"; }
-                case 79: { return "PriorVersionRestored"; }
-                case 80: { return "SubmittedtoVREngine"; }
-                case 81: { return "SelectedforQA"; }
-                case 82: { return "MarkedforQA"; }
-                case 83: { return "MarkedasStat"; }
-                case 84: { return "MarkedasNonStat"; }
-                case 85: { return "VRFinalized"; }
-                case 86: { return "RemoveFromDoNotCallList"; }
-                case 87: { return "ExportSenttoCLIENT"; }
-                case 88: { return "ExportSenttoEMR"; }
-                case 89: { return "AutoCheckedIn"; }
-                case 90: { return "VRRejectedQualitytooLow"; }
-                case 91: { return "VRBypassingQA"; }
-                case 92: { return "CancelledfromVREngine"; }
-                case 93: { return "VRTranscribed"; }
-                case 94: { return "VRTraining"; }
-                case 95: { return "Saved"; }
-                case 96: { return "FaxonEditReq"; }
-                case 97: { return "DeliveredCorrection"; }
-                case 98: { return "HeaderUpdatedCorrection"; }
-                case 99: { return "ReceiveTranError"; }
-                case 100: { return "Reprocessed"; }
-                case 101: { return "AutoCompletedFromREFERRAL"; }
-                case 102: { return "AutoCompletedFromFINAL1"; }
-                case 103: { return "AutoCompletedFromFINAL2"; }
-                case 104: { return "PrintJobCanceled"; }
-                case 105: { return "PrintJobSucceeded"; }
-                case 106: { return "PrintJobQueued"; }
-                case 107: { return "PrintJobSpooled"; }
-                case 108: { return "PrintJobFailed"; }
-                case 109: { return "PrintJobModified"; }
-                case 110: { return "DictationPlayed"; }
-                case 111: { return "CoverLetterViewed"; }
-                case 112: { return "CoverLetterPrinted"; }
-                case 113: { return "PatientLetterViewed"; }
-                case 114: { return "PatientLetterPrinted"; }
-                case 115: { return "QAOverride"; }
-                case 116: { return "RecountLines"; }
-                case 117: { return "MobileLoginiPhone"; }
-                case 118: { return "FaxResent"; }
-                case 119: { return "FaxCleared"; }
-                case 120: { return "ExportTriggered"; }
-                case 121: { return "ExportRendered"; }
-                case 122: { return "ExportRenderingError"; }
-                case 123: { return "ExportRetrieved"; }
-                case 124: { return "ExportDelivered"; }
-                case 125: { return "ExportDeliveryError"; }
-                case 126: { return "ExportDownloaded"; }
-                case 127: { return "ShadowLinkDeliveryMethodOK"; }
-                case 128: { return "ShadowLinkDeliveryMethodError"; }
-                case 129: { return "ManualExport"; }
-                case 130: { return "ExportRuleCheckError"; }
-                case 131: { return "WorkflowConfigurationMoveREVIEW1"; }
-                case 132: { return "WorkflowConfigurationMoveREVIEW2"; }
-                case 133: { return "WorkflowConfigurationMovePRELIM"; }
-                case 134: { return "WorkflowConfigurationMoveREFERRAL"; }
-                case 135: { return "WorkflowConfigurationMoveFINAL1"; }
-                case 136: { return "WorkflowConfigurationMoveFINAL2"; }
+                case Returned: { return "Returned"; }
+                case CompletedFromREVIEW1: { return "CompletedFromREVIEW1"; }
+                case Marked: { return "Marked"; }
+                case ApprovedInPRELIM: { return "ApprovedInPRELIM"; }
+                case CompletedFromFINAL1: { return "CompletedFromFINAL1"; }
+                case Additional: { return "Additional"; }
+                case Resubmitted: { return "Resubmitted"; }
+                case Assigned: { return "Assigned"; }
+                case Unassigned: { return "Unassigned"; }
+                case Invalidated: { return "Invalidated"; }
+                case Appended: { return "Appended"; }
+                case Unappended: { return "Unappended"; }
+                case Edited: { return "Edited"; }
+                case ManagerDelivered: { return "ManagerDelivered"; }
+                case ManagerChgDetails: { return "ManagerChgDetails"; }
+                case ManagerInvalidate: { return "ManagerInvalidate"; }
+                case ManagerReturned: { return "ManagerReturned"; }
+                case ManagerChgStatus: { return "ManagerChgStatus"; }
+                case CompletedFromPRELIM: { return "CompletedFromPRELIM"; }
+                case BatchPriorityChg: { return "BatchPriorityChg"; }
+                case BatchPoolChg: { return "BatchPoolChg"; }
+                case BatchCheckIn: { return "BatchCheckIn"; }
+                case BatchQALevelChg: { return "BatchQALevelChg"; }
+                case BatchInvalidate: { return "BatchInvalidate"; }
+                case RePooled: { return "RePooled"; }
+                case CheckInUpdated: { return "CheckInUpdated"; }
+                case Viewed: { return "Viewed"; }
+                case MovedtoInvalid: { return "MovedtoInvalid"; }
+                case MovedtoREVIEW1: { return "MovedtoREVIEW1"; }
+                case MovedtoPRELIM: { return "MovedtoPRELIM"; }
+                case MovedtoFINAL1: { return "MovedtoFINAL1"; }
+                case ManagerCheckedIn: { return "ManagerCheckedIn"; }
+                case ManagerCheckedOut: { return "ManagerCheckedOut"; }
+                case MovedtoCompleted: { return "MovedtoCompleted"; }
+                case AwaitingAppend: { return "AwaitingAppend"; }
+                case Exported: { return "Exported"; }
+                case MarkedasExported: { return "MarkedasExported"; }
+                case UnmarkedasExported: { return "UnmarkedasExported"; }
+                case UnsuccessfulEdit: { return "UnsuccessfulEdit"; }
+                case Created: { return "Created"; }
+                case HeaderUpdated: { return "HeaderUpdated"; }
+                case CommentChanged: { return "CommentChanged"; }
+                case ChangedUser: { return "ChangedUser"; }
+                case Printed: { return "Printed"; }
+                case CreatedbyTemplate: { return "CreatedbyTemplate"; }
+                case CompletedFromPRELIMwithTemplate: { return "CompletedFromPRELIMwithTemplate"; }
+                case CompletedFromREFERRAL: { return "CompletedFromREFERRAL"; }
+                case InScribeLogin: { return "InScribeLogin"; }
+                case FaxCreated: { return "FaxCreated"; }
+                case InSyncLogin: { return "InSyncLogin"; }
+                case InSyncLiteLogin: { return "InSyncLiteLogin"; }
+                case InScribeLiteLogin: { return "InScribeLiteLogin"; }
+                case InQuiryLogin: { return "InQuiryLogin"; }
+                case InCommandLogin: { return "InCommandLogin"; }
+                case FaxCreateFailed: { return "FaxCreateFailed"; }
+                case FaxSendSucceeded: { return "FaxSendSucceeded"; }
+                case FaxSendFailed: { return "FaxSendFailed"; }
+                case MissingTranText: { return "MissingTranText"; }
+                case Restored: { return "Restored"; }
+                case CompletedFromREVIEW2: { return "CompletedFromREVIEW2"; }
+                case CompletedFromFINAL2: { return "CompletedFromFINAL2"; }
+                case FaxonDemandReq: { return "FaxonDemandReq"; }
+                case DiscountsSuspended: { return "DiscountsSuspended"; }
+                case DiscountsReinstated: { return "DiscountsReinstated"; }
+                case ClientRateSuspended: { return "ClientRateSuspended"; }
+                case ClientRateUnsuspended: { return "ClientRateUnsuspended"; }
+                case WriteFailure: { return "WriteFailure"; }
+                case ResubmittedforCorrection: { return "ResubmittedforCorrection"; }
+                case ExportCheckedOut: { return "ExportCheckedOut"; }
+                case ExportInvalidated: { return "ExportInvalidated"; }
+                case Unarchived: { return "Unarchived"; }
+                case PriorVersionRestored: { return "PriorVersionRestored"; }
+                case SubmittedtoVREngine: { return "SubmittedtoVREngine"; }
+                case SelectedforQA: { return "SelectedforQA"; }
+                case MarkedforQA: { return "MarkedforQA"; }
+                case MarkedasStat: { return "MarkedasStat"; }
+                case MarkedasNonStat: { return "MarkedasNonStat"; }
+                case VRFinalized: { return "VRFinalized"; }
+                case RemoveFromDoNotCallList: { return "RemoveFromDoNotCallList"; }
+                case ExportSenttoCLIENT: { return "ExportSenttoCLIENT"; }
+                case ExportSenttoEMR: { return "ExportSenttoEMR"; }
+                case AutoCheckedIn: { return "AutoCheckedIn"; }
+                case VRRejectedQualitytooLow: { return "VRRejectedQualitytooLow"; }
+                case VRBypassingQA: { return "VRBypassingQA"; }
+                case CancelledfromVREngine: { return "CancelledfromVREngine"; }
+                case VRTranscribed: { return "VRTranscribed"; }
+                case VRTraining: { return "VRTraining"; }
+                case Saved: { return "Saved"; }
+                case FaxonEditReq: { return "FaxonEditReq"; }
+                case DeliveredCorrection: { return "DeliveredCorrection"; }
+                case HeaderUpdatedCorrection: { return "HeaderUpdatedCorrection"; }
+                case ReceiveTranError: { return "ReceiveTranError"; }
+                case Reprocessed: { return "Reprocessed"; }
+                case AutoCompletedFromREFERRAL: { return "AutoCompletedFromREFERRAL"; }
+                case AutoCompletedFromFINAL1: { return "AutoCompletedFromFINAL1"; }
+                case AutoCompletedFromFINAL2: { return "AutoCompletedFromFINAL2"; }
+                case PrintJobCanceled: { return "PrintJobCanceled"; }
+                case PrintJobSucceeded: { return "PrintJobSucceeded"; }
+                case PrintJobQueued: { return "PrintJobQueued"; }
+                case PrintJobSpooled: { return "PrintJobSpooled"; }
+                case PrintJobFailed: { return "PrintJobFailed"; }
+                case PrintJobModified: { return "PrintJobModified"; }
+                case DictationPlayed: { return "DictationPlayed"; }
+                case CoverLetterViewed: { return "CoverLetterViewed"; }
+                case CoverLetterPrinted: { return "CoverLetterPrinted"; }
+                case PatientLetterViewed: { return "PatientLetterViewed"; }
+                case PatientLetterPrinted: { return "PatientLetterPrinted"; }
+                case QAOverride: { return "QAOverride"; }
+                case RecountLines: { return "RecountLines"; }
+                case MobileLoginiPhone: { return "MobileLoginiPhone"; }
+                case FaxResent: { return "FaxResent"; }
+                case FaxCleared: { return "FaxCleared"; }
+                case ExportTriggered: { return "ExportTriggered"; }
+                case ExportRendered: { return "ExportRendered"; }
+                case ExportRenderingError: { return "ExportRenderingError"; }
+                case ExportRetrieved: { return "ExportRetrieved"; }
+                case ExportDelivered: { return "ExportDelivered"; }
+                case ExportDeliveryError: { return "ExportDeliveryError"; }
+                case ExportDownloaded: { return "ExportDownloaded"; }
+                case ShadowLinkDeliveryMethodOK: { return "ShadowLinkDeliveryMethodOK"; }
+                case ShadowLinkDeliveryMethodError: { return "ShadowLinkDeliveryMethodError"; }
+                case ManualExport: { return "ManualExport"; }
+                case ExportRuleCheckError: { return "ExportRuleCheckError"; }
+                case WorkflowConfigurationMoveREVIEW1: { return "WorkflowConfigurationMoveREVIEW1"; }
+                case WorkflowConfigurationMoveREVIEW2: { return "WorkflowConfigurationMoveREVIEW2"; }
+                case WorkflowConfigurationMovePRELIM: { return "WorkflowConfigurationMovePRELIM"; }
+                case WorkflowConfigurationMoveREFERRAL: { return "WorkflowConfigurationMoveREFERRAL"; }
+                case WorkflowConfigurationMoveFINAL1: { return "WorkflowConfigurationMoveFINAL1"; }
+                case WorkflowConfigurationMoveFINAL2: { return "WorkflowConfigurationMoveFINAL2"; }
                 // There is no case for 137, and no constant or name uses it.
-                case 138: { return "ServiceAccountLogin"; }
-                case 139: { return "MobileLoginAndroid"; }
-                case 140: { return "AssociateEdited"; }
-                case 141: { return "SubmittoVREngineFailed"; }
-                case 142: { return "DictationSaved"; }
-                case 143: { return "WeakSecuritySettings"; }
-                case 144: { return "InTouchAccountLogin"; }
-                case 145: { return "InTouchUserLogin"; }
-                case 146: { return "TrimmedSilence"; }
-                case 147: { return "SubmittedtoASREngine"; }
-                case 148: { return "ASRTranscribed"; }
-                case 149: { return "ASRFinalized"; }
-                case 150: { return "CanceledfromASREngine"; }
-                case 151: { return "SubmittoASREngineFailed"; }
-                case 152: { return "ASRRejected"; }
-                case 153: { return "ASRTraining"; }
-                case 154: { return "ManagerRejectedDraft"; }
-                case 155: { return "MarkedasTest"; }
-                case 156: { return "UnmarkedasTest"; }
-                case 157: { return "CanceledfromASRSplit"; }
-                case 158: { return "NMSConnectorLogin"; }
+                case ServiceAccountLogin: { return "ServiceAccountLogin"; }
+                case MobileLoginAndroid: { return "MobileLoginAndroid"; }
+                case AssociateEdited: { return "AssociateEdited"; }
+                case SubmittoVREngineFailed: { return "SubmittoVREngineFailed"; }
+                case DictationSaved: { return "DictationSaved"; }
+                case WeakSecuritySettings: { return "WeakSecuritySettings"; }
+                case InTouchAccountLogin: { return "InTouchAccountLogin"; }
+                case InTouchUserLogin: { return "InTouchUserLogin"; }
+                case TrimmedSilence: { return "TrimmedSilence"; }
+                case SubmittedtoASREngine: { return "SubmittedtoASREngine"; }
+                case ASRTranscribed: { return "ASRTranscribed"; }
+                case ASRFinalized: { return "ASRFinalized"; }
+                case CanceledfromASREngine: { return "CanceledfromASREngine"; }
+                case SubmittoASREngineFailed: { return "SubmittoASREngineFailed"; }
+                case ASRRejected: { return "ASRRejected"; }
+                case ASRTraining: { return "ASRTraining"; }
+                case ManagerRejectedDraft: { return "ManagerRejectedDraft"; }
+                case MarkedasTest: { return "MarkedasTest"; }
+                case UnmarkedasTest: { return "UnmarkedasTest"; }
+                case CanceledfromASRSplit: { return "CanceledfromASRSplit"; }
+                case NMSConnectorLogin: { return "NMSConnectorLogin"; }
                 // The exception names the "value" parameter. The values 7 and 137 end up here
                 // along with any other number that is not in the table.
                 default: throw new ArgumentOutOfRangeException("value");
@@ -557,11 +552,9 @@ namespace Solridex.InSync.Common
         /// </summary>
         public static IEnumerable<string> GetNames()
         {
-            // The first three codes are passed as literals, not constants. They give "Received",
-            // "CheckedOut" and "CheckedIn" only while 1, 2 and 3 match those constants.
-            yield return GetName(1);
-            yield return GetName(2);
-            yield return GetName(3);
+            yield return GetName(Received);
+            yield return GetName(CheckedOut);
+            yield return GetName(CheckedIn);
             // The order follows the constant declarations above, not the numbers. FaxResent (118)
             // comes before RecountLines (116), and codes 101 to 103 come after 157.
             yield return GetName(FaxResent);
