@@ -504,7 +504,7 @@ namespace Solridex.ShadowSync.Model.Serializers
       if (element.Date != null)
       {
         xmlWriter.WriteStartElement("Date", NAMESPACE_ShadowSync);
-        await externalSerializer0.SerializeAsync(element.Date, xmlWriter);
+        await rfc3339Serializer.SerializeAsync(element.Date, xmlWriter);
       }
 
       if (element.Patient != null)
@@ -596,7 +596,7 @@ namespace Solridex.ShadowSync.Model.Serializers
                       // Every nested DeserializeAsync starts on the child's start tag and ends
                       // just past its end tag. That is what lets this loop carry on without a
                       // separate Read().
-                      data.Date = await externalSerializer0.DeserializeAsync(xmlReader);
+                      data.Date = await rfc3339Serializer.DeserializeAsync(xmlReader);
                       break;
                       
                     case "Patient":
@@ -778,13 +778,13 @@ namespace Solridex.ShadowSync.Model.Serializers
       if (element.WorkItemTypes != null)
       {
         xmlWriter.WriteStartElement("WorkItemTypes", NAMESPACE_ShadowSync);
-        await internalSerializer23.SerializeAsync(element.WorkItemTypes, xmlWriter);
+        await workItemTypeListSerializer.SerializeAsync(element.WorkItemTypes, xmlWriter);
       }
 
       if (element.LocalWorkItems != null)
       {
         xmlWriter.WriteStartElement("LocalWorkItems", NAMESPACE_ShadowSync);
-        await internalSerializer24.SerializeAsync(element.LocalWorkItems, xmlWriter);
+        await localWorkItemListSerializer.SerializeAsync(element.LocalWorkItems, xmlWriter);
       }
 
       if (element.CorrectionItem != null)
@@ -832,12 +832,12 @@ namespace Solridex.ShadowSync.Model.Serializers
                 switch (xmlReader.LocalName)
                 {
                   case "WorkItemTypes":
-                    data.WorkItemTypes = await internalSerializer23.DeserializeAsync(xmlReader);
+                    data.WorkItemTypes = await workItemTypeListSerializer.DeserializeAsync(xmlReader);
                     
                     break;
                     
                   case "LocalWorkItems":
-                    data.LocalWorkItems = await internalSerializer24.DeserializeAsync(xmlReader);
+                    data.LocalWorkItems = await localWorkItemListSerializer.DeserializeAsync(xmlReader);
                     
                     break;
                     

@@ -375,7 +375,7 @@ namespace Solridex.ShadowSync.Model.Serializers
 			{
 				xmlWriter.WriteStartElement("Birthdate", NAMESPACE_ShadowSync);
 				// As with Name, closing this start tag is left to the called serializer.
-				await externalSerializer3.SerializeAsync(element.Birthdate, xmlWriter);
+				await legacyRfc3339Serializer.SerializeAsync(element.Birthdate, xmlWriter);
 			}
 
 			if (element.Gender != null)
@@ -401,7 +401,7 @@ namespace Solridex.ShadowSync.Model.Serializers
 			if (element.AppointmentDate.HasValue)
 			{
 				xmlWriter.WriteStartElement("AppointmentDate", NAMESPACE_ShadowSync);
-				await externalSerializer3.SerializeAsync(element.AppointmentDate, xmlWriter);
+				await legacyRfc3339Serializer.SerializeAsync(element.AppointmentDate, xmlWriter);
 			}
 
 			if (element.Address != null)
@@ -473,7 +473,7 @@ namespace Solridex.ShadowSync.Model.Serializers
 											element.Name = await ((IXmlSerializer<NameConstruct>)this).DeserializeAsync(xmlReader);
 											continue;
 										case "Birthdate":
-											element.Birthdate = await externalSerializer3.DeserializeAsync(xmlReader);
+											element.Birthdate = await legacyRfc3339Serializer.DeserializeAsync(xmlReader);
 											continue;
 										case "Gender":
 											element.Gender = xmlReader.ReadElementContentAsString();
@@ -488,7 +488,7 @@ namespace Solridex.ShadowSync.Model.Serializers
 											element.Company = xmlReader.ReadElementContentAsString();
 											continue;
 										case "AppointmentDate":
-											element.AppointmentDate = await externalSerializer3.DeserializeAsync(xmlReader);
+											element.AppointmentDate = await legacyRfc3339Serializer.DeserializeAsync(xmlReader);
 											continue;
 										case "Address":
 											element.Address = await ((IXmlSerializer<AddressConstruct>)this).DeserializeAsync(xmlReader);

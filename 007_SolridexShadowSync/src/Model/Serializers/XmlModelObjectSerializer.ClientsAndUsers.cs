@@ -78,11 +78,11 @@ namespace Solridex.ShadowSync.Model.Serializers {
                     // Nested serializers are handed the reader on the child's start tag, and they
                     // consume through its end tag. Dates and timings share these serializer
                     // fields, so a change to one of them affects every element routed through it.
-                    data.DateDictated = await externalSerializer0.DeserializeAsync(xmlReader);
+                    data.DateDictated = await rfc3339Serializer.DeserializeAsync(xmlReader);
                     break;
                   }
                   case "AppointmentDate": {
-                    data.AppointmentDate = await externalSerializer0.DeserializeAsync(xmlReader);
+                    data.AppointmentDate = await rfc3339Serializer.DeserializeAsync(xmlReader);
                     break;
                   }
                   case "Patient": {
@@ -116,15 +116,15 @@ namespace Solridex.ShadowSync.Model.Serializers {
                     break;
                   }
                   case "DateDictationReceived": {
-                    data.DateDictationReceived = await externalSerializer0.DeserializeAsync(xmlReader);
+                    data.DateDictationReceived = await rfc3339Serializer.DeserializeAsync(xmlReader);
                     break;
                   }
                   case "DueDate": {
-                    data.DueDate = await externalSerializer0.DeserializeAsync(xmlReader);
+                    data.DueDate = await rfc3339Serializer.DeserializeAsync(xmlReader);
                     break;
                   }
                   case "DictationLength": {
-                    data.DictationLength = await externalSerializer1.DeserializeAsync(xmlReader);
+                    data.DictationLength = await timeSpanSerializer.DeserializeAsync(xmlReader);
                     break;
                   }
                   case "ReceiptCode": {
@@ -156,15 +156,15 @@ namespace Solridex.ShadowSync.Model.Serializers {
                     break;
                   }
                   case "TotalIdleTime": {
-                    data.TotalIdleTime = await externalSerializer1.DeserializeAsync(xmlReader);
+                    data.TotalIdleTime = await timeSpanSerializer.DeserializeAsync(xmlReader);
                     break;
                   }
                   case "InitialIdleTime": {
-                    data.InitialIdleTime = await externalSerializer1.DeserializeAsync(xmlReader);
+                    data.InitialIdleTime = await timeSpanSerializer.DeserializeAsync(xmlReader);
                     break;
                   }
                   case "TotalActiveTime": {
-                    data.TotalActiveTime = await externalSerializer1.DeserializeAsync(xmlReader);
+                    data.TotalActiveTime = await timeSpanSerializer.DeserializeAsync(xmlReader);
                     break;
                   }
                   case "AutoTextCharacters": {
@@ -180,7 +180,7 @@ namespace Solridex.ShadowSync.Model.Serializers {
                     break;
                   }
                   case "DictationIndex": {
-                    data.DictationIndex = await externalSerializer1.DeserializeAsync(xmlReader);
+                    data.DictationIndex = await timeSpanSerializer.DeserializeAsync(xmlReader);
                     break;
                   }
                   case "Description": {
@@ -188,11 +188,11 @@ namespace Solridex.ShadowSync.Model.Serializers {
                     break;
                   }
                   case "AdmitDate": {
-                    data.AdmitDate = await externalSerializer0.DeserializeAsync(xmlReader);
+                    data.AdmitDate = await rfc3339Serializer.DeserializeAsync(xmlReader);
                     break;
                   }
                   case "DischargeDate": {
-                    data.DischargeDate = await externalSerializer0.DeserializeAsync(xmlReader);
+                    data.DischargeDate = await rfc3339Serializer.DeserializeAsync(xmlReader);
                     break;
                   }
                   case "AccountNumber": {
@@ -214,23 +214,23 @@ namespace Solridex.ShadowSync.Model.Serializers {
                   case "Tags": {
                     // Collection members go through the numbered serializer fields. The collection
                     // wrapper element is read by them, not by this method.
-                    data.Tags = await internalSerializer25.DeserializeAsync(xmlReader);
+                    data.Tags = await tagListSerializer.DeserializeAsync(xmlReader);
                     break;
                   }
                   case "AdditionalAuthenticators": {
-                    data.AdditionalAuthenticators = await internalSerializer8.DeserializeAsync(xmlReader);
+                    data.AdditionalAuthenticators = await authenticationListSerializer.DeserializeAsync(xmlReader);
                     break;
                   }
                   case "Associates": {
-                    data.Associates = await internalSerializer7.DeserializeAsync(xmlReader);
+                    data.Associates = await associateListSerializer.DeserializeAsync(xmlReader);
                     break;
                   }
                   case "OptionalVariables": {
-                    data.OptionalVariables = await internalSerializer14.DeserializeAsync(xmlReader);
+                    data.OptionalVariables = await optionalVariableListSerializer.DeserializeAsync(xmlReader);
                     break;
                   }
                   case "QAFeedbackRatings": {
-                    data.QAFeedbackRatings = await internalSerializer16.DeserializeAsync(xmlReader);
+                    data.QAFeedbackRatings = await qaFeedbackRatingListSerializer.DeserializeAsync(xmlReader);
                     break;
                   }
                   case "PoolSettings": {
@@ -250,7 +250,7 @@ namespace Solridex.ShadowSync.Model.Serializers {
                     break;
                   }
                   case "PatientOrders": {
-                    data.PatientOrders = await internalSerializer15.DeserializeAsync(xmlReader);
+                    data.PatientOrders = await patientOrderListSerializer.DeserializeAsync(xmlReader);
                     break;
                   }
                   case "Dictation": {

@@ -426,15 +426,15 @@ namespace Solridex.ShadowSync.Model.Serializers
             }
             if(element.Start.HasValue)
             {
-                // Start and End go through externalSerializer1, which must close the element
+                // Start and End go through timeSpanSerializer, which must close the element
                 // opened here, as the in-class serializers do.
                 xmlWriter.WriteStartElement("Start", null);
-                await externalSerializer1.SerializeAsync(element.Start, xmlWriter);
+                await timeSpanSerializer.SerializeAsync(element.Start, xmlWriter);
             }
             if(element.End.HasValue)
             {
                 xmlWriter.WriteStartElement("End", null);
-                await externalSerializer1.SerializeAsync(element.End, xmlWriter);
+                await timeSpanSerializer.SerializeAsync(element.End, xmlWriter);
             }
             if(element.SpeedupFactor.HasValue)
             {
@@ -476,10 +476,10 @@ namespace Solridex.ShadowSync.Model.Serializers
                                         data.LatentID = xmlReader.ReadElementContentAsNullableInt32();
                                         continue;
                                     case "Start":
-                                        data.Start = await externalSerializer1.DeserializeAsync(xmlReader);
+                                        data.Start = await timeSpanSerializer.DeserializeAsync(xmlReader);
                                         continue;
                                     case "End":
-                                        data.End = await externalSerializer1.DeserializeAsync(xmlReader);
+                                        data.End = await timeSpanSerializer.DeserializeAsync(xmlReader);
                                         continue;
                                     case "SpeedupFactor":
                                         data.SpeedupFactor = xmlReader.ReadElementContentAsNullableInt32();
@@ -501,7 +501,7 @@ namespace Solridex.ShadowSync.Model.Serializers
             }
         }
 
-        // The list is delegated to internalSerializer13, which writes the list's children and
+        // The list is delegated to latentInformationListSerializer, which writes the list's children and
         // closes the "Latents" element opened here.
         async System.Threading.Tasks.Task IXmlSerializer<DictationLatents>.SerializeAsync(DictationLatents element, XmlWriter xmlWriter)
         {
@@ -512,7 +512,7 @@ namespace Solridex.ShadowSync.Model.Serializers
             if(element.Latents != null)
             {
                 xmlWriter.WriteStartElement("Latents", NAMESPACE_ShadowSync);
-                await internalSerializer13.SerializeAsync(element.Latents, xmlWriter);
+                await latentInformationListSerializer.SerializeAsync(element.Latents, xmlWriter);
             }
             xmlWriter.WriteEndElement();
         }
@@ -545,7 +545,7 @@ namespace Solridex.ShadowSync.Model.Serializers
                                     case "Latents":
                                         // The list deserializer consumes "Latents" up to and
                                         // including its end tag, so no skip follows.
-                                        data.Latents = await internalSerializer13.DeserializeAsync(xmlReader);
+                                        data.Latents = await latentInformationListSerializer.DeserializeAsync(xmlReader);
                                         continue;
                                     default:
                                         break;
@@ -568,11 +568,11 @@ namespace Solridex.ShadowSync.Model.Serializers
 
         // Maps a `List<Associate>` to a sequence of "Item" children. The parent serializer is held
         // so that each item uses the Associate serialization shared with the rest of the model.
-        private class __InternalSerializer7 : IXmlSerializer<List<Associate>>
+        private class AssociateListSerializer : IXmlSerializer<List<Associate>>
         {
             private XmlModelObjectSerializer parent;
 
-            public __InternalSerializer7(XmlModelObjectSerializer parent)
+            public AssociateListSerializer(XmlModelObjectSerializer parent)
             {
                 this.parent = parent;
             }
@@ -658,11 +658,11 @@ namespace Solridex.ShadowSync.Model.Serializers
 
         // Same layout as the Associate list: "Item" children in ShadowSync, with null entries
         // dropped on write.
-        private class __InternalSerializer8 : IXmlSerializer<List<Authentication>>
+        private class AuthenticationListSerializer : IXmlSerializer<List<Authentication>>
         {
             private XmlModelObjectSerializer parent;
 
-            public __InternalSerializer8(XmlModelObjectSerializer parent)
+            public AuthenticationListSerializer(XmlModelObjectSerializer parent)
             {
                 this.parent = parent;
             }
@@ -737,11 +737,11 @@ namespace Solridex.ShadowSync.Model.Serializers
 
         // CDASection lists use "AvailableSection" as the child name, not "Item". Readers and
         // writers elsewhere must use the same name or the entries are skipped as unknown.
-        private class __InternalSerializer9 : IXmlSerializer<List<CDASection>>
+        private class CDASectionListSerializer : IXmlSerializer<List<CDASection>>
         {
             private XmlModelObjectSerializer parent;
 
-            public __InternalSerializer9(XmlModelObjectSerializer parent)
+            public CDASectionListSerializer(XmlModelObjectSerializer parent)
             {
                 this.parent = parent;
             }
@@ -816,14 +816,14 @@ namespace Solridex.ShadowSync.Model.Serializers
             }
         }
 
-        private partial class __InternalSerializer10 : IXmlSerializer<List<DeviceFolder>>
+        private partial class DeviceFolderListSerializer : IXmlSerializer<List<DeviceFolder>>
         {
             /// <summary>
             /// Held for the per-item calls into the DeviceFolder serialization on the parent.
             /// </summary>
             private XmlModelObjectSerializer parent;
 
-            public __InternalSerializer10(XmlModelObjectSerializer parent)
+            public DeviceFolderListSerializer(XmlModelObjectSerializer parent)
             {
                 this.parent = parent;
             }

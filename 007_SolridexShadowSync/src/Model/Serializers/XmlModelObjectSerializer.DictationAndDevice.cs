@@ -86,10 +86,10 @@ namespace Solridex.ShadowSync.Model.Serializers
                                 // Both date fields use the same nested deserializer. That
                                 // deserializer must consume its element completely, or the next
                                 // iteration would start inside it.
-                                data.DateObserved = await this.externalSerializer0.DeserializeAsync(xmlReader);
+                                data.DateObserved = await this.rfc3339Serializer.DeserializeAsync(xmlReader);
                                 continue;
                             case "DateRequested":
-                                data.DateRequested = await this.externalSerializer0.DeserializeAsync(xmlReader);
+                                data.DateRequested = await this.rfc3339Serializer.DeserializeAsync(xmlReader);
                                 continue;
                             case "ItemCode":
                                 data.ItemCode = xmlReader.ReadElementContentAsString();
@@ -172,7 +172,7 @@ namespace Solridex.ShadowSync.Model.Serializers
                 // Only the start tag is written here. The nested serializer writes the content and
                 // the matching end tag, following the same contract as this method.
                 xmlWriter.WriteStartElement("AppointmentDate", NAMESPACE_ShadowSync);
-                await this.externalSerializer3.SerializeAsync(element.AppointmentDate, xmlWriter);
+                await this.legacyRfc3339Serializer.SerializeAsync(element.AppointmentDate, xmlWriter);
             }
             if ((element.AudioFilePath != null))
             {
@@ -192,12 +192,12 @@ namespace Solridex.ShadowSync.Model.Serializers
             if (element.DateDictated.HasValue)
             {
                 xmlWriter.WriteStartElement("DateDictated", NAMESPACE_ShadowSync);
-                await this.externalSerializer3.SerializeAsync(element.DateDictated, xmlWriter);
+                await this.legacyRfc3339Serializer.SerializeAsync(element.DateDictated, xmlWriter);
             }
             if (element.DictationLength.HasValue)
             {
                 xmlWriter.WriteStartElement("DictationLength", NAMESPACE_ShadowSync);
-                await this.externalSerializer1.SerializeAsync(element.DictationLength, xmlWriter);
+                await this.timeSpanSerializer.SerializeAsync(element.DictationLength, xmlWriter);
             }
             if ((null != element.DictationSource))
             {
@@ -257,10 +257,10 @@ namespace Solridex.ShadowSync.Model.Serializers
             if ((element.Orders != null))
             {
                 xmlWriter.WriteStartElement("Orders", NAMESPACE_ShadowSync);
-                // The Orders collection is written through internalSerializer12, and the reader
+                // The Orders collection is written through dictationOrderInfoListSerializer, and the reader
                 // uses the same one. The two must stay paired so the element layout matches on
                 // both sides.
-                await this.internalSerializer12.SerializeAsync(element.Orders, xmlWriter);
+                await this.dictationOrderInfoListSerializer.SerializeAsync(element.Orders, xmlWriter);
             }
             // This closes the element the caller opened, after all children. Every branch above
             // that opened a nested element relied on its serializer to close it, so the depth here
@@ -309,7 +309,7 @@ namespace Solridex.ShadowSync.Model.Serializers
                                     data.Appointment = xmlReader.ReadElementContentAsUri();
                                     continue;
                                 case "AppointmentDate":
-                                    data.AppointmentDate = await this.externalSerializer3.DeserializeAsync(xmlReader);
+                                    data.AppointmentDate = await this.legacyRfc3339Serializer.DeserializeAsync(xmlReader);
                                     continue;
                                 case "AudioFilePath":
                                     data.AudioFilePath = xmlReader.ReadElementContentAsString();
@@ -318,10 +318,10 @@ namespace Solridex.ShadowSync.Model.Serializers
                                     data.Client = xmlReader.ReadElementContentAsUri();
                                     continue;
                                 case "DateDictated":
-                                    data.DateDictated = await this.externalSerializer3.DeserializeAsync(xmlReader);
+                                    data.DateDictated = await this.legacyRfc3339Serializer.DeserializeAsync(xmlReader);
                                     continue;
                                 case "DictationLength":
-                                    data.DictationLength = await this.externalSerializer1.DeserializeAsync(xmlReader);
+                                    data.DictationLength = await this.timeSpanSerializer.DeserializeAsync(xmlReader);
                                     continue;
                                 case "DictationSource":
                                     data.DictationSource = xmlReader.ReadElementContentAsUri();
@@ -362,7 +362,7 @@ namespace Solridex.ShadowSync.Model.Serializers
                                     data.Comment = xmlReader.ReadElementContentAsString();
                                     continue;
                                 case "Orders":
-                                    data.Orders = await this.internalSerializer12.DeserializeAsync(xmlReader);
+                                    data.Orders = await this.dictationOrderInfoListSerializer.DeserializeAsync(xmlReader);
                                     continue;
                                 default:
                                     // Any unknown element should simply be ignored for forward compatibility purposes.
@@ -633,10 +633,10 @@ namespace Solridex.ShadowSync.Model.Serializers
             }
             if ((element.Tags != null))
             {
-                // The Tags start tag is written here, and internalSerializer26 writes its content
+                // The Tags start tag is written here, and unqualifiedTagListSerializer writes its content
                 // and the end tag. The reader uses the same serializer for the same element.
                 xmlWriter.WriteStartElement("Tags", null);
-                await this.internalSerializer26.SerializeAsync(element.Tags, xmlWriter);
+                await this.unqualifiedTagListSerializer.SerializeAsync(element.Tags, xmlWriter);
             }
             xmlWriter.WriteEndElement();
         }
@@ -703,7 +703,7 @@ namespace Solridex.ShadowSync.Model.Serializers
                             data.Comment = xmlReader.ReadElementContentAsString();
                             continue;
                         case "Tags":
-                            data.Tags = await this.internalSerializer26.DeserializeAsync(xmlReader);
+                            data.Tags = await this.unqualifiedTagListSerializer.DeserializeAsync(xmlReader);
                             continue;
                         default:
                             // Any unknown element should simply be ignored for forward compatibility purposes.

@@ -242,7 +242,7 @@ namespace Solridex.ShadowSync.Model.Serializers
 									// The nested value is read by a delegated serializer that
 									// starts on this element. It is expected to leave the reader
 									// after the element's end tag, like the other branches do.
-									data.DefaultRecordingMethod = await externalSerializer5.DeserializeAsync(xmlReader);
+									data.DefaultRecordingMethod = await recordingMethodSerializer.DeserializeAsync(xmlReader);
 									break;
 								case "MenuDelaySeconds":
 									data.MenuDelaySeconds = xmlReader.ReadElementContentAsNullableInt32();
@@ -357,7 +357,7 @@ namespace Solridex.ShadowSync.Model.Serializers
 			// members. The wrapper element is opened here and the delegated serializer writes only
 			// its content.
 			xmlWriter.WriteStartElement("EmulationPromptType", NAMESPACE_ShadowSync);
-			await externalSerializer6.SerializeAsync(element.EmulationPromptType, xmlWriter);
+			await emulationPromptTypeSerializer.SerializeAsync(element.EmulationPromptType, xmlWriter);
 			xmlWriter.WriteEndElement();
 		}
 
@@ -400,7 +400,7 @@ namespace Solridex.ShadowSync.Model.Serializers
 								case "EmulationPromptType":
 									// The same delegated serializer as the writer is used, so the
 									// format of this value is defined in one place.
-									data.EmulationPromptType = await externalSerializer6.DeserializeAsync(xmlReader);
+									data.EmulationPromptType = await emulationPromptTypeSerializer.DeserializeAsync(xmlReader);
 									break;
 								default:
 									await xmlReader.SkipAsync();
@@ -450,7 +450,7 @@ namespace Solridex.ShadowSync.Model.Serializers
 			// This is written even when the value is null, like in EmulationPrompt. The reader
 			// accepts it in either case.
 			xmlWriter.WriteStartElement("EmulationPromptType", NAMESPACE_ShadowSync);
-			await externalSerializer6.SerializeAsync(element.EmulationPromptType, xmlWriter);
+			await emulationPromptTypeSerializer.SerializeAsync(element.EmulationPromptType, xmlWriter);
 			xmlWriter.WriteEndElement();
 		}
 
@@ -490,7 +490,7 @@ namespace Solridex.ShadowSync.Model.Serializers
 								// The element name here is EmulationPromptType, not a
 								// listen-specific name, to match what the writer above emits.
 								case "EmulationPromptType":
-									data.EmulationPromptType = await externalSerializer6.DeserializeAsync(xmlReader);
+									data.EmulationPromptType = await emulationPromptTypeSerializer.DeserializeAsync(xmlReader);
 									break;
 								default:
 									await xmlReader.SkipAsync();
@@ -542,7 +542,7 @@ namespace Solridex.ShadowSync.Model.Serializers
 				// Dates are opened here as elements, and their content is written by the shared
 				// date serializer also used for AdmitDate and DischargeDate.
 				xmlWriter.WriteStartElement("AppointmentDate", NAMESPACE_ShadowSync);
-				await externalSerializer0.SerializeAsync(element.AppointmentDate, xmlWriter);
+				await rfc3339Serializer.SerializeAsync(element.AppointmentDate, xmlWriter);
 			}
 			if (element.Description != null)
 			{
@@ -575,12 +575,12 @@ namespace Solridex.ShadowSync.Model.Serializers
 			if (element.AdmitDate != null)
 			{
 				xmlWriter.WriteStartElement("AdmitDate", NAMESPACE_ShadowSync);
-				await externalSerializer0.SerializeAsync(element.AdmitDate, xmlWriter);
+				await rfc3339Serializer.SerializeAsync(element.AdmitDate, xmlWriter);
 			}
 			if (element.DischargeDate != null)
 			{
 				xmlWriter.WriteStartElement("DischargeDate", NAMESPACE_ShadowSync);
-				await externalSerializer0.SerializeAsync(element.DischargeDate, xmlWriter);
+				await rfc3339Serializer.SerializeAsync(element.DischargeDate, xmlWriter);
 			}
 			if (element.AccountNumber != null)
 			{

@@ -14,25 +14,25 @@ namespace Solridex.ShadowSync.Model.Serializers
         private const string NAMESPACE_ShadowSync = "http://solridex.com/ShadowSync";
         private const string NAMESPACE_UserFields = "http://solridex.com/Transcription/LegacyUserFields";
 
-        private IXmlSerializer<DateTimeOffset?> externalSerializer0;
-        private IXmlSerializer<TimeSpan?> externalSerializer1;
-        private IXmlSerializer<DateTimeOffset?> externalSerializer3;
-        private IXmlSerializer<RecordingMethod> externalSerializer5;
-        private IXmlSerializer<EmulationPromptType> externalSerializer6;
+        private IXmlSerializer<DateTimeOffset?> rfc3339Serializer;
+        private IXmlSerializer<TimeSpan?> timeSpanSerializer;
+        private IXmlSerializer<DateTimeOffset?> legacyRfc3339Serializer;
+        private IXmlSerializer<RecordingMethod> recordingMethodSerializer;
+        private IXmlSerializer<EmulationPromptType> emulationPromptTypeSerializer;
 
-        private IXmlSerializer<List<Associate>> internalSerializer7;
-        private IXmlSerializer<List<Authentication>> internalSerializer8;
-        private IXmlSerializer<List<DeviceFolder>> internalSerializer10;
-        private IXmlSerializer<List<DeviceFolderConfigurationOption>> internalSerializer11;
-        private IXmlSerializer<List<DictationOrderInfo>> internalSerializer12;
-        private IXmlSerializer<List<LatentInformation>> internalSerializer13;
-        private IXmlSerializer<List<OptionalVariable>> internalSerializer14;
-        private IXmlSerializer<List<PatientOrder>> internalSerializer15;
-        private IXmlSerializer<List<QAFeedbackRating>> internalSerializer16;
-        private IXmlSerializer<List<Uri>> internalSerializer23;
-        private IXmlSerializer<List<Uri>> internalSerializer24;
-        private IXmlSerializer<List<string>> internalSerializer25;
-        private IXmlSerializer<List<string>> internalSerializer26;
+        private IXmlSerializer<List<Associate>> associateListSerializer;
+        private IXmlSerializer<List<Authentication>> authenticationListSerializer;
+        private IXmlSerializer<List<DeviceFolder>> deviceFolderListSerializer;
+        private IXmlSerializer<List<DeviceFolderConfigurationOption>> deviceFolderConfigurationListSerializer;
+        private IXmlSerializer<List<DictationOrderInfo>> dictationOrderInfoListSerializer;
+        private IXmlSerializer<List<LatentInformation>> latentInformationListSerializer;
+        private IXmlSerializer<List<OptionalVariable>> optionalVariableListSerializer;
+        private IXmlSerializer<List<PatientOrder>> patientOrderListSerializer;
+        private IXmlSerializer<List<QAFeedbackRating>> qaFeedbackRatingListSerializer;
+        private IXmlSerializer<List<Uri>> workItemTypeListSerializer;
+        private IXmlSerializer<List<Uri>> localWorkItemListSerializer;
+        private IXmlSerializer<List<string>> tagListSerializer;
+        private IXmlSerializer<List<string>> unqualifiedTagListSerializer;
 
         /// <summary>
         /// Reads and writes the types that XmlModelSerializer already handles, so that reading is
@@ -42,31 +42,31 @@ namespace Solridex.ShadowSync.Model.Serializers
 
         public XmlModelObjectSerializer()
         {
-            this.externalSerializer0 = new RFC3339Serializer();
-            this.externalSerializer1 = new TimeSpanSerializer();
-            this.externalSerializer3 = new LegacyRFC3339Serializer();
-            this.externalSerializer5 = new __EnumSerializer<RecordingMethod>();
-            this.externalSerializer6 = new __EnumSerializer<EmulationPromptType>();
-            this.internalSerializer7 = new __InternalSerializer7(this);
-            this.internalSerializer8 = new __InternalSerializer8(this);
-            this.internalSerializer10 = new __InternalSerializer10(this);
-            this.internalSerializer11 = new __ListSerializer<DeviceFolderConfigurationOption>(this, "Configuration", null);
-            this.internalSerializer12 = new __ListSerializer<DictationOrderInfo>(this, "Item", NAMESPACE_ShadowSync);
-            this.internalSerializer13 = new __ListSerializer<LatentInformation>(this, "Item", NAMESPACE_ShadowSync);
-            this.internalSerializer14 = new __ListSerializer<OptionalVariable>(this, "Item", NAMESPACE_ShadowSync);
-            this.internalSerializer15 = new __ListSerializer<PatientOrder>(this, "Item", NAMESPACE_ShadowSync);
-            this.internalSerializer16 = new __ListSerializer<QAFeedbackRating>(this, "Item", NAMESPACE_ShadowSync);
-            var textSerializer = new __TextSerializer();
-            this.internalSerializer23 = new __ListSerializer<Uri>(textSerializer, "Item", NAMESPACE_ShadowSync);
-            this.internalSerializer24 = new __ListSerializer<Uri>(textSerializer, "Item", NAMESPACE_ShadowSync);
-            this.internalSerializer25 = new __ListSerializer<string>(textSerializer, "Item", NAMESPACE_ShadowSync);
-            this.internalSerializer26 = new __ListSerializer<string>(textSerializer, "Item", null);
+            this.rfc3339Serializer = new RFC3339Serializer();
+            this.timeSpanSerializer = new TimeSpanSerializer();
+            this.legacyRfc3339Serializer = new LegacyRFC3339Serializer();
+            this.recordingMethodSerializer = new EnumSerializer<RecordingMethod>();
+            this.emulationPromptTypeSerializer = new EnumSerializer<EmulationPromptType>();
+            this.associateListSerializer = new AssociateListSerializer(this);
+            this.authenticationListSerializer = new AuthenticationListSerializer(this);
+            this.deviceFolderListSerializer = new DeviceFolderListSerializer(this);
+            this.deviceFolderConfigurationListSerializer = new ListSerializer<DeviceFolderConfigurationOption>(this, "Configuration", null);
+            this.dictationOrderInfoListSerializer = new ListSerializer<DictationOrderInfo>(this, "Item", NAMESPACE_ShadowSync);
+            this.latentInformationListSerializer = new ListSerializer<LatentInformation>(this, "Item", NAMESPACE_ShadowSync);
+            this.optionalVariableListSerializer = new ListSerializer<OptionalVariable>(this, "Item", NAMESPACE_ShadowSync);
+            this.patientOrderListSerializer = new ListSerializer<PatientOrder>(this, "Item", NAMESPACE_ShadowSync);
+            this.qaFeedbackRatingListSerializer = new ListSerializer<QAFeedbackRating>(this, "Item", NAMESPACE_ShadowSync);
+            var textSerializer = new TextSerializer();
+            this.workItemTypeListSerializer = new ListSerializer<Uri>(textSerializer, "Item", NAMESPACE_ShadowSync);
+            this.localWorkItemListSerializer = new ListSerializer<Uri>(textSerializer, "Item", NAMESPACE_ShadowSync);
+            this.tagListSerializer = new ListSerializer<string>(textSerializer, "Item", NAMESPACE_ShadowSync);
+            this.unqualifiedTagListSerializer = new ListSerializer<string>(textSerializer, "Item", null);
             this.modelSerializer = new XmlModelSerializer();
         }
 
         // An enum value is written as its member name. Text that names no member reads as the
         // enum's default.
-        private class __EnumSerializer<T> : IXmlSerializer<T> where T : struct
+        private class EnumSerializer<T> : IXmlSerializer<T> where T : struct
         {
             private readonly IReversibleInjection<T, string> injection = EnumToString<T>.Create();
 
@@ -88,13 +88,13 @@ namespace Solridex.ShadowSync.Model.Serializers
         // Same layout as the Associate list, for any item type: one itemName child per entry,
         // null entries dropped on write. A null itemNamespace writes the items unqualified and
         // reads them by local name alone.
-        private class __ListSerializer<T> : IXmlSerializer<List<T>> where T : class
+        private class ListSerializer<T> : IXmlSerializer<List<T>> where T : class
         {
             private IXmlSerializer<T> itemSerializer;
             private string itemName;
             private string itemNamespace;
 
-            public __ListSerializer(IXmlSerializer<T> itemSerializer, string itemName, string itemNamespace)
+            public ListSerializer(IXmlSerializer<T> itemSerializer, string itemName, string itemNamespace)
             {
                 this.itemSerializer = itemSerializer;
                 this.itemName = itemName;
@@ -152,7 +152,7 @@ namespace Solridex.ShadowSync.Model.Serializers
         }
 
         // The items of the Uri and string lists: the value is the element's text.
-        private class __TextSerializer : IXmlSerializer<Uri>, IXmlSerializer<string>
+        private class TextSerializer : IXmlSerializer<Uri>, IXmlSerializer<string>
         {
             Task IXmlSerializer<Uri>.SerializeAsync(Uri element, XmlWriter xmlWriter)
             {
@@ -179,7 +179,7 @@ namespace Solridex.ShadowSync.Model.Serializers
             }
         }
 
-        private partial class __InternalSerializer10
+        private partial class DeviceFolderListSerializer
         {
             /// <summary>
             /// Reads the "Folder" children by local name, as the writer leaves them unqualified.

@@ -156,7 +156,7 @@ namespace Solridex.ShadowSync.Model.Serializers
                                         // AppointmentDate start tag. It must consume through the
                                         // matching end tag, the same way this method does for its
                                         // own element.
-                                        retVal.AppointmentDate = await externalSerializer0.DeserializeAsync(xmlReader);
+                                        retVal.AppointmentDate = await rfc3339Serializer.DeserializeAsync(xmlReader);
                                         break;
                                     case "Description":
                                         retVal.Description = xmlReader.ReadElementContentAsString();
@@ -180,10 +180,10 @@ namespace Solridex.ShadowSync.Model.Serializers
                                         retVal.UserField5 = xmlReader.ReadElementContentAsString();
                                         break;
                                     case "AdmitDate":
-                                        retVal.AdmitDate = await externalSerializer0.DeserializeAsync(xmlReader);
+                                        retVal.AdmitDate = await rfc3339Serializer.DeserializeAsync(xmlReader);
                                         break;
                                     case "DischargeDate":
-                                        retVal.DischargeDate = await externalSerializer0.DeserializeAsync(xmlReader);
+                                        retVal.DischargeDate = await rfc3339Serializer.DeserializeAsync(xmlReader);
                                         break;
                                     case "AccountNumber":
                                         retVal.AccountNumber = xmlReader.ReadElementContentAsString();
@@ -324,7 +324,7 @@ namespace Solridex.ShadowSync.Model.Serializers
                 // content and must also write the matching end tag, or every following element
                 // would nest inside AppointmentDate.
                 xmlWriter.WriteStartElement("AppointmentDate", NAMESPACE_ShadowSync);
-                await externalSerializer0.SerializeAsync(element.AppointmentDate, xmlWriter);
+                await rfc3339Serializer.SerializeAsync(element.AppointmentDate, xmlWriter);
             }
 
             if (element.Description != null)
@@ -368,13 +368,13 @@ namespace Solridex.ShadowSync.Model.Serializers
             if (element.AdmitDate != null)
             {
                 xmlWriter.WriteStartElement("AdmitDate", NAMESPACE_ShadowSync);
-                await externalSerializer0.SerializeAsync(element.AdmitDate, xmlWriter);
+                await rfc3339Serializer.SerializeAsync(element.AdmitDate, xmlWriter);
             }
 
             if (element.DischargeDate != null)
             {
                 xmlWriter.WriteStartElement("DischargeDate", NAMESPACE_ShadowSync);
-                await externalSerializer0.SerializeAsync(element.DischargeDate, xmlWriter);
+                await rfc3339Serializer.SerializeAsync(element.DischargeDate, xmlWriter);
             }
 
             if (element.AccountNumber != null)
@@ -523,7 +523,7 @@ namespace Solridex.ShadowSync.Model.Serializers
                                         retVal.Patient = xmlReader.ReadElementContentAsUri();
                                         break;
                                     case "AppointmentDate":
-                                        retVal.AppointmentDate = await externalSerializer0.DeserializeAsync(xmlReader);
+                                        retVal.AppointmentDate = await rfc3339Serializer.DeserializeAsync(xmlReader);
                                         break;
                                     case "Description":
                                         retVal.Description = xmlReader.ReadElementContentAsString();
@@ -547,10 +547,10 @@ namespace Solridex.ShadowSync.Model.Serializers
                                         retVal.UserField5 = xmlReader.ReadElementContentAsString();
                                         break;
                                     case "AdmitDate":
-                                        retVal.AdmitDate = await externalSerializer0.DeserializeAsync(xmlReader);
+                                        retVal.AdmitDate = await rfc3339Serializer.DeserializeAsync(xmlReader);
                                         break;
                                     case "DischargeDate":
-                                        retVal.DischargeDate = await externalSerializer0.DeserializeAsync(xmlReader);
+                                        retVal.DischargeDate = await rfc3339Serializer.DeserializeAsync(xmlReader);
                                         break;
                                     case "AccountNumber":
                                         retVal.AccountNumber = xmlReader.ReadElementContentAsString();
@@ -687,7 +687,7 @@ namespace Solridex.ShadowSync.Model.Serializers
                 // As with the visit dates, the shared date serializer must write the end tag of
                 // DateObserved.
                 xmlWriter.WriteStartElement("DateObserved", NAMESPACE_ShadowSync);
-                await externalSerializer0.SerializeAsync(element.DateObserved, xmlWriter);
+                await rfc3339Serializer.SerializeAsync(element.DateObserved, xmlWriter);
             }
 
             if (element.DateRequested != null)
@@ -695,7 +695,7 @@ namespace Solridex.ShadowSync.Model.Serializers
                 xmlWriter.WriteStartElement("DateRequested", NAMESPACE_ShadowSync);
                 // The same applies to DateRequested. Notes, ItemCode and the order fields after it
                 // would otherwise end up inside this element.
-                await externalSerializer0.SerializeAsync(element.DateRequested, xmlWriter);
+                await rfc3339Serializer.SerializeAsync(element.DateRequested, xmlWriter);
             }
 
             if (element.ItemCode != null)

@@ -76,13 +76,13 @@ namespace Solridex.ShadowSync.Model.Serializers
             if (element.DateDictated != null)
             {
                 xmlWriter.WriteStartElement("DateDictated", NAMESPACE_ShadowSync);
-                await this.externalSerializer0.SerializeAsync(element.DateDictated, xmlWriter);
+                await this.rfc3339Serializer.SerializeAsync(element.DateDictated, xmlWriter);
             }
 
             if (element.AppointmentDate != null)
             {
                 xmlWriter.WriteStartElement("AppointmentDate", NAMESPACE_ShadowSync);
-                await this.externalSerializer0.SerializeAsync(element.AppointmentDate, xmlWriter);
+                await this.rfc3339Serializer.SerializeAsync(element.AppointmentDate, xmlWriter);
             }
 
             if (element.Patient != null)
@@ -124,19 +124,19 @@ namespace Solridex.ShadowSync.Model.Serializers
             if (element.DateDictationReceived != null)
             {
                 xmlWriter.WriteStartElement("DateDictationReceived", NAMESPACE_ShadowSync);
-                await this.externalSerializer0.SerializeAsync(element.DateDictationReceived, xmlWriter);
+                await this.rfc3339Serializer.SerializeAsync(element.DateDictationReceived, xmlWriter);
             }
 
             if (element.DueDate != null)
             {
                 xmlWriter.WriteStartElement("DueDate", NAMESPACE_ShadowSync);
-                await this.externalSerializer0.SerializeAsync(element.DueDate, xmlWriter);
+                await this.rfc3339Serializer.SerializeAsync(element.DueDate, xmlWriter);
             }
 
             if (element.DictationLength != null)
             {
                 xmlWriter.WriteStartElement("DictationLength", NAMESPACE_ShadowSync);
-                await this.externalSerializer1.SerializeAsync(element.DictationLength, xmlWriter);
+                await this.timeSpanSerializer.SerializeAsync(element.DictationLength, xmlWriter);
             }
 
             if (element.ReceiptCode != null)
@@ -177,19 +177,19 @@ namespace Solridex.ShadowSync.Model.Serializers
             if (element.TotalIdleTime != null)
             {
                 xmlWriter.WriteStartElement("TotalIdleTime", NAMESPACE_ShadowSync);
-                await this.externalSerializer1.SerializeAsync(element.TotalIdleTime, xmlWriter);
+                await this.timeSpanSerializer.SerializeAsync(element.TotalIdleTime, xmlWriter);
             }
 
             if (element.InitialIdleTime != null)
             {
                 xmlWriter.WriteStartElement("InitialIdleTime", NAMESPACE_ShadowSync);
-                await this.externalSerializer1.SerializeAsync(element.InitialIdleTime, xmlWriter);
+                await this.timeSpanSerializer.SerializeAsync(element.InitialIdleTime, xmlWriter);
             }
 
             if (element.TotalActiveTime != null)
             {
                 xmlWriter.WriteStartElement("TotalActiveTime", NAMESPACE_ShadowSync);
-                await this.externalSerializer1.SerializeAsync(element.TotalActiveTime, xmlWriter);
+                await this.timeSpanSerializer.SerializeAsync(element.TotalActiveTime, xmlWriter);
             }
 
             if (element.AutoTextCharacters != null)
@@ -210,7 +210,7 @@ namespace Solridex.ShadowSync.Model.Serializers
             if (element.DictationIndex != null)
             {
                 xmlWriter.WriteStartElement("DictationIndex", NAMESPACE_ShadowSync);
-                await this.externalSerializer1.SerializeAsync(element.DictationIndex, xmlWriter);
+                await this.timeSpanSerializer.SerializeAsync(element.DictationIndex, xmlWriter);
             }
 
             if (element.Description != null)
@@ -221,13 +221,13 @@ namespace Solridex.ShadowSync.Model.Serializers
             if (element.AdmitDate != null)
             {
                 xmlWriter.WriteStartElement("AdmitDate", NAMESPACE_ShadowSync);
-                await this.externalSerializer0.SerializeAsync(element.AdmitDate, xmlWriter);
+                await this.rfc3339Serializer.SerializeAsync(element.AdmitDate, xmlWriter);
             }
 
             if (element.DischargeDate != null)
             {
                 xmlWriter.WriteStartElement("DischargeDate", NAMESPACE_ShadowSync);
-                await this.externalSerializer0.SerializeAsync(element.DischargeDate, xmlWriter);
+                await this.rfc3339Serializer.SerializeAsync(element.DischargeDate, xmlWriter);
             }
 
             if (element.AccountNumber != null)
@@ -253,31 +253,31 @@ namespace Solridex.ShadowSync.Model.Serializers
             if (element.Tags != null)
             {
                 xmlWriter.WriteStartElement("Tags", NAMESPACE_ShadowSync);
-                await this.internalSerializer25.SerializeAsync(element.Tags, xmlWriter);
+                await this.tagListSerializer.SerializeAsync(element.Tags, xmlWriter);
             }
 
             if (element.AdditionalAuthenticators != null)
             {
                 xmlWriter.WriteStartElement("AdditionalAuthenticators", NAMESPACE_ShadowSync);
-                await this.internalSerializer8.SerializeAsync(element.AdditionalAuthenticators, xmlWriter);
+                await this.authenticationListSerializer.SerializeAsync(element.AdditionalAuthenticators, xmlWriter);
             }
 
             if (element.Associates != null)
             {
                 xmlWriter.WriteStartElement("Associates", NAMESPACE_ShadowSync);
-                await this.internalSerializer7.SerializeAsync(element.Associates, xmlWriter);
+                await this.associateListSerializer.SerializeAsync(element.Associates, xmlWriter);
             }
 
             if (element.OptionalVariables != null)
             {
                 xmlWriter.WriteStartElement("OptionalVariables", NAMESPACE_ShadowSync);
-                await this.internalSerializer14.SerializeAsync(element.OptionalVariables, xmlWriter);
+                await this.optionalVariableListSerializer.SerializeAsync(element.OptionalVariables, xmlWriter);
             }
 
             if (element.QAFeedbackRatings != null)
             {
                 xmlWriter.WriteStartElement("QAFeedbackRatings", NAMESPACE_ShadowSync);
-                await this.internalSerializer16.SerializeAsync(element.QAFeedbackRatings, xmlWriter);
+                await this.qaFeedbackRatingListSerializer.SerializeAsync(element.QAFeedbackRatings, xmlWriter);
             }
 
             if (element.PoolSettings != null)
@@ -306,7 +306,7 @@ namespace Solridex.ShadowSync.Model.Serializers
             if (element.PatientOrders != null)
             {
                 xmlWriter.WriteStartElement("PatientOrders", NAMESPACE_ShadowSync);
-                await this.internalSerializer15.SerializeAsync(element.PatientOrders, xmlWriter);
+                await this.patientOrderListSerializer.SerializeAsync(element.PatientOrders, xmlWriter);
             }
 
             if (element.Dictation != null)
@@ -454,12 +454,12 @@ namespace Solridex.ShadowSync.Model.Serializers
             if (element.Configurations != null)
             {
                 xmlWriter.WriteStartElement("Configurations", null);
-                await this.internalSerializer11.SerializeAsync(element.Configurations, xmlWriter);
+                await this.deviceFolderConfigurationListSerializer.SerializeAsync(element.Configurations, xmlWriter);
             }
             if (element.Folders != null)
             {
                 xmlWriter.WriteStartElement("Folders", null);
-                await this.internalSerializer10.SerializeAsync(element.Folders, xmlWriter);
+                await this.deviceFolderListSerializer.SerializeAsync(element.Folders, xmlWriter);
             }
             xmlWriter.WriteEndElement();
         }
@@ -498,10 +498,10 @@ namespace Solridex.ShadowSync.Model.Serializers
                             data.Description = xmlReader.ReadElementContentAsString();
                             continue;
                         case "Configurations":
-                            data.Configurations = await this.internalSerializer11.DeserializeAsync(xmlReader);
+                            data.Configurations = await this.deviceFolderConfigurationListSerializer.DeserializeAsync(xmlReader);
                             continue;
                         case "Folders":
-                            data.Folders = await this.internalSerializer10.DeserializeAsync(xmlReader);
+                            data.Folders = await this.deviceFolderListSerializer.DeserializeAsync(xmlReader);
                             continue;
                     }
                 }

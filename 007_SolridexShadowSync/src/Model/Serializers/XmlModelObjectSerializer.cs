@@ -216,7 +216,7 @@ namespace Solridex.ShadowSync.Model.Serializers
                 // below closes the caller's element only if the nested serializer ends the element
                 // opened here.
                 xmlWriter.WriteStartElement("DictationTime", NAMESPACE_ShadowSync);
-                await this.externalSerializer1.SerializeAsync(element.DictationTime, xmlWriter);
+                await this.timeSpanSerializer.SerializeAsync(element.DictationTime, xmlWriter);
             }
     
             // Closes the element the caller opened. Every writer here ends this way, with no
@@ -261,7 +261,7 @@ namespace Solridex.ShadowSync.Model.Serializers
                                   // The nested serializer must consume the whole DictationTime
                                   // element, including its end tag, so the loop resumes on the
                                   // next sibling.
-                                  element.DictationTime = await this.externalSerializer1.DeserializeAsync(xmlReader);
+                                  element.DictationTime = await this.timeSpanSerializer.DeserializeAsync(xmlReader);
                                   break;
                             
                                 default:
