@@ -20,8 +20,8 @@ namespace Solridex.OpenPackagingConventions
 
         public Serializer()
         {
-            this.internalSerializer0 = new __InternalSerializer0(this);
-            this.internalSerializer1 = new __InternalSerializer1(this);
+            this.contentTypeListSerializer = new ContentTypeListSerializer(this);
+            this.relationshipListSerializer = new RelationshipListSerializer(this);
         }
         /// Serializes <see cref="ContentTypes" /> to XML.
         /// <param name="element">Input data.</param>
@@ -30,7 +30,7 @@ namespace Solridex.OpenPackagingConventions
         {
             // The element is still closed when Items is null, which writes an empty root.
             if (element.Items != null)
-                await internalSerializer0.SerializeAsync(element.Items, xmlWriter);
+                await contentTypeListSerializer.SerializeAsync(element.Items, xmlWriter);
             else xmlWriter.WriteEndElement();
         }
         /// Deserializes <see cref="ContentTypes" /> from XML.
@@ -48,7 +48,7 @@ namespace Solridex.OpenPackagingConventions
                 return data;
             }
             // The list serializer reads the children and consumes this element's end tag.
-            var arrItems = await internalSerializer0.DeserializeAsync(xmlReader);
+            var arrItems = await contentTypeListSerializer.DeserializeAsync(xmlReader);
             // This cast holds because the list serializer always builds a List.
             data.Items = (List<Solridex.OpenPackagingConventions.ContentTypeItem>)arrItems;
             return data;
@@ -181,7 +181,7 @@ namespace Solridex.OpenPackagingConventions
         async Task IXmlSerializer<Relationships>.SerializeAsync(Relationships element, XmlWriter xmlWriter)
         {
             if (element.Items != null)
-                await internalSerializer1.SerializeAsync(element.Items, xmlWriter);
+                await relationshipListSerializer.SerializeAsync(element.Items, xmlWriter);
             else xmlWriter.WriteEndElement();
         }
         /// Deserializes <see cref="Relationships" /> from XML.
@@ -198,7 +198,7 @@ namespace Solridex.OpenPackagingConventions
                 xmlReader.Read();
                 return data;
             }
-            var arrItems = await internalSerializer1.DeserializeAsync(xmlReader);
+            var arrItems = await relationshipListSerializer.DeserializeAsync(xmlReader);
             data.Items = (List<Solridex.OpenPackagingConventions.Relationship>)arrItems;
             return data;
         }
@@ -289,11 +289,11 @@ namespace Solridex.OpenPackagingConventions
             await xmlReader.SkipAsync();
             return data;
         }
-        private readonly IXmlSerializer<List<ContentTypeItem>> internalSerializer0;
-        private class __InternalSerializer0 : IXmlSerializer<List<ContentTypeItem>>
+        private readonly IXmlSerializer<List<ContentTypeItem>> contentTypeListSerializer;
+        private class ContentTypeListSerializer : IXmlSerializer<List<ContentTypeItem>>
         {
             private Serializer parent;
-            public __InternalSerializer0(Serializer parent)
+            public ContentTypeListSerializer(Serializer parent)
             {
                 this.parent = parent;
             }
@@ -382,11 +382,11 @@ namespace Solridex.OpenPackagingConventions
                 }
             }
         }
-        private readonly IXmlSerializer<List<Relationship>> internalSerializer1;
-        private class __InternalSerializer1 : IXmlSerializer<List<Relationship>>
+        private readonly IXmlSerializer<List<Relationship>> relationshipListSerializer;
+        private class RelationshipListSerializer : IXmlSerializer<List<Relationship>>
         {
             private Serializer parent;
-            public __InternalSerializer1(Serializer parent)
+            public RelationshipListSerializer(Serializer parent)
             {
                 this.parent = parent;
             }
