@@ -19,7 +19,7 @@ namespace Solridex.InSync.Packages
         /// </summary>
         public ContentTypesSerializer()
         {
-            internalSerializer0 = new __InternalSerializer0(this);
+            contentTypeListSerializer = new ContentTypeListSerializer(this);
         }
 
         /// <summary>
@@ -29,7 +29,7 @@ namespace Solridex.InSync.Packages
         async Task IXmlSerializer<ContentTypes>.SerializeAsync(ContentTypes element, XmlWriter xmlWriter)
         {
             if (element.Items != null)
-                await internalSerializer0.SerializeAsync(element.Items, xmlWriter);
+                await contentTypeListSerializer.SerializeAsync(element.Items, xmlWriter);
             else
                 xmlWriter.WriteEndElement();
         }
@@ -49,7 +49,7 @@ namespace Solridex.InSync.Packages
                 return data;
             }
 
-            data.Items = await internalSerializer0.DeserializeAsync(xmlReader);
+            data.Items = await contentTypeListSerializer.DeserializeAsync(xmlReader);
 
             return data;
         }
@@ -182,12 +182,12 @@ namespace Solridex.InSync.Packages
             return data;
         }
         #region Internal Serializers
-        Core.IXmlSerializer<List<ContentTypeItem>> internalSerializer0;
-        class __InternalSerializer0 : Core.IXmlSerializer<List<ContentTypeItem>>
+        Core.IXmlSerializer<List<ContentTypeItem>> contentTypeListSerializer;
+        class ContentTypeListSerializer : Core.IXmlSerializer<List<ContentTypeItem>>
         {
             private ContentTypesSerializer parent;
 
-            public __InternalSerializer0(ContentTypesSerializer parent)
+            public ContentTypeListSerializer(ContentTypesSerializer parent)
             {
                 this.parent = parent;
             }

@@ -26,16 +26,16 @@ namespace Solridex.InSync.Packages
   public class RelationshipsSerializer : IXmlSerializer<Relationships>, IXmlSerializer<Relationship>
   {
     public const string NAMESPACE_REL = "http://schemas.openxmlformats.org/package/2006/relationships";
-    private IXmlSerializer<List<Relationship>> internalSerializer0;
+    private IXmlSerializer<List<Relationship>> relationshipListSerializer;
     public RelationshipsSerializer()
     {
-      this.internalSerializer0 = new RelationshipsSerializer.__InternalSerializer0(this);
+      this.relationshipListSerializer = new RelationshipsSerializer.RelationshipListSerializer(this);
     }
     async Task IXmlSerializer<Relationships>.SerializeAsync(Relationships element, XmlWriter xmlWriter)
     {
       if (element.Items != null)
       {
-        await this.internalSerializer0.SerializeAsync(element.Items, xmlWriter);
+        await this.relationshipListSerializer.SerializeAsync(element.Items, xmlWriter);
       }
       else
       {
@@ -55,7 +55,7 @@ namespace Solridex.InSync.Packages
         return data;
       }
       else
-        data.Items = await this.internalSerializer0.DeserializeAsync(xmlReader);
+        data.Items = await this.relationshipListSerializer.DeserializeAsync(xmlReader);
       return data;
     }
     /// <summary>
@@ -116,10 +116,10 @@ namespace Solridex.InSync.Packages
       return data;
     }
 
-    private class __InternalSerializer0 : IXmlSerializer<List<Relationship>>
+    private class RelationshipListSerializer : IXmlSerializer<List<Relationship>>
     {
       private RelationshipsSerializer parent;
-      public __InternalSerializer0(RelationshipsSerializer parent)
+      public RelationshipListSerializer(RelationshipsSerializer parent)
       {
         this.parent = parent;
       }
