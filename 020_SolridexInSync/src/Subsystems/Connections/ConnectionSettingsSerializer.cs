@@ -13,10 +13,10 @@ namespace Solridex.InSync.Subsystems.Connections
 	/// </summary>
 	public class ConnectionSettingsSerializer : IXmlSerializer<ConnectionSettings>, IXmlSerializer<Server>
 	{
-		private IXmlSerializer<List<Server>> internalSerializer0;
+		private IXmlSerializer<List<Server>> serverListSerializer;
 		public ConnectionSettingsSerializer()
 		{
-			this.internalSerializer0 = new __InternalSerializer0(this);
+			this.serverListSerializer = new ServerListSerializer(this);
 		}
 		/// <summary>
 		/// The caller has already started the root element; this writes the children and closes it.
@@ -32,7 +32,7 @@ namespace Solridex.InSync.Subsystems.Connections
 			{
 				// Servers is opened here and closed by the list serializer.
 				xmlWriter.WriteStartElement(@"Servers", null);
-				await internalSerializer0.SerializeAsync(element.Servers, xmlWriter);
+				await serverListSerializer.SerializeAsync(element.Servers, xmlWriter);
 			}
 			xmlWriter.WriteEndElement();
 		}
@@ -67,7 +67,7 @@ namespace Solridex.InSync.Subsystems.Connections
 							data.CurrentServerId = xmlReader.ReadElementContentAsString();
 							break;
 						case @"Servers":
-							data.Servers = await internalSerializer0.DeserializeAsync(xmlReader);
+							data.Servers = await serverListSerializer.DeserializeAsync(xmlReader);
 							break;
 						default:
 							await xmlReader.SkipAsync();
@@ -173,10 +173,10 @@ namespace Solridex.InSync.Subsystems.Connections
 		/// <summary>
 		/// Handles the Servers list. Each item goes through the parent's Server serializer.
 		/// </summary>
-		private class __InternalSerializer0 : IXmlSerializer<List<Server>>
+		private class ServerListSerializer : IXmlSerializer<List<Server>>
 		{
 			private ConnectionSettingsSerializer parent;
-			public __InternalSerializer0(ConnectionSettingsSerializer parent)
+			public ServerListSerializer(ConnectionSettingsSerializer parent)
 			{
 				this.parent = parent;
 			}
