@@ -19,21 +19,21 @@ namespace Solridex.InSync.Subsystems.CacheManagement
         /// Shared by every date member of both record kinds: DateDictated, AppointmentDate,
         /// DateSent, DateStatusUpdated, DateObserved and DateRequested.
         /// </summary>
-        private IXmlSerializer<DateTimeOffset?> externalSerializer0 = null;
+        private IXmlSerializer<DateTimeOffset?> dateTimeOffsetSerializer = null;
 
-        private IXmlSerializer<TimeSpan?> externalSerializer1 = null;
+        private IXmlSerializer<TimeSpan?> timeSpanSerializer = null;
 
         /// <summary>
         /// Writes and reads the Orders list. It holds a reference back to this object so that each
         /// item goes through the order methods below.
         /// </summary>
-        private IXmlSerializer<List<InSyncOrderInfo>> internalSerializer2 = null;
+        private IXmlSerializer<List<InSyncOrderInfo>> orderListSerializer = null;
 
         public CacheSerializer()
         {
-            this.externalSerializer0 = new SimpleDateTimeOffsetSerializer();
-            this.externalSerializer1 = new SimpleTimeSpanSerializer();
-            this.internalSerializer2 = new __InternalSerializer2(this);
+            this.dateTimeOffsetSerializer = new SimpleDateTimeOffsetSerializer();
+            this.timeSpanSerializer = new SimpleTimeSpanSerializer();
+            this.orderListSerializer = new OrderListSerializer(this);
         }
 
         /// <summary>
@@ -91,7 +91,7 @@ namespace Solridex.InSync.Subsystems.CacheManagement
                 // and must close this element, or every later element would nest inside
                 // DateDictated.
                 xmlWriter.WriteStartElement("DateDictated", null);
-                await this.externalSerializer0.SerializeAsync(element.DateDictated, xmlWriter);
+                await this.dateTimeOffsetSerializer.SerializeAsync(element.DateDictated, xmlWriter);
             }
 
             if (null != element.Appointment)
@@ -102,13 +102,13 @@ namespace Solridex.InSync.Subsystems.CacheManagement
             if (element.DictationLength != null)
             {
                 xmlWriter.WriteStartElement("DictationLength", null);
-                await this.externalSerializer1.SerializeAsync(element.DictationLength, xmlWriter);
+                await this.timeSpanSerializer.SerializeAsync(element.DictationLength, xmlWriter);
             }
 
             if (element.AppointmentDate != null)
             {
                 xmlWriter.WriteStartElement("AppointmentDate", null);
-                await this.externalSerializer0.SerializeAsync(element.AppointmentDate, xmlWriter);
+                await this.dateTimeOffsetSerializer.SerializeAsync(element.AppointmentDate, xmlWriter);
             }
 
             if (element.IsStat != null)
@@ -124,13 +124,13 @@ namespace Solridex.InSync.Subsystems.CacheManagement
             if (element.DateSent != null)
             {
                 xmlWriter.WriteStartElement("DateSent", null);
-                await this.externalSerializer0.SerializeAsync(element.DateSent, xmlWriter);
+                await this.dateTimeOffsetSerializer.SerializeAsync(element.DateSent, xmlWriter);
             }
 
             if (element.DateStatusUpdated != null)
             {
                 xmlWriter.WriteStartElement("DateStatusUpdated", null);
-                await this.externalSerializer0.SerializeAsync(element.DateStatusUpdated, xmlWriter);
+                await this.dateTimeOffsetSerializer.SerializeAsync(element.DateStatusUpdated, xmlWriter);
             }
 
             if (element.ReceiptCode != null)
@@ -244,7 +244,7 @@ namespace Solridex.InSync.Subsystems.CacheManagement
             {
                 // Opened here and closed by the list serializer after its last Order.
                 xmlWriter.WriteStartElement("Orders", null);
-                await this.internalSerializer2.SerializeAsync(element.Orders, xmlWriter);
+                await this.orderListSerializer.SerializeAsync(element.Orders, xmlWriter);
             }
 
             // Always written, and in lower case, so the element is present even for a new record.
@@ -321,16 +321,16 @@ namespace Solridex.InSync.Subsystems.CacheManagement
                                 // Hands over the reader positioned on the DateDictated start
                                 // element. The nested serializer is expected to leave it after the
                                 // matching end element.
-                                data.DateDictated = await this.externalSerializer0.DeserializeAsync(xmlReader);
+                                data.DateDictated = await this.dateTimeOffsetSerializer.DeserializeAsync(xmlReader);
                                 continue;
                             case "Appointment":
                                 data.Appointment = xmlReader.ReadElementContentAsUri();
                                 continue;
                             case "DictationLength":
-                                data.DictationLength = await this.externalSerializer1.DeserializeAsync(xmlReader);
+                                data.DictationLength = await this.timeSpanSerializer.DeserializeAsync(xmlReader);
                                 continue;
                             case "AppointmentDate":
-                                data.AppointmentDate = await this.externalSerializer0.DeserializeAsync(xmlReader);
+                                data.AppointmentDate = await this.dateTimeOffsetSerializer.DeserializeAsync(xmlReader);
                                 continue;
                             case "IsStat":
                                 data.IsStat = xmlReader.ReadElementContentAsNullableBoolean();
@@ -339,10 +339,10 @@ namespace Solridex.InSync.Subsystems.CacheManagement
                                 data.FilePath = xmlReader.ReadElementContentAsString();
                                 continue;
                             case "DateSent":
-                                data.DateSent = await this.externalSerializer0.DeserializeAsync(xmlReader);
+                                data.DateSent = await this.dateTimeOffsetSerializer.DeserializeAsync(xmlReader);
                                 continue;
                             case "DateStatusUpdated":
-                                data.DateStatusUpdated = await this.externalSerializer0.DeserializeAsync(xmlReader);
+                                data.DateStatusUpdated = await this.dateTimeOffsetSerializer.DeserializeAsync(xmlReader);
                                 continue;
                             case "ReceiptCode":
                                 data.ReceiptCode = xmlReader.ReadElementContentAsString();
@@ -408,7 +408,7 @@ namespace Solridex.InSync.Subsystems.CacheManagement
                                 data.AccountNumber = xmlReader.ReadElementContentAsString();
                                 continue;
                             case "Orders":
-                                data.Orders = await this.internalSerializer2.DeserializeAsync(xmlReader);
+                                data.Orders = await this.orderListSerializer.DeserializeAsync(xmlReader);
                                 continue;
                             case "IsRecordingComplete":
                                 // Throws FormatException on anything other than true/false,
@@ -456,13 +456,13 @@ namespace Solridex.InSync.Subsystems.CacheManagement
             if (element.DateObserved != null)
             {
                 xmlWriter.WriteStartElement("DateObserved", null);
-                await this.externalSerializer0.SerializeAsync(element.DateObserved, xmlWriter);
+                await this.dateTimeOffsetSerializer.SerializeAsync(element.DateObserved, xmlWriter);
             }
 
             if (element.DateRequested != null)
             {
                 xmlWriter.WriteStartElement("DateRequested", null);
-                await this.externalSerializer0.SerializeAsync(element.DateRequested, xmlWriter);
+                await this.dateTimeOffsetSerializer.SerializeAsync(element.DateRequested, xmlWriter);
             }
 
             if (element.Description != null)
@@ -565,10 +565,10 @@ namespace Solridex.InSync.Subsystems.CacheManagement
                                 data.AccountNumber = xmlReader.ReadElementContentAsString();
                                 continue;
                             case "DateObserved":
-                                data.DateObserved = await this.externalSerializer0.DeserializeAsync(xmlReader);
+                                data.DateObserved = await this.dateTimeOffsetSerializer.DeserializeAsync(xmlReader);
                                 continue;
                             case "DateRequested":
-                                data.DateRequested = await this.externalSerializer0.DeserializeAsync(xmlReader);
+                                data.DateRequested = await this.dateTimeOffsetSerializer.DeserializeAsync(xmlReader);
                                 continue;
                             case "Description":
                                 data.Description = xmlReader.ReadElementContentAsString();
@@ -624,11 +624,11 @@ namespace Solridex.InSync.Subsystems.CacheManagement
         /// Writes and reads an order list as repeated &lt;Order&gt; children inside the element the
         /// caller opens.
         /// </summary>
-        private class __InternalSerializer2 : IXmlSerializer<List<InSyncOrderInfo>>
+        private class OrderListSerializer : IXmlSerializer<List<InSyncOrderInfo>>
         {
             private CacheSerializer parent;
 
-            public __InternalSerializer2(CacheSerializer parent)
+            public OrderListSerializer(CacheSerializer parent)
             {
                 this.parent = parent;
             }
