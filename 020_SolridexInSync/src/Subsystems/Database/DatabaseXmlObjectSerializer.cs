@@ -16,10 +16,10 @@ namespace Solridex.InSync.Subsystems.Database
 	public partial class DatabaseXmlObjectSerializer : IXmlSerializer<Client>
 	{
 		public const string NAMESPACE_Database = "http://vendor.example/InSync/5/Database";
-		private IXmlSerializer<DateTimeOffset?> externalSerializer0;
+		private IXmlSerializer<DateTimeOffset?> rfc3339Serializer;
 		public DatabaseXmlObjectSerializer()
 		{
-			this.externalSerializer0 = new RFC3339Serializer();
+			this.rfc3339Serializer = new RFC3339Serializer();
 		}
 		/// <summary>
 		/// The caller starts the Client element; this writes its children and then closes it. The
