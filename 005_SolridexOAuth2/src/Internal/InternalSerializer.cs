@@ -11,12 +11,12 @@ namespace Solridex.OAuth2.Internal
     /// </summary>
     public class InternalSerializer : IJsonSerializer<MutableAccessToken>
     {
-        private readonly IJsonSerializer<System.Collections.Generic.List<string>> _externalSerializer0;
+        private readonly IJsonSerializer<System.Collections.Generic.List<string>> scopeSerializer;
 
         public InternalSerializer()
         {
             // The scope is a single space-delimited string on the wire and a list in memory.
-            _externalSerializer0 = new SpaceDelimitedStringSerializer();
+            scopeSerializer = new SpaceDelimitedStringSerializer();
         }
 
         async Task IJsonSerializer<MutableAccessToken>.SerializeAsync(MutableAccessToken element, IJsonWriter jsonWriter)
@@ -55,7 +55,7 @@ namespace Solridex.OAuth2.Internal
                 if (element.Scopes is var varScopes_ && !(varScopes_ is null))
                 {
                     jsonWriter.WritePropertyName("scope");
-                    await _externalSerializer0.SerializeAsync(varScopes_, jsonWriter);
+                    await scopeSerializer.SerializeAsync(varScopes_, jsonWriter);
                 }
                 if (element.Error is var varError_ && !(varError_ is null))
                 {
@@ -105,7 +105,7 @@ namespace Solridex.OAuth2.Internal
                         varData_.RefreshToken = await StringSerializer.Instance.DeserializeAsync(jsonReader).ConfigureAwait(false);
                         break;
                     case "scope":
-                        varData_.Scopes = await _externalSerializer0.DeserializeAsync(jsonReader).ConfigureAwait(false);
+                        varData_.Scopes = await scopeSerializer.DeserializeAsync(jsonReader).ConfigureAwait(false);
                         break;
                     case "error":
                         varData_.Error = await StringSerializer.Instance.DeserializeAsync(jsonReader).ConfigureAwait(false);
