@@ -13,16 +13,16 @@ namespace Solridex.OAuth2.Jwk
 	/// </summary>
 	public class JwkDataSerializer : IJsonSerializer<JwkDataList>, IJsonSerializer<JwkData>
 	{
-		private IJsonSerializer<IReadOnlyCollection<JwkData>> listSerializer0;
-		private IJsonSerializer<IReadOnlyCollection<string>> listSerializer1;
-		private IJsonSerializer<IReadOnlyCollection<string>> listSerializer2;
+		private IJsonSerializer<IReadOnlyCollection<JwkData>> keyListSerializer;
+		private IJsonSerializer<IReadOnlyCollection<string>> keyOperationListSerializer;
+		private IJsonSerializer<IReadOnlyCollection<string>> certificateChainSerializer;
 		public JwkDataSerializer()
 		{
 			// The key list serializer is built around this instance, so each array entry is read
 			// and written by the JwkData methods below.
-			listSerializer0 = ReadOnlyCollectionSerializer.Create<JwkData>(this);
-			listSerializer1 = ReadOnlyCollectionSerializer.Create<string>(StringSerializer.Instance);
-			listSerializer2 = ReadOnlyCollectionSerializer.Create<string>(StringSerializer.Instance);
+			keyListSerializer = ReadOnlyCollectionSerializer.Create<JwkData>(this);
+			keyOperationListSerializer = ReadOnlyCollectionSerializer.Create<string>(StringSerializer.Instance);
+			certificateChainSerializer = ReadOnlyCollectionSerializer.Create<string>(StringSerializer.Instance);
 		}
 
 		async Task IJsonSerializer<JwkDataList>.SerializeAsync(JwkDataList element, IJsonWriter jsonWriter)
@@ -34,7 +34,7 @@ namespace Solridex.OAuth2.Jwk
 				if (value != null)
 				{
 					jsonWriter.WritePropertyName(@"keys");
-					await listSerializer0.SerializeAsync(value, jsonWriter);
+					await keyListSerializer.SerializeAsync(value, jsonWriter);
 				}
 			}
 			jsonWriter.WriteEndObject();
@@ -54,7 +54,7 @@ namespace Solridex.OAuth2.Jwk
 					case @"keys":
 						// The list reader returns a read-only collection; ToList copies it into
 						// the List that Keys needs.
-						data.Keys = (await listSerializer0.DeserializeAsync(jsonReader)).ToList();
+						data.Keys = (await keyListSerializer.DeserializeAsync(jsonReader)).ToList();
 						break;
 					default:
 						await jsonReader.SkipAsync();
@@ -107,7 +107,7 @@ namespace Solridex.OAuth2.Jwk
 				if (value != null)
 				{
 					jsonWriter.WritePropertyName(@"key_ops");
-					await listSerializer1.SerializeAsync(value, jsonWriter);
+					await keyOperationListSerializer.SerializeAsync(value, jsonWriter);
 				}
 			}
 			{
@@ -132,7 +132,7 @@ namespace Solridex.OAuth2.Jwk
 				if (value != null)
 				{
 					jsonWriter.WritePropertyName(@"x5c");
-					await listSerializer2.SerializeAsync(value, jsonWriter);
+					await certificateChainSerializer.SerializeAsync(value, jsonWriter);
 				}
 			}
 			{
@@ -173,7 +173,7 @@ namespace Solridex.OAuth2.Jwk
 						data.Algorithm = await StringSerializer.Instance.DeserializeAsync(jsonReader);
 						break;
 					case @"key_ops":
-						data.KeyOperations = (await listSerializer1.DeserializeAsync(jsonReader)).ToList();
+						data.KeyOperations = (await keyOperationListSerializer.DeserializeAsync(jsonReader)).ToList();
 						break;
 					case @"x5t":
 						data.CertificateThumbprintSHA1 = await StringSerializer.Instance.DeserializeAsync(jsonReader);
@@ -182,7 +182,7 @@ namespace Solridex.OAuth2.Jwk
 						data.CertificateThumbprintSHA256 = await StringSerializer.Instance.DeserializeAsync(jsonReader);
 						break;
 					case @"x5c":
-						data.CertificateChain = (await listSerializer2.DeserializeAsync(jsonReader)).ToList();
+						data.CertificateChain = (await certificateChainSerializer.DeserializeAsync(jsonReader)).ToList();
 						break;
 					// Every unknown member, such as a key's own numbers, is read as a string and
 					// kept. A non-string value depends on what StringSerializer does with it.
