@@ -30,48 +30,48 @@ namespace Solridex.OAuth2.Internal
                 jsonWriter.WriteStartObject();
                 // Null members are left out of the output entirely rather than written as JSON
                 // null.
-                if (element.TokenType is var varTokenType_ && !(varTokenType_ is null))
+                if (element.TokenType is var tokenType && !(tokenType is null))
                 {
                     jsonWriter.WritePropertyName("token_type");
-                    await StringSerializer.Instance.SerializeAsync(varTokenType_, jsonWriter).ConfigureAwait(false);
+                    await StringSerializer.Instance.SerializeAsync(tokenType, jsonWriter).ConfigureAwait(false);
                 }
-                if (element.AccessToken is var varAccessToken_ && !(varAccessToken_ is null))
+                if (element.AccessToken is var accessToken && !(accessToken is null))
                 {
                     jsonWriter.WritePropertyName("access_token");
-                    await StringSerializer.Instance.SerializeAsync(varAccessToken_, jsonWriter).ConfigureAwait(false);
+                    await StringSerializer.Instance.SerializeAsync(accessToken, jsonWriter).ConfigureAwait(false);
                 }
                 // expires_in is written only when it has a value, so a missing lifetime
                 // round-trips as absent.
-                if (element.ExpiresIn.HasValue is var varExpiresIn_ && varExpiresIn_ && element.ExpiresIn.Value is var valExpiresIn_)
+                if (element.ExpiresIn.HasValue is var hasExpiresIn && hasExpiresIn && element.ExpiresIn.Value is var expiresIn)
                 {
                     jsonWriter.WritePropertyName("expires_in");
-                    await NullableInt32Serializer.Instance.SerializeAsync(valExpiresIn_, jsonWriter).ConfigureAwait(false);
+                    await NullableInt32Serializer.Instance.SerializeAsync(expiresIn, jsonWriter).ConfigureAwait(false);
                 }
-                if (element.RefreshToken is var varRefreshToken_ && !(varRefreshToken_ is null))
+                if (element.RefreshToken is var refreshToken && !(refreshToken is null))
                 {
                     jsonWriter.WritePropertyName("refresh_token");
-                    await StringSerializer.Instance.SerializeAsync(varRefreshToken_, jsonWriter).ConfigureAwait(false);
+                    await StringSerializer.Instance.SerializeAsync(refreshToken, jsonWriter).ConfigureAwait(false);
                 }
-                if (element.Scopes is var varScopes_ && !(varScopes_ is null))
+                if (element.Scopes is var scopes && !(scopes is null))
                 {
                     jsonWriter.WritePropertyName("scope");
-                    await scopeSerializer.SerializeAsync(varScopes_, jsonWriter);
+                    await scopeSerializer.SerializeAsync(scopes, jsonWriter);
                 }
-                if (element.Error is var varError_ && !(varError_ is null))
+                if (element.Error is var error && !(error is null))
                 {
                     jsonWriter.WritePropertyName("error");
-                    await StringSerializer.Instance.SerializeAsync(varError_, jsonWriter).ConfigureAwait(false);
+                    await StringSerializer.Instance.SerializeAsync(error, jsonWriter).ConfigureAwait(false);
                 }
-                if (element.ErrorDescription is var varErrorDescription_ && !(varErrorDescription_ is null))
+                if (element.ErrorDescription is var errorDescription && !(errorDescription is null))
                 {
                     jsonWriter.WritePropertyName("error_description");
-                    await StringSerializer.Instance.SerializeAsync(varErrorDescription_, jsonWriter).ConfigureAwait(false);
+                    await StringSerializer.Instance.SerializeAsync(errorDescription, jsonWriter).ConfigureAwait(false);
                 }
                 // Extension parameters are written last as string properties. A key that repeats a
                 // standard name would produce a duplicate property.
-                if (element.ExtensionParameters is var varExtensionParameters_ && !(varExtensionParameters_ is null))
+                if (element.ExtensionParameters is var extensionParameters && !(extensionParameters is null))
                 {
-                    foreach (var item in varExtensionParameters_)
+                    foreach (var item in extensionParameters)
                     {
                         await jsonWriter.WritePropertyAsync(item.Key, item.Value, StringSerializer.Instance).ConfigureAwait(false);
                     }
@@ -87,42 +87,42 @@ namespace Solridex.OAuth2.Internal
             {
                 return default;
             }
-            var varData_ = new MutableAccessToken();
+            var data = new MutableAccessToken();
             await jsonReader.DeserializePropertiesAsync(async (propertyName, _) =>
             {
                 switch (propertyName)
                 {
                     case "token_type":
-                        varData_.TokenType = await StringSerializer.Instance.DeserializeAsync(jsonReader).ConfigureAwait(false);
+                        data.TokenType = await StringSerializer.Instance.DeserializeAsync(jsonReader).ConfigureAwait(false);
                         break;
                     case "access_token":
-                        varData_.AccessToken = await StringSerializer.Instance.DeserializeAsync(jsonReader).ConfigureAwait(false);
+                        data.AccessToken = await StringSerializer.Instance.DeserializeAsync(jsonReader).ConfigureAwait(false);
                         break;
                     case "expires_in":
-                        varData_.ExpiresIn = await NullableInt32Serializer.Instance.DeserializeAsync(jsonReader).ConfigureAwait(false);
+                        data.ExpiresIn = await NullableInt32Serializer.Instance.DeserializeAsync(jsonReader).ConfigureAwait(false);
                         break;
                     case "refresh_token":
-                        varData_.RefreshToken = await StringSerializer.Instance.DeserializeAsync(jsonReader).ConfigureAwait(false);
+                        data.RefreshToken = await StringSerializer.Instance.DeserializeAsync(jsonReader).ConfigureAwait(false);
                         break;
                     case "scope":
-                        varData_.Scopes = await scopeSerializer.DeserializeAsync(jsonReader).ConfigureAwait(false);
+                        data.Scopes = await scopeSerializer.DeserializeAsync(jsonReader).ConfigureAwait(false);
                         break;
                     case "error":
-                        varData_.Error = await StringSerializer.Instance.DeserializeAsync(jsonReader).ConfigureAwait(false);
+                        data.Error = await StringSerializer.Instance.DeserializeAsync(jsonReader).ConfigureAwait(false);
                         break;
                     case "error_description":
-                        varData_.ErrorDescription = await StringSerializer.Instance.DeserializeAsync(jsonReader).ConfigureAwait(false);
+                        data.ErrorDescription = await StringSerializer.Instance.DeserializeAsync(jsonReader).ConfigureAwait(false);
                         break;
                     // Unknown properties are kept as strings. A non-string value must be readable
                     // by StringSerializer or deserialization fails. A repeated name throws,
                     // assuming a Dictionary-like Add.
                     default:
                         var value = await StringSerializer.Instance.DeserializeAsync(jsonReader).ConfigureAwait(false);
-                        varData_.ExtensionParameters.Add(propertyName, value);
+                        data.ExtensionParameters.Add(propertyName, value);
                         break;
                 }
             }).ConfigureAwait(false);
-            return varData_;
+            return data;
         }
     }
 }
