@@ -7,9 +7,6 @@ namespace Solridex.ShadowSync.Model.Serializers
     [Obsolete("See XmlModelObjectSerializer")]
     public partial class XmlModelSerializer
     {
-        private const string NAMESPACE_0 = "http://solridex.com/ShadowSync";
-        private const string NAMESPACE_1 = "http://solridex.com/Transcription/LegacyUserFields";
-
         internal const string Error_Not_Start_Element = "Reader is not positioned on an XML Start Element";
         internal const string XmlReader_Read_Failed = "Unable to read from XML Reader";
         /// <summary>
