@@ -1,7 +1,7 @@
 using System.IO;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using SystemJsonToken = Newtonsoft.Json.JsonToken;
+using NewtonsoftJsonToken = Newtonsoft.Json.JsonToken;
 
 namespace Solridex.Core.Json
 {
@@ -82,7 +82,7 @@ namespace Solridex.Core.Json
         {
             while (true)
             {
-                if (this.innerReader.TokenType == SystemJsonToken.Comment)
+                if (this.innerReader.TokenType == NewtonsoftJsonToken.Comment)
                 {
                     if (await this.innerReader.ReadAsync())
                     {
@@ -107,41 +107,41 @@ namespace Solridex.Core.Json
             }
         }
 
-        private static JsonToken? Convert(SystemJsonToken token)
+        private static JsonToken? Convert(NewtonsoftJsonToken token)
         {
             switch (token)
             {
-                case SystemJsonToken.None:
+                case NewtonsoftJsonToken.None:
                     return JsonToken.None;
 
-                case SystemJsonToken.StartObject:
+                case NewtonsoftJsonToken.StartObject:
                     return JsonToken.StartObject;
 
-                case SystemJsonToken.Null:
+                case NewtonsoftJsonToken.Null:
                     return JsonToken.Null;
 
-                case SystemJsonToken.PropertyName:
+                case NewtonsoftJsonToken.PropertyName:
                     return JsonToken.PropertyName;
 
-                case SystemJsonToken.EndObject:
+                case NewtonsoftJsonToken.EndObject:
                     return JsonToken.EndObject;
 
-                case SystemJsonToken.String:
+                case NewtonsoftJsonToken.String:
                     return JsonToken.String;
 
                 // Both integer and floating-point literals become Number; serializers tell them
                 // apart by the boxed type of Value.
-                case SystemJsonToken.Float:
-                case SystemJsonToken.Integer:
+                case NewtonsoftJsonToken.Float:
+                case NewtonsoftJsonToken.Integer:
                     return JsonToken.Number;
 
-                case SystemJsonToken.StartArray:
+                case NewtonsoftJsonToken.StartArray:
                     return JsonToken.StartArray;
 
-                case SystemJsonToken.EndArray:
+                case NewtonsoftJsonToken.EndArray:
                     return JsonToken.EndArray;
 
-                case SystemJsonToken.Boolean:
+                case NewtonsoftJsonToken.Boolean:
                     return JsonToken.Boolean;
 
                 default:
