@@ -184,7 +184,7 @@ namespace Solridex.ShadowSync.Model.Serializers
             // reads it back as an empty string. An empty code and a null code therefore stay
             // distinct.
             if (null != data.ReceiptCode)
-                xmlWriter.WriteElementString("ReceiptCode", "http://solridex.com/ShadowSync", ((string)data.ReceiptCode).RemoveInvalidXmlCharacters());
+                xmlWriter.WriteElementString("ReceiptCode", "http://solridex.com/ShadowSync", data.ReceiptCode.RemoveInvalidXmlCharacters());
             if (null != data.AdditionalAuthenticator)
                 xmlWriter.WriteElementString("AdditionalAuthenticator", "http://solridex.com/ShadowSync", data.AdditionalAuthenticator.ToString().RemoveInvalidXmlCharacters());
         }
@@ -458,17 +458,17 @@ namespace Solridex.ShadowSync.Model.Serializers
             // The reader accepts them in any order, so writing OrderNumber last has no effect on
             // reading.
             if (data.UserField1 != null)
-                xmlWriter.WriteElementString("UserField1", "http://solridex.com/Transcription/LegacyUserFields", ((string)data.UserField1).RemoveInvalidXmlCharacters());
+                xmlWriter.WriteElementString("UserField1", "http://solridex.com/Transcription/LegacyUserFields", data.UserField1.RemoveInvalidXmlCharacters());
             if (data.UserField2 != null)
-                xmlWriter.WriteElementString("UserField2", "http://solridex.com/Transcription/LegacyUserFields", ((string)data.UserField2).RemoveInvalidXmlCharacters());
+                xmlWriter.WriteElementString("UserField2", "http://solridex.com/Transcription/LegacyUserFields", data.UserField2.RemoveInvalidXmlCharacters());
             if (data.UserField3 != null)
-                xmlWriter.WriteElementString("UserField3", "http://solridex.com/Transcription/LegacyUserFields", ((string)data.UserField3).RemoveInvalidXmlCharacters());
+                xmlWriter.WriteElementString("UserField3", "http://solridex.com/Transcription/LegacyUserFields", data.UserField3.RemoveInvalidXmlCharacters());
             if (data.UserField4 != null)
-                xmlWriter.WriteElementString("UserField4", "http://solridex.com/Transcription/LegacyUserFields", ((string)data.UserField4).RemoveInvalidXmlCharacters());
+                xmlWriter.WriteElementString("UserField4", "http://solridex.com/Transcription/LegacyUserFields", data.UserField4.RemoveInvalidXmlCharacters());
             if (data.UserField5 != null)
-                xmlWriter.WriteElementString("UserField5", "http://solridex.com/Transcription/LegacyUserFields", ((string)data.UserField5).RemoveInvalidXmlCharacters());
+                xmlWriter.WriteElementString("UserField5", "http://solridex.com/Transcription/LegacyUserFields", data.UserField5.RemoveInvalidXmlCharacters());
             if (data.OrderNumber != null)
-                xmlWriter.WriteElementString("OrderNumber", "http://solridex.com/Transcription/LegacyUserFields", ((string)data.OrderNumber).RemoveInvalidXmlCharacters());
+                xmlWriter.WriteElementString("OrderNumber", "http://solridex.com/Transcription/LegacyUserFields", data.OrderNumber.RemoveInvalidXmlCharacters());
             await Task.FromResult(0);
         }
         /// <summary>
@@ -689,7 +689,7 @@ namespace Solridex.ShadowSync.Model.Serializers
             if (data.TID.HasValue)
                 xmlWriter.WriteElementString("TID", "http://solridex.com/ShadowSync", data.TID.Value.ToString());
             if (null != data.ReceiptCode)
-                xmlWriter.WriteElementString("ReceiptCode", "http://solridex.com/ShadowSync", ((string)data.ReceiptCode).RemoveInvalidXmlCharacters());
+                xmlWriter.WriteElementString("ReceiptCode", "http://solridex.com/ShadowSync", data.ReceiptCode.RemoveInvalidXmlCharacters());
             if (null != data.AdditionalAuthenticator)
                 xmlWriter.WriteElementString("AdditionalAuthenticator", "http://solridex.com/ShadowSync", data.AdditionalAuthenticator.ToString().RemoveInvalidXmlCharacters());
         }
