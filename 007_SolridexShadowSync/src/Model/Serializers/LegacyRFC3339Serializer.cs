@@ -272,7 +272,7 @@ namespace Solridex.ShadowSync.Model.Serializers
                     throw new InvalidOperationException("Invalid RFC 3339 Date");
                 }
 
-                value = (int)currentChar;
+                value = currentChar;
 
                 while (++index != length)
                 {
@@ -314,7 +314,7 @@ namespace Solridex.ShadowSync.Model.Serializers
 
                 // This is decimal 0.1, built with scale 1.
                 var multiplicativePower = new decimal(1, 0, 0, false, 1);
-                var result = (decimal)currentChar * multiplicativePower;
+                var result = currentChar * multiplicativePower;
 
                 while (++index != length)
                 {
@@ -332,7 +332,7 @@ namespace Solridex.ShadowSync.Model.Serializers
 
                     {
                         multiplicativePower *= new decimal(1, 0, 0, false, 1);
-                        result += (decimal)currentChar * multiplicativePower;
+                        result += currentChar * multiplicativePower;
                     }
                 }
 
