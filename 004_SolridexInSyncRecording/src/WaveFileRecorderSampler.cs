@@ -78,7 +78,7 @@ namespace Solridex.InSync.Recording
                 {
                     // 8-bit PCM is unsigned with its midpoint at 128, so byte 0 maps to -1.0 and
                     // 255 to about 0.99.
-                    var sample = (float)(buffer[i] / 128.0f) - 1.0f;
+                    var sample = buffer[i] / 128.0f - 1.0f;
                     this.AddSample(sample);
                 }
             }
