@@ -109,8 +109,7 @@ namespace Solridex.InSync.Packages
     /// </summary>
     public override int ReadByte()
     {
-      var retVal = base.ReadByte();
-      return retVal;
+      return base.ReadByte();
     }
     public override async System.Threading.Tasks.Task FlushAsync(CancellationToken cancellationToken)
     {
