@@ -157,8 +157,7 @@ namespace Solridex.OAuth2.Jwk.Extensions
         {
             // A member that is absent or decodes to null throws, so callers never receive a
             // partial RSAParameters.
-            var parameter = jwk.KeyTypeParameters.TryGetValue(key, out var encoded) && Base64UrlEncoder.DecodeBytes(encoded) is var tmp && !(tmp is null) ? tmp : throw new InvalidOperationException($"JWK RSA key did not contain a valid ({key}) parameter");
-            return parameter;
+            return jwk.KeyTypeParameters.TryGetValue(key, out var encoded) && Base64UrlEncoder.DecodeBytes(encoded) is var tmp && !(tmp is null) ? tmp : throw new InvalidOperationException($"JWK RSA key did not contain a valid ({key}) parameter");
         }
 
         private static string ExtractRSAParameter(this RSAParameters rsa,
