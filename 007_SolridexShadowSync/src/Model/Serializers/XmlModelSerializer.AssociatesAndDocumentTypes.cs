@@ -533,14 +533,12 @@ namespace Solridex.ShadowSync.Model.Serializers
 				}
 			}
 			
-			var centralName = xmlReader.NamespaceURI;
-			if("http://solridex.com/ShadowSync" != centralName)
+			if("http://solridex.com/ShadowSync" != xmlReader.NamespaceURI)
 			{
 				throw new InvalidOperationException("Unrecognized namespace: " + xmlReader.NamespaceURI);
 			}
 
-			var localName = xmlReader.LocalName;
-			if("Client" != localName)
+			if("Client" != xmlReader.LocalName)
 			{
 				throw new InvalidOperationException("Unrecognized element: " + xmlReader.LocalName + " for namespace: " + xmlReader.NamespaceURI);
 			}
