@@ -5,7 +5,6 @@ using System;
 using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Serialization;
-using __XmlSerializer = System.Xml.Serialization.XmlSerializer;
 
 namespace Solridex.InSync.Subsystems.Database
 {

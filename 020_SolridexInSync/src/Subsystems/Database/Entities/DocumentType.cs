@@ -2,7 +2,6 @@ using Solridex.ShadowSync.Model;
 using System;
 using System.Xml;
 using System.Xml.Serialization;
-using __XmlSerializer = System.Xml.Serialization.XmlSerializer;
 
 namespace Solridex.InSync.Subsystems.Database.Entities
 {

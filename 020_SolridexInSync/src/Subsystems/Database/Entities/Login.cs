@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using System.Xml.Serialization;
-using __XmlSerializer = System.Xml.Serialization.XmlSerializer;
 
 namespace Solridex.InSync.Subsystems.Database.Entities
 {
