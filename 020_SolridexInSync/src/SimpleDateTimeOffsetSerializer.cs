@@ -14,12 +14,19 @@ namespace Solridex.InSync
         public async Task<DateTimeOffset?> DeserializeAsync(XmlReader xmlReader)
         {
             // Empty or unparseable text gives null instead of an exception.
-            // Older content in the current culture's format is still accepted.
-            var text = await xmlReader.ReadElementContentAsStringAsync();
-            return DateTimeOffset.TryParseExact(text, "o", CultureInfo.InvariantCulture, DateTimeStyles.None, out var value)
-                || DateTimeOffset.TryParse(text, out value)
+            return TryParse(await xmlReader.ReadElementContentAsStringAsync(), out var value)
                 ? (DateTimeOffset?)value
                 : null;
+        }
+
+        /// <summary>
+        /// Reads the round-trip format written here; older content in the current culture's
+        /// format is still accepted.
+        /// </summary>
+        internal static bool TryParse(string text, out DateTimeOffset value)
+        {
+            return DateTimeOffset.TryParseExact(text, "o", CultureInfo.InvariantCulture, DateTimeStyles.None, out value)
+                || DateTimeOffset.TryParse(text, out value);
         }
 
         /// <summary>

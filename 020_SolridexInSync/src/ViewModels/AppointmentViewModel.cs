@@ -289,8 +289,7 @@ namespace Solridex.InSync.ViewModels
                                     // A date that does not parse is dropped silently, leaving the
                                     // previous value. The round-trip format is tried first; text
                                     // in any other format is parsed with the current culture.
-                                    string dateText = reader.ReadString();
-                                    if (DateTimeOffset.TryParseExact(dateText, "o", CultureInfo.InvariantCulture, DateTimeStyles.None, out d) || DateTimeOffset.TryParse(dateText, out d)) { AppointmentDate = d; }
+                                    if (SimpleDateTimeOffsetSerializer.TryParse(reader.ReadString(), out d)) { AppointmentDate = d; }
                                     break;
                                 case "Location":
                                     Location = new LocationViewModel();

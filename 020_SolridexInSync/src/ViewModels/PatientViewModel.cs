@@ -232,8 +232,7 @@ namespace Solridex.InSync.ViewModels
 
 								case "Birthdate":
 									// Text in any other format is parsed with the current culture.
-									string dateText = reader.ReadString();
-									if (DateTimeOffset.TryParseExact(dateText, "o", CultureInfo.InvariantCulture, DateTimeStyles.None, out var date) || DateTimeOffset.TryParse(dateText, out date))
+									if (SimpleDateTimeOffsetSerializer.TryParse(reader.ReadString(), out var date))
 									{
 										Birthdate = date;
 									}
