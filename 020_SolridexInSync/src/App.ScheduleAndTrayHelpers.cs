@@ -52,9 +52,8 @@ namespace Solridex.InSync
     {
         /// <summary>
         /// Keeps every local dictation and every non-local one whose appointment date falls on the
-        /// schedule date, or has no date. The three local queries overlap, so a local dictation can
-        /// appear more than once in the result; for example one linked to a matching patient and
-        /// matching appointment appears three times.
+        /// schedule date, or has no date. The three local queries overlap, so the result keeps each
+        /// dictation once.
         /// </summary>
         private List<InSyncDictationInfo> FilterOutMatchingScheduleAppointment(
             IEnumerable<InSyncDictationInfo> source,
@@ -119,6 +118,7 @@ namespace Solridex.InSync
                     .Concat(dictationsFilteredByPatient)
                     .Concat(dictationsFilteredByAppointment)
                     .Concat(dictationsWithoutPatientOrAppointment)
+                    .Distinct()
                     .ToList();
 
             return validDictations;
