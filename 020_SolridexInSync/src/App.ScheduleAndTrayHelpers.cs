@@ -125,9 +125,9 @@ namespace Solridex.InSync
         }
 
         /// <summary>
-        /// Keeps all non-local dictations, plus local ones on the given appointment. A local
-        /// primary dictation on that appointment matches all three queries and is added three
-        /// times; a non-local primary one on it is added twice.
+        /// Keeps all non-local dictations, plus local ones on the given appointment. A primary
+        /// dictation on that appointment matches more than one query, so the result keeps each
+        /// dictation once.
         /// </summary>
         private List<InSyncDictationInfo> FilterMatchingScheduleAppointment(
             IEnumerable<InSyncDictationInfo> source,
@@ -161,6 +161,7 @@ namespace Solridex.InSync
                     .Concat(dictationsFilteredByPatient)
                     .Concat(dictationsFilteredByAppointment)
                     .Concat(dictationsWithoutPatientOrAppointment)
+                    .Distinct()
                     .ToList();
 
             return validDictations;
