@@ -170,7 +170,7 @@ namespace Solridex.InSync.Windows.DeviceConfiguration.ViewModels
 			{
 				var deviceFolders = this.DeviceFolders;
 
-				if (deviceFolders == null)
+				if (deviceFolders == null || this.ConfigureDeviceViewModel == null)
 				{
 					return;
 				}
