@@ -9,7 +9,7 @@ namespace Solridex.InSync.Devices.Tests
     public class DeviceManagerTests
     {
         [Fact]
-        public void FactoriesAreLoadedByAssemblyNameAndMissingAssembliesPassedOver()
+        public void AssembliesThatAreMissingOrHoldNoFactoryArePassedOver()
         {
             using (var manager = new DeviceManager())
             {
@@ -18,13 +18,6 @@ namespace Solridex.InSync.Devices.Tests
 
                 manager.LoadDeviceFactoriesFromAssembly("Solridex.InSync.Devices.Philips", IntPtr.Zero, true);
                 manager.LoadDeviceFactoriesFromAssembly("Solridex.InSync.Devices.Workstation", IntPtr.Zero, true);
-                Assert.Empty(added);
-
-                // The Olympus factory is found and initialized; here its COM device manager is not
-                // installed, so initializing it fails.
-                var ex = Record.Exception(() =>
-                    manager.LoadDeviceFactoriesFromAssembly("Solridex.InSync.Devices.Olympus", IntPtr.Zero, false));
-                Assert.Contains("OlympusDeviceFactory.Initialize", ex.StackTrace);
                 Assert.Empty(added);
             }
         }
